@@ -1,0 +1,25 @@
+using System;
+using System.Windows;
+
+namespace RenreFen
+{
+    public partial class App : Application
+    {
+        /// <summary>
+        /// Opens the main window in code instead of through StartupUri, so a failure in its
+        /// constructor is shown in a message box.
+        /// </summary>
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            try
+            {
+                MainNPWindow mainWindow = new MainNPWindow();
+                mainWindow.Show();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error: " + ex.Message);
+            }
+        }
+    }
+}
