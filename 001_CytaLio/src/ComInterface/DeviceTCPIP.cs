@@ -323,7 +323,10 @@ namespace CytaLio.ComInterface
         }
         #endregion
     }
+}
 
+namespace CytaLio
+{
     public class TCPIPSettings
     {
         public TCPIPSettings()

@@ -16,7 +16,7 @@ namespace CytaLio.ITS
         /// below, so each call overwrites the messages left by the previous one. The port is opened
         /// and closed within each call rather than held open between calls.
         /// </summary>
-        private static Modbus modBusTransaction = new Modbus();
+        private static ModBusInterface modBusTransaction = new ModBusInterface();
         public static Settings settings = new Settings();
         public static string _MessageCommStatus = string.Empty;
         public static string _MessagesString = string.Empty;
@@ -641,7 +641,7 @@ namespace CytaLio.ITS
         /// <param name="portName">Accepts Com Port</param>
         /// <param name="ModuleRegisters">Accepts the specified module.</param>
         /// <returns>Returns the ON/OFF Status of the Relay A and Relay B</returns>
-        public static short ReadModuleStatus(Modbus modBusTransaction,string portName, Modules ModuleRegisters)
+        public static short ReadModuleStatus(ModBusInterface modBusTransaction,string portName, Modules ModuleRegisters)
         {
             // The modBusTransaction parameter hides the shared static instance. This overload
             // opens, uses and closes the caller's Modbus object and copies that object's status

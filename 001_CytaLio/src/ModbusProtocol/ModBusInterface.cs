@@ -774,9 +774,7 @@ namespace CytaLio.ModbusProtocol
                     }
                     while (DataCom.isError && retryCount < maxCommandRetry);
 
-                    // This checks Communication.isError, while the retry loop above checks
-                    // DataCom.isError.
-                    if (Communication.isError)
+                    if (DataCom.isError)
                         ErrorMessageLog += Environment.NewLine + DataCom.tempErrorLog;
                 }
                 catch (Exception exc)
@@ -983,7 +981,7 @@ namespace CytaLio.ModbusProtocol
                     }
                     while (DataCom.isError && retryCount < maxCommandRetry);
 
-                    if (Communication.isError)
+                    if (DataCom.isError)
                         ErrorMessageLog += Environment.NewLine + DataCom.tempErrorLog;
                 }
                 catch (Exception exc)
@@ -1229,9 +1227,9 @@ namespace CytaLio.ModbusProtocol
                             ErrorMessageLog += Environment.NewLine + modbusStatus;
                             return false;
                         }
-                        //Byte from 3 to data length is relevant data
+                        //Byte from 2 (the byte count itself) to the end of the data is relevant data
                         responseValues = new byte[totalData+1];
-                        for (int i = 0; i < totalData; i++)
+                        for (int i = 0; i < totalData + 1; i++)
                         {
                             responseValues[i] = response[i + 2];
                         }
@@ -1306,6 +1304,45 @@ namespace CytaLio.ModbusProtocol
             return returnStatus;
         }
 
+
+        /// <summary>
+        /// Opens the serial line as the application's link.
+        /// </summary>
+        public bool Open(string portName, int baudrate, int dataBits, Parity parity, StopBits stopBits)
+        {
+            DataCom.SetDevice(DataCom.ComType.RS485, new Comports() { PortName = portName, Baudrate = baudrate, DataBits = dataBits, PortParity = parity, PortStopBits = stopBits });
+            bool isOpen = DataCom.Initialized();
+            modbusStatus = isOpen ? portName + " opened" : DataCom.ErrorMsg;
+            return isOpen;
+        }
+
+        public bool Close()
+        {
+            DataCom.Close();
+            modbusStatus = "Port closed";
+            return true;
+        }
+
+        /// <summary>
+        /// Writes one register (function 06).
+        /// </summary>
+        public bool SendFc3(byte address, ushort register, ushort value, ref short[] responseValues)
+        {
+            return Func06_WriteSingleRegister(address, register, value, ref responseValues);
+        }
+
+        /// <summary>
+        /// Reads count holding registers (function 03) and gives back the first one; value is left
+        /// unchanged when the read fails.
+        /// </summary>
+        public bool SendFc6(byte address, ushort register, ushort count, ref short value)
+        {
+            byte[] data = new byte[count * 2];
+            bool isRead = Func03_ReadHoldingRegisters(address, register, count, ref data);
+            if (isRead && data.Length >= 2)
+                value = (short)(data[0] << 8 | data[1]);
+            return isRead;
+        }
 
         public ushort[] ReadBlockRegisters(byte address, ushort startAddress, ushort registerCount)
         {

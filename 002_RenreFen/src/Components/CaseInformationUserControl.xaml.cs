@@ -1,6 +1,5 @@
-using RenreFen.Lib;
 using RenreFen.Models;
-using RenreFen.Services.AutoDetection;
+using static RenreFen.Services.AutoDetection;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,4 +1,3 @@
-using RenreFen.Lib;
 using RenreFen.Models;
 using System;
 using System.Windows;

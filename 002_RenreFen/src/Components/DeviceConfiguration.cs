@@ -1,7 +1,7 @@
 using System;
 
 
-namespace RenreFen.Components
+namespace RenreFen.Models
 {
     public class DeviceConfiguration
     {

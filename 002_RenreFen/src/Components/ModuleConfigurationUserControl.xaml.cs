@@ -6,10 +6,8 @@ using System.Windows.Media.Imaging;
 using RenreFen.Services;
 using System.Windows.Input;
 using RenreFen.Models;
-using RenreFen.Services.AutoDetection;
+using static RenreFen.Services.AutoDetection;
 using CytaLio;
-using RenreFen.Models.XDb;
-using RenreFen.Services.FileOperation;
 using CytaLio.XDb;
 
 namespace RenreFen.Components

@@ -1,8 +1,6 @@
 using CytaLio;
 using CytaLio.XDb;
-using RenreFen.Models.Database;
-using RenreFen.Models.DeviceConfiguration;
-using RenreFen.Presentation.DataSourceModel;
+using static RenreFen.Models.DeviceConfiguration;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 
-using RenreFen.Models.DeviceConfiguration;
+using static RenreFen.Models.DeviceConfiguration;
 
 namespace RenreFen.Services
 {

@@ -5,14 +5,12 @@ using CytaLio;
 using CytaLio.XDb;
 using RenreFen.Commands;
 using RenreFen.Services;
-using RenreFen.Services.DebugUtilities;
 using static RenreFen.Services.MainCommandServices;
-using RenreFen.Services.AutoDetection;
+using static RenreFen.Services.AutoDetection;
 using RenreFen.Models;
 using System.IO;
 using System.Reflection;
 using System.Windows;
-using CytaLio.XDb.XML;
 
 
 namespace RenreFen.ViewModels

@@ -1,6 +1,6 @@
 using RenreFen.Commands;
 using RenreFen.Models;
-using RenreFen.Services.AutoDetection;
+using static RenreFen.Services.AutoDetection;
 using System.Windows.Input;
 
 namespace RenreFen.ViewModels

@@ -1,6 +1,6 @@
 using Microsoft.Win32;
 using RenreFen.Services;
-using RenreFen.Services.AutoDetection;
+using static RenreFen.Services.AutoDetection;
 using RenreFen.ViewModels;
 using System;
 using System.Collections.Generic;

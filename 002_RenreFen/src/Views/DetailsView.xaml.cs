@@ -7,8 +7,8 @@ namespace RenreFen.Views
     using System.Windows.Controls;
     using RenreFen.Components;
     using RenreFen.Models;
-    using RenreFen.Services.AutoDetection;
-    using RenreFen.Services.MainCommandServices;
+    using static RenreFen.Services.AutoDetection;
+    using static RenreFen.Services.MainCommandServices;
     using RenreFen.ViewModels;
     using CytaLio;
 

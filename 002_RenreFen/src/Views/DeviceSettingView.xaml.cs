@@ -1,6 +1,6 @@
 using CytaLio;
 using RenreFen.Models;
-using RenreFen.Services.MainCommandServices;
+using static RenreFen.Services.MainCommandServices;
 using RenreFen.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using RenreFen.ViewModels;
-using RenreFen.EventArg;
 using Microsoft.Win32;
 using CytaLio;
 

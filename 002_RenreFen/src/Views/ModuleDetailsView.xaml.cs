@@ -1,7 +1,7 @@
 using CytaLio;
-using RenreFen.Models.DeviceConfiguration;
+using static RenreFen.Models.DeviceConfiguration;
 using RenreFen.Services;
-using RenreFen.Services.AutoDetection;
+using static RenreFen.Services.AutoDetection;
 using RenreFen.ViewModels;
 using System;
 using System.Collections.Generic;
