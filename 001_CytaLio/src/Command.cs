@@ -34,7 +34,8 @@ namespace CytaLio
         public Transactions Transaction { get; set; }
         public CommandServicesCategory ServicesCategory { get; set; }
         public DataFormat DataFormat { get; set; }
-        public DataFormat.mode DataFormatMode { get; set; }
+        [XmlIgnore]
+        public DataFormat.mode DataFormatMode { get { return DataFormat == null ? DataFormat.mode.NUMERIC_MODE : DataFormat.Mode; } }
         public ushort DataSize { get; set; }
         public double Multiplier { get; set; }
         public ModBusInterface.FunctionCode ReadFunctionCode { get; set; }

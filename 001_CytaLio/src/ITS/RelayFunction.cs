@@ -417,6 +417,9 @@ namespace CytaLio.ITS
         /// <returns>Returns TRUE if successfull else FALSE</returns>
         public static bool SetDeviceAddress(byte deviceAddress)
         {
+            if (settings == null)
+                return false;
+            settings.DeviceAddress = deviceAddress;
             return true;
         }
 
@@ -426,7 +429,7 @@ namespace CytaLio.ITS
         /// <returns>Device Address</returns>
         public static byte ReadDeviceAddress()
         {
-            return 0XD0;
+            return settings.DeviceAddress;
         }
 
 
@@ -436,6 +439,14 @@ namespace CytaLio.ITS
         /// <param name="portName">Comport COM</param>
         /// <returns>Returns A CONNECTED if a module connected</returns>
         public static short ModuleDetect(string portName)
+        {
+            return ReadRegister(portName, 85);
+        }
+
+        /// <summary>
+        /// Reads one register of the node at settings.DeviceAddress on the given port; 0 on failure.
+        /// </summary>
+        private static short ReadRegister(string portName, ushort register)
         {
             if (settings != null)
             {
@@ -450,7 +461,7 @@ namespace CytaLio.ITS
                         // from settings.
                         if (modBusTransaction.Open(portName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
-                            modBusTransaction.SendFc6(settings.DeviceAddress, 85, 1, ref value);
+                            modBusTransaction.SendFc6(settings.DeviceAddress, register, 1, ref value);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -710,9 +721,7 @@ namespace CytaLio.ITS
         /// <returns>Returns TRUE If All ports Closed</returns>
         public static bool CloseAllSerial()
         {
-            bool b = true;
-
-            return b;
+            return CloseSerial();
         }
 
         /// <summary>
@@ -755,7 +764,31 @@ namespace CytaLio.ITS
         /// <returns>Returns A value on success else ZERO ON FAIL</returns>
         public static short ReadAll_ITSRelayStatus()
         {
-            return 0;
+            return ReadAll_ITSUnits(portName => ReadRegister(portName, 172));
+        }
+
+        /// <summary>
+        /// Reads every unit the way SetAll_ITSRelayModule writes them: each assigned port, or the
+        /// configured port when the first unit is inactive. Returns the first non-zero answer.
+        /// </summary>
+        private static short ReadAll_ITSUnits(Func<string, short> readUnit)
+        {
+            Comports port = settings.PortSettings;
+            if (port.UnitsInfo[0].IsUnitActive == true)
+            {
+                foreach (UnitInformation item in port.UnitsInfo)
+                {
+                    if ((item.PortAssignment.ToUpper() == "SELECT" || item.PortAssignment == string.Empty) || item.PortAssignment == " ")
+                    {
+                        continue;
+                    }
+                    short value = readUnit(item.PortAssignment);
+                    if (value != 0)
+                        return value;
+                }
+                return 0;
+            }
+            return readUnit(port.PortName);
         }
 
         /// <summary>
@@ -764,7 +797,7 @@ namespace CytaLio.ITS
         /// <returns>Returns If a single module connected</returns>
         public static short ModuleDetectAll_ITS()
         {
-            return 0;
+            return ReadAll_ITSUnits(ModuleDetect);
         }
 
         
@@ -775,7 +808,7 @@ namespace CytaLio.ITS
         /// <returns></returns>
         public static short ReadModuleStatusAll_ITS(Modules ModuleRegisters)
         {
-            return 0;
+            return ReadAll_ITSUnits(portName => ReadModuleStatus(portName, ModuleRegisters));
         }
         #endregion
 
