@@ -188,7 +188,7 @@ namespace RenreFen.Components
             }
         }
 
-        private void SetModuleGroupDataBindings()
+        public void SetModuleGroupDataBindings()
         {
             try
             {

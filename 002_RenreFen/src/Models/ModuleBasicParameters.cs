@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using CytaLio;
 using RenreFen.Services;
+using static RenreFen.Services.AutoDetection;
 
 namespace RenreFen.Models
 {

@@ -103,7 +103,7 @@ namespace RenreFen.Models
             }
         }
 
-        public double Group13Ref_Trim
+        public double Group3IRef_Trim
         {
             get => m_Group3IRef_Trim;
             set
@@ -133,7 +133,7 @@ namespace RenreFen.Models
             }
         }
 
-        public double Group14Ref_Trim
+        public double Group4IRef_Trim
         {
             get => m_Group4IRef_Trim;
             set
