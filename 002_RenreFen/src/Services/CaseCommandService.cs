@@ -40,7 +40,7 @@ namespace RenreFen.Services
         /// Select Slave Addresss
         /// </summary>
         public byte DeviceAddress { get; set; }
-        private int pollingDelayLoLimit = 10;
+        private static int pollingDelayLoLimit = 10;
         /// <summary>
         /// Get/Set Error property
         /// </summary>
@@ -92,7 +92,7 @@ namespace RenreFen.Services
         /// Set a delay beteen polled read and write routines
         /// </summary>
         /// <param name="pollingDelay"></param>
-        private void SetPollingDelay(int pollingDelay)
+        internal static void SetPollingDelay(int pollingDelay)
         {
             if (!DataCom.isError)
             {
@@ -221,7 +221,7 @@ namespace RenreFen.Services
             try
             {
                 IsError = false;
-                if (ConfigurableCommands != null)
+                if (AdvanceConfigurableCommands != null)
                 {
                     int cmdLength = AdvanceConfigurableCommands.Count(); //calculate base on 100
                     int rItems = 0;
@@ -290,7 +290,7 @@ namespace RenreFen.Services
             try
             {
                 IsError = false;
-                if (ConfigurableCommands != null)
+                if (AdvanceConfigurableCommands != null)
                 {
                     int cmdLength = AdvanceConfigurableCommands.Count(); //calculate base on 100
                     int rItems = 0;
@@ -1085,15 +1085,22 @@ namespace RenreFen.Services
         /// </summary>
         public void SetMainPowerEnable(bool enable)
         {
+            SetPowerEnable(ControlCommands, 0x84, DeviceAddress, enable);
+        }
+
+        /// <summary>
+        /// Sets bit 7 of the bitmapped command at the given register and writes it when the bit
+        /// changes; a module's enable register uses it too.
+        /// </summary>
+        internal static void SetPowerEnable(List<CommandSequence> commands, ushort register, byte address, bool enable)
+        {
             try
             {
-                const byte register = 0x84;
-
-                for (int i = 0; i < ControlCommands.Count; i++)
+                for (int i = 0; i < commands.Count; i++)
                 {
-                    var tempItem = ControlCommands[i];
+                    var tempItem = commands[i];
 
-                    tempItem.Address = DeviceAddress;
+                    tempItem.Address = address;
                     
                     if (tempItem != null)
                     {

@@ -453,7 +453,7 @@ public static class CommandGenerator
 												Name = workingCommand.Name,
 												Register = workingCommand.Register,
 												Transaction = workingCommand.Transaction,
-												CommandTransaction = CommandSequence.Access.READ,
+												CommandTransaction = CommandSequence.Access.Read,
 												DataFormat = workingCommand.DataFormat,
 												DataSize = workingCommand.DataSize,
 												GroupCategory = workingCommand.GroupCategory,
@@ -534,7 +534,7 @@ public static class CommandGenerator
 												Name = workingCommand.Name,
 												Register = workingCommand.Register,
 												Transaction = workingCommand.Transaction,
-												CommandTransaction = CommandSequence.Access.READ,
+												CommandTransaction = CommandSequence.Access.Read,
 												DataFormat = workingCommand.DataFormat,
 												DataSize = workingCommand.DataSize,
 												GroupCategory = workingCommand.GroupCategory,
@@ -562,9 +562,7 @@ public static class CommandGenerator
 		{
 				var filteredCommands = new List<Command>();
 
-				// The null check is on CaseBaseCommands, but ModuleBaseCommands is the list
-				// iterated.
-				if (CaseBaseCommands != null)
+				if (ModuleBaseCommands != null)
 				{
 						foreach (var cmd in ModuleBaseCommands)
 						{
@@ -583,7 +581,7 @@ public static class CommandGenerator
 		{
 				var commandSequences = new List<CommandSequence>();
 
-				if (CaseBaseCommands != null)
+				if (ModuleBaseCommands != null)
 				{
 						foreach (var cmd in ModuleBaseCommands)
 						{
@@ -596,7 +594,7 @@ public static class CommandGenerator
 												Name = workingCommand.Name,
 												Register = workingCommand.Register,
 												Transaction = workingCommand.Transaction,
-												CommandTransaction = CommandSequence.Access.READ,
+												CommandTransaction = CommandSequence.Access.Read,
 												DataFormat = workingCommand.DataFormat,
 												DataSize = workingCommand.DataSize,
 												GroupCategory = workingCommand.GroupCategory,
