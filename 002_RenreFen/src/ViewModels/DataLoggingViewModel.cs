@@ -411,7 +411,7 @@ namespace RenreFen.ViewModels
                             string readWriteAccess = "R";
                             if (cmdSequence.IsWrite)
                                 readWriteAccess = "W";
-                            DataLogHeader.Add(string.Format("{0}({1}-{2}-{3})", cmdSequence.Name, cmdSequence.DeviceAddress, cmdSequence.RegisterHex, readWriteAccess));
+                            DataLogHeader.Add(string.Format("{0}({1}-{2}-{3})", cmdSequence.Name, cmdSequence.Address, cmdSequence.RegisterHex, readWriteAccess));
                         }
                     }
                 }

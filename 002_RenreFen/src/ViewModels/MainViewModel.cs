@@ -372,7 +372,7 @@ namespace RenreFen.ViewModels
         {
             try
             {
-                foreach (Command tempCommand in CaseCommandService.ControlCommands)
+                foreach (Command tempCommand in MainCommandServices.CaseCommandService.ControlCommands)
                 {
                     if (tempCommand != null)
                     {
