@@ -118,7 +118,7 @@ namespace RenreFen
                 CommandGenerator.SetDevice(modelReference.ActiveDevice);
                 CaseDetailViewUserControl.UpdateTemperatureLabel(modelReference.ActiveDevice.TemperatureLabels);
 
-                DeviceSettingViewUserControl.ComportList = ComInterface.DeviceRS485.GetPortNames().ToList();
+                DeviceSettingViewUserControl.ComportList = CytaLio.ComInterface.DeviceRS485.GetPortNames().ToList();
                 DeviceSettingViewUserControl.SetApplicationSettings(modelReference.MainAppSetting, modelReference.ActiveDevice);
 
                 if (modelReference != null)

@@ -11,6 +11,7 @@ using RenreFen.Services;
 using CytaLio;
 using CytaLio.ModbusProtocol;
 using CytaLio.Registers;
+using DataFormat = CytaLio.DataFormat;
 
 namespace RenreFen.Components
 {

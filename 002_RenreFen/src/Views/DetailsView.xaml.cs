@@ -873,7 +873,7 @@ namespace RenreFen.Views
                 {
                     if (this.DetailsViewModel.CaseStaticParameters != null)
                     {
-                        this.DetailsViewModel.CaseStaticParameters.RefreshStaticInformation();
+                        this.DetailsViewModel.RefreshStaticInformation();
                         // The flag defaults to false, so the fields that need version 6 or above
                         // stay hidden whenever the revision cannot be read.
                         bool isCaseVersion6AndAbove = false;

@@ -120,8 +120,8 @@ namespace RenreFen.Views {
                     if (deviceSettingViewModel.ScannedDevices.DeviceReference != null) {
                         List<AddressRange> AssignedAddressList = deviceSettingViewModel.ScannedDevices.DeviceReference.AssignAddressRange;
                         object CommSettings;
-                        // Any value other than Serial selects the TCP/IP settings object.
-                        if (deviceSettingViewModel.ApplicationSettings.ComInterface == DataCom.ComType.Serial)
+                        // Any value other than RS485 selects the TCP/IP settings object.
+                        if (deviceSettingViewModel.ApplicationSettings.ComInterface == DataCom.ComType.RS485)
                             CommSettings = deviceSettingViewModel.ApplicationSettings.PortSettings;
                         else
                             CommSettings = deviceSettingViewModel.ApplicationSettings.TCPIPSettings;
@@ -317,11 +317,11 @@ namespace RenreFen.Views {
         }
         private void ShowSettingDisplay(CytaLio.DataCom.ComType comInterface) {
             try {
-                if (comInterface == DataCom.ComType.Serial) {
+                if (comInterface == DataCom.ComType.RS485) {
                     serialSettingControlBorder.Visibility = Visibility.Visible;
                     tcpSettingControlBorder.Visibility = Visibility.Hidden;
                 }
-                else if (comInterface == DataCom.ComType.Tcp) {
+                else if (comInterface == DataCom.ComType.TCPIP) {
                     serialSettingControlBorder.Visibility = Visibility.Hidden;
                     tcpSettingControlBorder.Visibility = Visibility.Visible;
                 }

@@ -1,0 +1,254 @@
+using RenreFen.Models;
+using RenreFen.Services;
+using CytaLio;
+using CytaLio.XDb;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace RenreFen.Components
+{
+    /// <summary>
+    /// Interaction logic for ModuleMonitoringUserControl.xaml
+    /// </summary>
+    public partial class ModuleMonitoringUserControl : UserControl
+    {
+        #region Definition
+        ModuleBasicParameters m_BasicParameters = new ModuleBasicParameters();
+        ModuleBasicConfigParameters m_BasicOutputTrimConfigParameters = new ModuleBasicConfigParameters();
+
+        #endregion
+        #region Constructor
+        public ModuleMonitoringUserControl()
+        {
+            InitializeComponent();
+            // Set the basic parameters as the datacontext, the output trim part has its own
+            this.DataContext = BasicParameters;
+            grdOutputTrim.DataContext = BasicOutputTrimConfigParameters;
+        }
+        #endregion
+        #region Members
+        /// <summary>
+        /// Get or set the basic module parameters
+        /// </summary>
+        public ModuleBasicParameters BasicParameters {
+            get { return m_BasicParameters; }
+            set {
+                m_BasicParameters = value;
+                this.DataContext = m_BasicParameters;
+            }
+        }
+        /// <summary>
+        /// Get or set the output trim parameters shown and edited in the output trim part
+        /// </summary>
+        public ModuleBasicConfigParameters BasicOutputTrimConfigParameters {
+            get { return m_BasicOutputTrimConfigParameters; }
+            set {
+                m_BasicOutputTrimConfigParameters = value;
+                grdOutputTrim.DataContext = m_BasicOutputTrimConfigParameters;
+            }
+        }
+        /// <summary>
+        /// While set, the trim values are being filled by code and are not marked as user edits.
+        /// Starts true, so nothing is marked before the first slot has set up its change flags.
+        /// </summary>
+        public bool IsBackEndEventRunning { get; set; } = true;
+
+        public bool IsSecondOutputActive { get; set; } = false;
+
+        /// <summary>
+        /// Builds fresh change flags for the two trim registers (VREF trim 133, IREF trim 134,
+        /// low byte) from the module command service at the given zero-based slot, output 2 when
+        /// IsSecondOutputActive is set.
+        /// </summary>
+        public void InitializedChangeFlag(int slotLocation)
+        {
+            try
+            {
+                ModuleCommandService tempModuleCommandService;
+                if (!IsSecondOutputActive)
+                {
+                    tempModuleCommandService = MainCommandServices.ModuleCommandService[slotLocation];
+                }
+                else
+                {
+                    tempModuleCommandService = MainCommandServices.ModuleCommandServiceOutput2[slotLocation];
+                }
+
+                if (tempModuleCommandService != null)
+                {
+                    if (m_BasicOutputTrimConfigParameters != null)
+                    {
+                        m_BasicOutputTrimConfigParameters.BasicConfigurationChangeFlags = new List<BasicConfigurationChangeFlag>();
+                        foreach (var commandSequence in tempModuleCommandService.ConfigurableCommands)
+                        {
+                            byte BaseADD = (byte)(commandSequence.Register & 0x00FF);
+                            if (BaseADD == 133 || BaseADD == 134)
+                            {
+                                // Deep copy, so editing a change flag never alters the command
+                                // held by the module command service.
+                                CommandSequence AccessObject = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(commandSequence);
+                                BasicConfigurationChangeFlag ChangeFlag = new BasicConfigurationChangeFlag()
+                                {
+                                    CommandReference = AccessObject,
+                                };
+                                m_BasicOutputTrimConfigParameters.BasicConfigurationChangeFlags.Add(ChangeFlag);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Clears the trim change flags after the trim write has been read back.
+        /// </summary>
+        public void ResetOutputTrimChangesFlags()
+        {
+            try
+            {
+                if (BasicOutputTrimConfigParameters != null)
+                    BasicOutputTrimConfigParameters.ResetBasicConfigurationFlags(IsSecondOutputActive);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// update the status treeview
+        /// </summary>
+        public void RefreshStatusRegisterDisplay()
+        {
+            // Rebuilds the tree from scratch on each call, so faults that have cleared disappear
+            // and nothing is added twice.
+            try
+            {
+                if (BasicParameters != null)
+                {
+                    // When the status word is missing, the tree keeps the previous result.
+                    if (BasicParameters.StatusWord != null)
+                    {
+                        // Clear the fault
+                        trvMainHeader.Items.Clear();
+                        // if faults present
+                        if (BasicParameters.StatusWord.IsFaultPresent)
+                        {
+                            // Populate status word
+                            UpdateStatusRegisterTreeView(BasicParameters.StatusWord);
+                            // Each register gets its own red branch, in this fixed order; null
+                            // registers are skipped.
+                            if (BasicParameters.StatusInput != null) if (BasicParameters.StatusInput.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusInput);
+                            if (BasicParameters.StatusVout != null) if (BasicParameters.StatusVout.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusVout);
+                            if (BasicParameters.StatusIout != null) if (BasicParameters.StatusIout.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusIout);
+                            if (BasicParameters.StatusMfrSpecific != null) if (BasicParameters.StatusMfrSpecific.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusMfrSpecific);
+                            if (BasicParameters.StatusTemperature != null) if (BasicParameters.StatusTemperature.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusTemperature);
+                            if (BasicParameters.StatusCML != null) if (BasicParameters.StatusCML.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusCML);
+                        }
+                        else
+                        {
+                            // Populate the good
+                            TreeViewItem item = new TreeViewItem();
+                            item.Header = "GOOD";
+                            item.Foreground = Brushes.White;
+                            trvMainHeader.Items.Add(item);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Adds one expanded red node named after the register, with one white child for each
+        /// active fault text.
+        /// </summary>
+        void UpdateStatusRegisterTreeView(ActiveStatusFault activeStatusFault)
+        {
+            try
+            {
+                TreeViewItem treeviewstatusword = new TreeViewItem();
+                treeviewstatusword.Header = activeStatusFault.Name;
+                treeviewstatusword.Foreground = Brushes.Red;
+                treeviewstatusword.IsExpanded = true;
+                trvMainHeader.Items.Add(treeviewstatusword);
+                foreach (string item in activeStatusFault.ActiveFaults)
+                {
+                    TreeViewItem treeviewSWitem = new TreeViewItem();
+                    treeviewSWitem.Header = item;
+                    treeviewSWitem.Foreground = Brushes.White;
+                    treeviewstatusword.Items.Add(treeviewSWitem);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+        #endregion
+        #region Listeners
+        /// <summary>
+        /// The trim boxes write their value when they lose focus (a numeric box that writes on
+        /// every key would drop a trailing decimal point); the written value is then marked.
+        /// </summary>
+        private void TxtVRefTrim_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            try
+            {
+                if (!IsBackEndEventRunning)
+                {
+                    BasicOutputTrimConfigParameters.UpdateBasicConfigFlagNumericParameters(133, IsSecondOutputActive);
+                }
+            }
+            catch (Exception ex) { throw ex; }
+        }
+
+        private void TxtIRefTrim_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            try
+            {
+                if (!IsBackEndEventRunning)
+                {
+                    BasicOutputTrimConfigParameters.UpdateBasicConfigFlagNumericParameters(134, IsSecondOutputActive);
+                }
+            }
+            catch (Exception ex) { throw ex; }
+        }
+
+        /// <summary>
+        /// Copies the marked trim values into the module command service and asks the main loop
+        /// to write them. Not for a module that is a member of a group (the case group trim
+        /// applies), nor while disconnected or in simulation.
+        /// </summary>
+        private void BtnUpdateOutputTrim_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (MainCommandServices.CaseCommandService.IsPolled)
+                {
+                    if (BasicOutputTrimConfigParameters != null)
+                    {
+                        if (!BasicOutputTrimConfigParameters.IsModuleMemberOfGroup && !BasicOutputTrimConfigParameters.IsWritePolled)
+                        {
+                            BasicOutputTrimConfigParameters.UpdateBasicConfigParameters(IsSecondOutputActive);
+                            BasicOutputTrimConfigParameters.IsWritePolled = true;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex) { throw ex; }
+        }
+        #endregion
+    }
+}
