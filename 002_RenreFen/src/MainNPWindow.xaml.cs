@@ -891,6 +891,9 @@ namespace RenreFen
                                     {
                                         if (CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceBaudRateEventUpdateSuccessful)
                                         {
+                                            // The new port baud rate is kept for the next start and the firmware loader.
+                                            FirmwareUpdateViewUserControl.InitializedParameters(modelReference.ActiveDevice.FWConsoleFileName, modelReference.ActiveDevice.FWBinConsoleFileName, modelReference.MainAppSetting.DeviceAddress, modelReference.MainAppSetting.PortSettings.PortName, modelReference.MainAppSetting.PortSettings.Baudrate, modelReference.MainAppSetting.ComInterface, modelReference.MainAppSetting.TCPIPSettings.IpAddress);
+                                            modelReference.ApplicationSettingSave();
                                             CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceBaudRateEventUpdateSuccessful = false;
                                         }
                                     }
@@ -1046,9 +1049,9 @@ namespace RenreFen
                                         }
                                         else if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsModuleFWUpdatePolled)
                                         {
-                                            // Update Configuration for the Active Module
+                                            // Update Configuration for the Active Module (ModuleForUpdate is the slot, from 1)
                                             int moduleForUpdate = FirmwareUpdateViewUserControl.FirmwareUpdateParameters.ModuleForUpdate;
-                                            ModuleCommandService moduleCommandService = MainCommandServices.ModuleCommandService[moduleForUpdate];
+                                            ModuleCommandService moduleCommandService = MainCommandServices.ModuleCommandService[moduleForUpdate - 1];
                                             // The module standard block is reread before its
                                             // static values are parsed from it.
                                             moduleCommandService.ExecuteStandardBlockData(300);
@@ -1306,7 +1309,8 @@ namespace RenreFen
                         modelReference.StatusString = "Please Wait... Case Model: " + caseModel + " detected.";
                         autoDetectBackgroundWorker.ReportProgress(1);
                         modelReference.MainAppSetting.DeviceAddress = autodetect.DeviceAddress;
-                        mainCommandServices.SetAddress(autodetect.DeviceAddress);
+                        // The detected address also goes to the debugger and the data-log entries.
+                        SetAddress(autodetect.DeviceAddress);
                         mainCommandServices.SetModuleServices(modelReference.MainAppSetting.DeviceAddress, autodetect.ActiveModules);
                         // isPolled is set here on the detection thread; it is what later allows
                         // the main loop to run.
@@ -1384,9 +1388,13 @@ namespace RenreFen
                 mainCommandServices.UpdateModuleMonitoring(ModuleDetailViewUserControl.ActiveModule, ModuleDetailViewUserControl.IsSecondOutputActive);
                 mainCommandServices.UpdateModuleStaticInformation(ModuleDetailViewUserControl.ActiveModule);
 
-                // The first-read check always uses the output 1 service, even while output 2 is
-                // shown.
-                ModuleCommandService selectedCommandService = MainCommandServices.ModuleCommandService[ModuleDetailViewUserControl.ActiveModule];
+                // The first-read check uses the service of the output shown, so output 2's
+                // configuration is parsed on its own first visit too.
+                ModuleCommandService selectedCommandService;
+                if (!ModuleDetailViewUserControl.IsSecondOutputActive)
+                    selectedCommandService = MainCommandServices.ModuleCommandService[ModuleDetailViewUserControl.ActiveModule];
+                else
+                    selectedCommandService = MainCommandServices.ModuleCommandServiceOutput2[ModuleDetailViewUserControl.ActiveModule];
                 if (!selectedCommandService.IsConfigDataUpdated)
                 {
                     mainCommandServices.UpdateModuleBasicConfiguration(ModuleDetailViewUserControl.ActiveModule, ModuleDetailViewUserControl.IsSecondOutputActive);
@@ -1518,9 +1526,9 @@ namespace RenreFen
         }
 
         /// <summary>
-        /// Address change writes the basic case config with advanced writes forced off. Success is
-        /// flagged before the verify read, and ProgressChanged then passes the new address to every
-        /// service.
+        /// Address change writes the basic case config with advanced writes forced off. After a
+        /// successful write the services move to the new address here, so the verify read goes to
+        /// it, and ProgressChanged then passes the new address to the settings and every view.
         /// </summary>
         private void ExecuteSetAddressToDevice(BackgroundWorker worker)
         {
@@ -1531,6 +1539,7 @@ namespace RenreFen
                 mainCommandServices.ExecuteCaseConfigurableWriteCommand(worker, false);
                 if (!mainCommandServices.IsError)
                 {
+                    mainCommandServices.SetAddress(CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceAddress);
                     CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceAddressEventUpdateSuccessful = true;
                     mainBackgroundWorker.ReportProgress(100, null);
                 }
@@ -1553,8 +1562,8 @@ namespace RenreFen
         }
 
         /// <summary>
-        /// Baud rate change follows the same pattern as the address change, but the verify reads
-        /// only the case block.
+        /// Baud rate change follows the same pattern as the address change: on a serial link the
+        /// port moves to the new baud rate before the verify read.
         /// </summary>
         private void ExecuteSetBaudRateToDevice(BackgroundWorker worker)
         {
@@ -1565,12 +1574,19 @@ namespace RenreFen
                 mainCommandServices.ExecuteCaseConfigurableWriteCommand(worker, false);
                 if (!mainCommandServices.IsError)
                 {
+                    // Baud rate codes 0 to 3 are 9600, 19200, 38400 and 115200.
+                    if (modelReference.MainAppSetting.ComInterface == DataCom.ComType.RS485)
+                    {
+                        modelReference.MainAppSetting.PortSettings.Baudrate = new int[] { 9600, 19200, 38400, 115200 }[CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.BaudRate];
+                        DataCom.SetDevice(DataCom.ComType.RS485, modelReference.MainAppSetting.PortSettings);
+                    }
                     CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceBaudRateEventUpdateSuccessful = true;
                     mainBackgroundWorker.ReportProgress(100, null);
                 }
 
                 // Single read command only to verify write
                 mainCommandServices.ExecuteCaseBlockCommand();
+                mainCommandServices.UpdateAllCaseBasicConfigurationCommand();
                 CaseDetailViewUserControl.ExecuteBaudRateUpdateVerification();
                 CaseDetailViewUserControl.IsReadConfigPolled = true;
                 MainCommandServices.CaseCommandService.IsConfigurationExecutionComplete = true;
@@ -2068,6 +2084,8 @@ namespace RenreFen
             try
             {
                 string startConfigTime = DateTime.Now.TimeOfDay.ToString();
+                // Each run reports its own result, not that of the runs before it.
+                isConfigUpdateSuccessful = true;
                 // The module count comes from autodetect rather than from the polled services, so
                 // the progress share is the same whether the services were built from a scan or
                 // from the all-true simulation array.
@@ -2467,7 +2485,7 @@ namespace RenreFen
 
                     DebuggerViewUserControl.DeviceAddress = modelReference.MainAppSetting.DeviceAddress;
                     CommandGenerator.SetDevice(modelReference.ActiveDevice);
-                    SetAddress(modelReference.ActiveDevice.Address);
+                    SetAddress(modelReference.MainAppSetting.DeviceAddress);
                     SetPollingDelay(modelReference.MainAppSetting.PollingDelay);
                 }
                 else Console.WriteLine("Error: Application Setting Object Null");
@@ -2875,7 +2893,8 @@ namespace RenreFen
 
         /// <summary>
         /// While polling, exit asks for confirmation according to what is running, stops scripting
-        /// if needed, cancels the loop and detaches its handlers before closing.
+        /// if needed, cancels the loop and detaches its handlers before closing. Either way the
+        /// address sweep of a running detection is stopped and the link closed.
         /// </summary>
         private void BtnExitWindow_Click(object sender, RoutedEventArgs e)
         {
@@ -2926,6 +2945,9 @@ namespace RenreFen
                     // The workers are static, so their handlers are removed here to stop them
                     // outliving this window.
                     DisposeMainBackgroundWorkerEvent();
+                    if (autoDetectBackgroundWorker.IsBusy)
+                        autodetect.AbortDeviceScanning(true);
+                    DataCom.Close();
                     Close();
                 }
             }
@@ -2933,6 +2955,10 @@ namespace RenreFen
             {
                 if (MessageBox.Show("Are you sure you want to close this application", "Warning", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
+                    // Detection may still be sweeping the addresses.
+                    if (autoDetectBackgroundWorker.IsBusy)
+                        autodetect.AbortDeviceScanning(true);
+                    DataCom.Close();
                     Close();
                 }
             }

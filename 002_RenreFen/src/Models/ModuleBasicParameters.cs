@@ -212,8 +212,7 @@ namespace RenreFen.Models
 
         /// <summary>
         /// Finds this slot's command service (SlotNumber 3 uses index 2, and a slot of 0 or below
-        /// falls back to index 0). It then writes the enable register 0x0084 from the current
-        /// IsEnable value.
+        /// falls back to index 0). It then writes the enable register 0x0084 from isEnable.
         /// </summary>
         public void SetModuleEnable(bool isEnable)
         {
@@ -236,7 +235,7 @@ namespace RenreFen.Models
                         {
                             // Enable sends a 16-character bit string with a single bit set.
                             // Disable sends all zeros.
-                            if (IsEnable)
+                            if (isEnable)
                                 r.ActualData = "0000000010000000";
                             else
                                 r.ActualData = "0000000000000000";

@@ -180,6 +180,12 @@ namespace RenreFen.Services
 
 					if (this.Commands != null)
 					{
+						// A failed read leaves a command's data as it was, so the data of an
+						// earlier detection is dropped first: a unit that no longer answers
+						// is not taken for online on a refresh.
+						foreach (Command item in this.Commands)
+							item.Data = null;
+
 						foreach (Command item in this.Commands)
 						{
 							Command tempCMD = item;
@@ -202,12 +208,14 @@ namespace RenreFen.Services
 									// A read error that did not come from the communication
 									// interface is taken to mean the address is wrong, so a scan
 									// for the first responding device replaces Model, address,
-									// ModelID and FWRevision; a communication failure skips the
-									// scan. Either way the remaining commands are not sent.
+									// ModelID and FWRevision, and the commands are read again at
+									// the address found; a communication failure skips the scan.
+									// Either way the remaining commands are not sent.
 									if (!tempCMD.IsErrorFromComInterface())
 									{
 										if(ScannedDevices != null)
 										{
+											ScannedDevices.ClearDetectedDeviceList();
 											ScannedDevices.ExecuteFirstScanDeviceDetectedFromActiveSerialDevice(worker, this.PollingInterval);
 
 											if (ScannedDevices.DetectedDevices != null)
@@ -220,6 +228,14 @@ namespace RenreFen.Services
 													this.DeviceAddress = deviceDetectedAttribute.Address;
 													this.ModelID = deviceDetectedAttribute.ModelID;
 													this.FWRevision = deviceDetectedAttribute.FWRevision;
+
+													// UpdateAllProperties below takes the module map and the
+													// rest from these commands.
+													foreach (Command command in this.Commands)
+													{
+														command.Address = DeviceAddress;
+														command.ExecuteRead();
+													}
 												}
 
 

@@ -206,6 +206,8 @@ namespace RenreFen.Views {
                     if (deviceSettingViewModel.ApplicationSettings.TCPIPSettings == null)
                         deviceSettingViewModel.ApplicationSettings.TCPIPSettings = new TCPIPSettings();
                     tcpSettingControl.TCPIPSettings = deviceSettingViewModel.ApplicationSettings.TCPIPSettings;
+                    // The combo index is the ComType value (RS485 = 0, TCPIP = 1).
+                    cmbComInterface.SelectedIndex = (int)deviceSettingViewModel.ApplicationSettings.ComInterface;
                     ShowSettingDisplay(deviceSettingViewModel.ApplicationSettings.ComInterface);
                     appSettingGrid.DataContext = deviceSettingViewModel.ApplicationSettings;
                     // Device address as two uppercase hex digits. For example, 10 becomes "0A" and
@@ -483,8 +485,11 @@ namespace RenreFen.Views {
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 // The combo index is cast directly to ComType, so item order (Serial, then TCP/IP)
-                // must match the enum values. An index of -1 matches neither branch and leaves the
+                // must match the enum values. The choice is stored in the settings that Save
+                // writes and hands to DataCom. An index of -1 matches neither branch and leaves the
                 // panels unchanged.
+                if (deviceSettingViewModel.ApplicationSettings != null)
+                    deviceSettingViewModel.ApplicationSettings.ComInterface = (DataCom.ComType)cmbComInterface.SelectedIndex;
                 ShowSettingDisplay((DataCom.ComType)cmbComInterface.SelectedIndex);
             }
             catch (Exception ex) {
