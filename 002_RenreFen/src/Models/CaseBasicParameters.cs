@@ -411,6 +411,14 @@ namespace RenreFen.Models
                             Temperature8 = double.Parse(command.ActualData);
                             tempArray[8] = Temperature8;
                             break;
+                        case 0x00C0:
+                            Temperature0 = double.Parse(command.ActualData);
+                            tempArray[0] = Temperature0;
+                            break;
+                        case 0x00C1:
+                            Temperature4 = double.Parse(command.ActualData);
+                            tempArray[4] = Temperature4;
+                            break;
                     }
                 }
             }

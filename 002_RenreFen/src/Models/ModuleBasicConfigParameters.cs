@@ -48,7 +48,21 @@ namespace RenreFen.Models
             }
         }
 
-        public bool IsModuleMemberOfGroup { get; set; }
+        private bool m_IsModuleMemberOfGroup = false;
+
+        /// <summary>
+        /// True when a case group holds the module; shown on the configuration screen.
+        /// </summary>
+        public bool IsModuleMemberOfGroup
+        {
+            get => m_IsModuleMemberOfGroup;
+            set
+            {
+                m_IsModuleMemberOfGroup = value;
+                OnPropertyChanged();
+            }
+        }
+
         public bool IsWritePolled { get; set; }
         public bool IsReadPolled { get; set; }
 

@@ -465,8 +465,8 @@ namespace RenreFen.Models
                                                 break;
 
                                             case (byte)CommandRegistry.RegisterList.ModuleCmd.OPTOTAL:
-                                                // Operation times are formatted by helpers rather
-                                                // than copied from ActualData.
+                                                // Operation times go through their helpers: the
+                                                // two-register count as the module keeps it.
                                                 this.OperationTimeTotal = this.GetTotalOperationalTime(command);
                                                 break;
 
@@ -500,10 +500,7 @@ namespace RenreFen.Models
 
         private string GetTotalOperationalTime(Command command)
         {
-            // Currently returns an empty string whatever the command holds.
-            string total = "";
-
-
+            string total = command.ActualData;
 
             return total;
         }
@@ -511,10 +508,7 @@ namespace RenreFen.Models
 
         private string GetPresentOperationalTime(Command command)
         {
-            // Currently returns an empty string whatever the command holds.
-            string total = "";
-
-
+            string total = command.ActualData;
 
             return total;
         }
