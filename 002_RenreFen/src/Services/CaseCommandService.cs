@@ -1175,6 +1175,7 @@ namespace RenreFen.Services
                 if (matchItem != null)
                 {
                     var mItem = matchItem.First();
+                    mItem.Address = DeviceAddress;
 
                     if (mItem != null)
                     {

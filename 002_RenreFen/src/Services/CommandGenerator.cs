@@ -101,15 +101,15 @@ public static class CommandGenerator
 										{
 												// The second output only repeats base commands with
 												// register 0x1070 or above. Their low byte keeps the
-												// offset, but the high byte is the same slot address
-												// as output 1, so only the group and name differ.
+												// offset, and the high byte is the slot's output 2
+												// address, sixteen entries further into ModuleAddress.
 												if (command.Register >= 0x1070)
 												{
 														var commandChild = XMLSerializer.CreateObjectDeepCopy<Command>(command);
 														var registerHex = commandChild.Register;
 														byte byte1 = (byte)(registerHex & 0xFF);
 														byte byte2 = (byte)((registerHex >> 8) & 0xFF);
-														int byte22dec = (byte)moduleAddressesDec[i] * 256;
+														int byte22dec = (byte)moduleAddressesDec[i + 16] * 256;
 
 														commandChild.Register = (ushort)(byte22dec + byte1);
 														commandChild.GroupCategory = "MODULE" + (i + 1) + "_V2";

@@ -46,13 +46,16 @@ namespace RenreFen.ViewModels
 
         /// <summary>
         /// The default device address is 0xC0. The Address setter falls back to it when parsing
-        /// fails, and newly added sequence entries are also given 0xC0.
+        /// fails. Newly added sequence entries are given this address (the detected unit's once
+        /// SetDeviceAddress has run).
         /// </summary>
         private byte m_Address = 0xC0;
         private DataTable m_DataLogTable = new DataTable();
         private int m_PollingDelay = 50;
         private int m_ActiveIndex = 0;
-        private Visibility m_Visible = Visibility.Hidden;
+        // Stored as int so that the view model can be built where WPF does not run; only
+        // reading or setting Visible needs the WPF type.
+        private int m_Visible = (int)Visibility.Hidden;
         private List<string> m_ModbusCommandList = new List<string>();
         private bool m_IsSearchActive = false;
         private string m_SeachCommandString = "";
@@ -240,11 +243,11 @@ namespace RenreFen.ViewModels
         {
             get
             {
-                return m_Visible;
+                return (Visibility)m_Visible;
             }
             set
             {
-                m_Visible = value;
+                m_Visible = (int)value;
                 OnPropertyChanged("Visible");
             }
         }
@@ -622,6 +625,7 @@ namespace RenreFen.ViewModels
                                             Name = refModbusCmd.Name,
                                             ReadFunctionCode = refModbusCmd.ReadFunctionCode,
                                             WriteFunctionCode = refModbusCmd.WriteFunctionCode,
+                                            Multiplier = refModbusCmd.Multiplier,
                                             Enabled = refModbusCmd.Enabled,
                                             DisableTwosComplement = refModbusCmd.DisableTwosComplement
                                         });
@@ -842,7 +846,7 @@ namespace RenreFen.ViewModels
         }
 
         /// <summary>
-        /// Adds one Read entry for each register, with the default address 0xC0 and a 50 ms delay.
+        /// Adds one Read entry for each register, with the Address field's address and a 50 ms delay.
         /// The new entries go right after the active row, or at the end if the last row is active.
         /// The active index then points at the first or last inserted entry.
         /// </summary>
@@ -872,7 +876,7 @@ namespace RenreFen.ViewModels
                                     {
                                         var commandSequence = new CommandSequence
                                         {
-                                            Address = 0xC0,
+                                            Address = m_Address,
                                             Name = cmd.Name,
                                             Register = cmd.Register,
                                             Transaction = cmd.Transaction,
@@ -956,7 +960,7 @@ namespace RenreFen.ViewModels
             bool retVal = true;
             try
             {
-                if (LogFileName == null && !(LogFileName.Length > 1))
+                if (string.IsNullOrEmpty(LogFileName))
                 {
                     retVal = false;
                     m_StatusMessage = "Error: LogFileName is Empty. Make sure you select correct CSV File.";

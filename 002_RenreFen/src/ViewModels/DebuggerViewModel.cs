@@ -52,7 +52,7 @@ namespace RenreFen.ViewModels
         public ObservableCollection<string> SerialOutputBinding { get; set; } = new ObservableCollection<string>();
 
         /// <summary>
-        /// The log lines as CSV rows, written to LogFileName.
+        /// The log lines as CSV rows not yet written to LogFileName.
         /// </summary>
         public string SerialOutputTemporaryString { get; set; } = "";
 

@@ -125,6 +125,8 @@ namespace RenreFen.Views
             try
             {
                 Console.WriteLine("File Record Selected:" + cmbFileRecordNumber.SelectedIndex);
+                // The item's number is the record page the next read selects.
+                blackBoxViewModel.RecordNumber = int.Parse(((ComboBoxItem)sender).Content.ToString());
             }
             catch (Exception ex)
             {

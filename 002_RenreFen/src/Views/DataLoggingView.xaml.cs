@@ -852,8 +852,10 @@ namespace RenreFen.Views
                                     if (selectedCount > 0)
                                     {
                                         txtStatusLog.Text = "Modbus Register Execution On-going . . .";
-                                        // A continuous run builds the table from the header
-                                        // already held by the view model.
+                                        // As for a single run, the header definition is rebuilt
+                                        // from the current list (Select, Is Write and address
+                                        // edits change it) before the table is made from it.
+                                        dataLoggingViewModel.CreateHeaderForMultipleRegister();
                                         bool retVal = UpdateGridDataLogHeader();
 
                                         if (retVal == true)

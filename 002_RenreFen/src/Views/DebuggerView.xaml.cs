@@ -77,9 +77,8 @@ namespace RenreFen.Views
                                 {
                                     convertedstring = message.Replace("|", ",");
                                     Console.WriteLine("Converted datalog for csv: " + convertedstring);
-                                    // SerialOutputTemporaryString accumulates every CSV line and
-                                    // is never cleared here. Each append to the file writes the
-                                    // whole buffer again.
+                                    // SerialOutputTemporaryString holds the CSV lines not yet
+                                    // written; each append to the file writes them and empties it.
                                     debuggerViewModel.SerialOutputTemporaryString += convertedstring + "\n";
                                     debuggerViewModel.SerialOutputBinding.Add(message);
                                 }
@@ -88,19 +87,15 @@ namespace RenreFen.Views
                                 if (debuggerViewModel.EnableSaveSerialOutputToCSVFile)
                                 {
                                     // The file is written only on every 101st qualifying message,
-                                    // and the counter resets even when no file name is set. On an
-                                    // append the current message is added to the buffer a second
-                                    // time.
+                                    // and the counter resets even when no file name is set. The
+                                    // " | " separators were turned into commas above; a '|' inside
+                                    // the message text also becomes a comma and shifts the columns.
                                     if (logCounter > 100)
                                     {
                                         if (debuggerViewModel.LogFileName != "")
                                         {
-                                            // Turning the " | " separators into commas produces a
-                                            // CSV row. A '|' inside the message text also becomes
-                                            // a comma and shifts the columns.
-                                            convertedstring = message.Replace("|", ",");
-                                            debuggerViewModel.SerialOutputTemporaryString += convertedstring + "\n";
                                             this.AppendDataDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
+                                            debuggerViewModel.SerialOutputTemporaryString = "";
                                         }
 
                                         logCounter = 0;
@@ -149,6 +144,7 @@ namespace RenreFen.Views
                                     convertedstring = strMessage.Replace("|", ",");
                                     debuggerViewModel.SerialOutputTemporaryString += convertedstring + "\n";
                                     this.AppendDataDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
+                                    debuggerViewModel.SerialOutputTemporaryString = "";
                                 }
                             }
                         }
