@@ -144,8 +144,8 @@ namespace RenreFen.Components
                     }
                     else
                     {
-                        // The raw model string is kept even when it has no match in the table, so
-                        // the text can differ from the combo box selection.
+                        // A model with no match in the table selects entry 1 below; when that
+                        // changes the selection, the handler puts entry 1's part number in its place.
                         BasicParameters.Model = newModel;
                         // The matched entry's ID is used as the combo box index, which only lines
                         // up when IDs equal the positions in the reference table.
@@ -293,9 +293,9 @@ namespace RenreFen.Components
                 if (selectedModelID != null)
                 {
                     // Synchronize part number
-                    txtModel.Text = selectedModelID.PartNumber;
+                    BasicParameters.Model = selectedModelID.PartNumber;
                     // Synchronize product name
-                    txtModelID.Text = selectedModelID.ProductName;
+                    BasicParameters.ModelID = selectedModelID.ProductName;
                     // Raise the event
                     OnModelIDSelectionChanged(sender, e);
                 }

@@ -246,6 +246,17 @@ namespace RenreFen.Services
         }
 
         /// <summary>
+        /// Reads the module's firmware revision (low byte 38), as CaseCommandService.ReadFWVersionCommand
+        /// does for the case
+        /// </summary>
+        public string ReadFWVersionCommand()
+        {
+            Command fwCommand = StaticCommands.First(cmd => (byte)cmd.Register == 38);
+            ReadCommands(null, new[] { fwCommand });
+            return IsError ? "00.00.00.00.00.00" : fwCommand.ActualData;
+        }
+
+        /// <summary>
         /// Module enable: bit 7 of the monitored register 0x84
         /// </summary>
         public void SetModuleEnable(bool enable)

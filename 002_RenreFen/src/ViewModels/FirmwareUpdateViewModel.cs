@@ -1,4 +1,5 @@
 using CytaLio;
+using RenreFen.Services;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -202,6 +203,16 @@ namespace RenreFen.ViewModels
             summary.AppendLine("End Time: " + m_EndTime.ToString("yyyy-MM-dd HH:mm:ss"));
             summary.Append("Duration: " + (m_EndTime - m_StartTime).ToString(@"hh\:mm\:ss"));
             UpdateSummary = summary.ToString();
+        }
+
+        /// <summary>
+        /// Reads the firmware revision of the target in ModuleForUpdate from the unit.
+        /// </summary>
+        public string ReadFirmwareRevision()
+        {
+            if (ModuleForUpdate <= 0)
+                return MainCommandServices.CaseCommandService.ReadFWVersionCommand();
+            return MainCommandServices.ModuleCommandService[ModuleForUpdate - 1].ReadFWVersionCommand();
         }
 
         private void ProcessLoaderOutput(string line, BackgroundWorker worker)

@@ -386,20 +386,19 @@ namespace RenreFen.Views
                         {
                             //Output 1
                             ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].ExecuteConfigVerification(false, true, false);
+                            IsSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].IsUpdateSuccessful;
                             if (ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput != null)
                             {
                                 //Output 2
                                 ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput[slotModuleLocation].ExecuteConfigVerification(false, true, true);
+                                IsSuccessful &= ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput[slotModuleLocation].IsUpdateSuccessful;
                             }
                         }
                         else
+                        {
                             ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].ExecuteConfigVerification(ConfigSetupFileViewModel.GeneratedConfigurationDataFile.IsModuleAdvanceConfigEnable, false, false);
-
-
-                        // The result is read from the case data's IsUpdateSuccessful, not from the
-                        // module entry, so module verification reports through the same flag as
-                        // case verification.
-                        IsSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.IsUpdateSuccessful;
+                            IsSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].IsUpdateSuccessful;
+                        }
                     }
                     else { IsSuccessful = false; }
                 }
@@ -562,6 +561,10 @@ namespace RenreFen.Views
                 if (userClickedOK == true)
                 {
                     string fileToSave = savedFile.FileName;
+                    // Online the profile takes the values the unit holds now; in simulation the
+                    // flags already hold the simulated values.
+                    if (UIMode == UIMode.OnlineMode)
+                        InitializedConfigForSaveToFile();
                     ConfigSetupFileViewModel.SaveConfig(fileToSave);
                 }
             }
@@ -601,14 +604,15 @@ namespace RenreFen.Views
             }
         }
         /// <summary>
-        /// Abort flags reach the services only while an update is polled. Only the case service,
-        /// when polled, and modules that are both polled and present receive the flag.
+        /// An abort reaches the services only while an update is polled; clearing it always does.
+        /// Only the case service, when polled, and modules that are both polled and present
+        /// receive the flag.
         /// </summary>
         private void SetAbortFlag(bool enable) 
         {
             try
             {
-                if (IsUpdateConfigPolled)
+                if (IsUpdateConfigPolled || !enable)
                 {
                     if (MainCommandServices.CaseCommandService.IsPolled)
                         MainCommandServices.CaseCommandService.IsAbort = enable;
@@ -682,9 +686,7 @@ namespace RenreFen.Views
                             ShowProgressBar();
 
                             IsAbort = false;
-                            // The abort flags are cleared while IsUpdateConfigPolled may still be
-                            // false, in which case SetAbortFlag does nothing. They are cleared in
-                            // the services only if the previous run left polling on.
+                            // Clears an abort left in the services by a previous run.
                             SetAbortFlag(IsAbort);
                             IsSaveReportActivated = false;
                             IsUpdateCompleted = false;

@@ -370,6 +370,8 @@ namespace RenreFen.Views
                             lblStatusDisplay.Foreground = Brushes.White;
                             firmwareUpdateViewModel.UpdateSummary = "";
                             firmwareUpdateViewModel.IsUpdateCompleted = firmwareUpdateViewModel.IsAbort = false;
+                            // The combo index is the target: 0 the case, N module slot N.
+                            firmwareUpdateViewModel.ModuleForUpdate = selectedMicrocontroller;
                             EnableStartButton(false);
                             firmwareUpdateViewModel.Ispolled = true;
                             // Nothing is started when the app is online, yet the buttons are
@@ -472,6 +474,9 @@ namespace RenreFen.Views
             {
                 if (!firmwareUpdateViewModel.Ispolled)
                 {
+                    firmwareUpdateViewModel.ModuleForUpdate = cmbMicrocontroller.SelectedIndex;
+                    lblStatusDisplay.Foreground = Brushes.White;
+                    lblStatusDisplay.Content = "Firmware Revision: " + firmwareUpdateViewModel.ReadFirmwareRevision();
                 }
 
             }
