@@ -892,8 +892,7 @@ namespace RenreFen
                                         if (CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceBaudRateEventUpdateSuccessful)
                                         {
                                             // The new port baud rate is kept for the next start and the firmware loader.
-                                            FirmwareUpdateViewUserControl.InitializedParameters(modelReference.ActiveDevice.FWConsoleFileName, modelReference.ActiveDevice.FWBinConsoleFileName, modelReference.MainAppSetting.DeviceAddress, modelReference.MainAppSetting.PortSettings.PortName, modelReference.MainAppSetting.PortSettings.Baudrate, modelReference.MainAppSetting.ComInterface, modelReference.MainAppSetting.TCPIPSettings.IpAddress);
-                                            modelReference.ApplicationSettingSave();
+                                            UpdateUIDefaultDeviceAddress();
                                             CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceBaudRateEventUpdateSuccessful = false;
                                         }
                                     }
@@ -1390,11 +1389,7 @@ namespace RenreFen
 
                 // The first-read check uses the service of the output shown, so output 2's
                 // configuration is parsed on its own first visit too.
-                ModuleCommandService selectedCommandService;
-                if (!ModuleDetailViewUserControl.IsSecondOutputActive)
-                    selectedCommandService = MainCommandServices.ModuleCommandService[ModuleDetailViewUserControl.ActiveModule];
-                else
-                    selectedCommandService = MainCommandServices.ModuleCommandServiceOutput2[ModuleDetailViewUserControl.ActiveModule];
+                ModuleCommandService selectedCommandService = MainCommandServices.GetModuleService(ModuleDetailViewUserControl.ActiveModule, ModuleDetailViewUserControl.IsSecondOutputActive);
                 if (!selectedCommandService.IsConfigDataUpdated)
                 {
                     mainCommandServices.UpdateModuleBasicConfiguration(ModuleDetailViewUserControl.ActiveModule, ModuleDetailViewUserControl.IsSecondOutputActive);
@@ -1574,10 +1569,9 @@ namespace RenreFen
                 mainCommandServices.ExecuteCaseConfigurableWriteCommand(worker, false);
                 if (!mainCommandServices.IsError)
                 {
-                    // Baud rate codes 0 to 3 are 9600, 19200, 38400 and 115200.
                     if (modelReference.MainAppSetting.ComInterface == DataCom.ComType.RS485)
                     {
-                        modelReference.MainAppSetting.PortSettings.Baudrate = new int[] { 9600, 19200, 38400, 115200 }[CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.BaudRate];
+                        modelReference.MainAppSetting.PortSettings.Baudrate = CaseConfigurableParameters.BaudRates[CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.BaudRate];
                         DataCom.SetDevice(DataCom.ComType.RS485, modelReference.MainAppSetting.PortSettings);
                     }
                     CaseDetailViewUserControl.CaseConfigurationParameters.BasicParameters.DeviceBaudRateEventUpdateSuccessful = true;

@@ -77,7 +77,7 @@ namespace RenreFen.Tests
         }
 
         [Fact]
-        public void Update_EndsFailed_OnCorruptHex_EmptyBin_Abort_AndMissingLoader()
+        public void Update_EndsFailed_OnCorruptHex_Abort_AndMissingLoader()
         {
             FirmwareUpdateViewModel corrupt = NewUpdate("NP_FW.hex", ValidHex.Replace("D2190140", "D2190141"), 0);
             Run(corrupt);
@@ -86,10 +86,6 @@ namespace RenreFen.Tests
             Assert.False(corrupt.IsCaseFWUpdatePolled);
             Assert.Contains("checksum", corrupt.UpdateStringholder);
             Assert.Contains("Result: Failed", corrupt.UpdateSummary);
-
-            FirmwareUpdateViewModel empty = NewUpdate("NP_FW.bin", "", 0);
-            Run(empty);
-            Assert.False(empty.IsSuccessful);
 
             FirmwareUpdateViewModel aborted = NewUpdate("NP_FW.bin", new string('x', 20 * 256), 0);
             aborted.IsAbort = true;

@@ -91,11 +91,17 @@ namespace RenreFen.Components
             }
         }
 
+        void UpdateStatusRegisterTreeView(ActiveStatusFault activeStatusFault)
+        {
+            UpdateStatusRegisterTreeView(trvMainHeader, activeStatusFault);
+        }
+
         /// <summary>
         /// Adds one expanded red node named after the register, with one white child for each
-        /// active fault text; an empty list leaves a childless node.
+        /// active fault text; an empty list leaves a childless node. The module monitoring tree
+        /// uses it too.
         /// </summary>
-        void UpdateStatusRegisterTreeView(ActiveStatusFault activeStatusFault)
+        internal static void UpdateStatusRegisterTreeView(ItemsControl trvMainHeader, ActiveStatusFault activeStatusFault)
         {
             try
             {

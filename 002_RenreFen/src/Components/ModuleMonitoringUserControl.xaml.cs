@@ -170,31 +170,9 @@ namespace RenreFen.Components
             }
         }
 
-        /// <summary>
-        /// Adds one expanded red node named after the register, with one white child for each
-        /// active fault text.
-        /// </summary>
         void UpdateStatusRegisterTreeView(ActiveStatusFault activeStatusFault)
         {
-            try
-            {
-                TreeViewItem treeviewstatusword = new TreeViewItem();
-                treeviewstatusword.Header = activeStatusFault.Name;
-                treeviewstatusword.Foreground = Brushes.Red;
-                treeviewstatusword.IsExpanded = true;
-                trvMainHeader.Items.Add(treeviewstatusword);
-                foreach (string item in activeStatusFault.ActiveFaults)
-                {
-                    TreeViewItem treeviewSWitem = new TreeViewItem();
-                    treeviewSWitem.Header = item;
-                    treeviewSWitem.Foreground = Brushes.White;
-                    treeviewstatusword.Items.Add(treeviewSWitem);
-                }
-            }
-            catch (Exception ex)
-            {
-                throw ex;
-            }
+            CaseMonitoringUserControl.UpdateStatusRegisterTreeView(trvMainHeader, activeStatusFault);
         }
         #endregion
         #region Listeners

@@ -20,8 +20,8 @@ namespace RenreFen.Components
         public SerialSettingsUserControl()
         {
             InitializeComponent();
-            // Baud rates of the case baud rate codes 0-3; another rate can still be typed
-            cmbBaudrate.ItemsSource = new int[] { 9600, 19200, 38400, 115200 };
+            // Baud rates of the case baud rate codes; another rate can still be typed
+            cmbBaudrate.ItemsSource = Models.CaseConfigurableParameters.BaudRates;
             cmbDataBits.ItemsSource = new int[] { 7, 8 };
             cmbParity.ItemsSource = Enum.GetValues(typeof(Parity));
             cmbStopBits.ItemsSource = Enum.GetValues(typeof(StopBits));

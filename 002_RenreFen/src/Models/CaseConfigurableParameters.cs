@@ -149,7 +149,12 @@ namespace RenreFen.Models
         }
 
         /// <summary>
-        /// Baud rate code of register 171: 0 = 9600, 1 = 19200, 2 = 38400, 3 = 115200.
+        /// The port baud rate of each baud rate code.
+        /// </summary>
+        public static readonly int[] BaudRates = { 9600, 19200, 38400, 115200 };
+
+        /// <summary>
+        /// Baud rate code of register 171, an index of BaudRates.
         /// </summary>
         public int BaudRate
         {

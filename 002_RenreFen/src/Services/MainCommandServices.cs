@@ -109,7 +109,7 @@ namespace RenreFen.Services
                 yield return service;
         }
 
-        private ModuleCommandService GetModuleService(int slot, bool isSecondOutput)
+        internal static ModuleCommandService GetModuleService(int slot, bool isSecondOutput)
         {
             return isSecondOutput ? ModuleCommandServiceOutput2[slot] : ModuleCommandService[slot];
         }

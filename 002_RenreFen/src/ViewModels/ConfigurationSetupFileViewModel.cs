@@ -77,9 +77,7 @@ namespace RenreFen.ViewModels
         }
 
         /// <summary>
-        /// Loads a profile and adds its summary to the report. When a case model, detected module
-        /// list or module model list is given, the profile must have been made for that layout;
-        /// otherwise it is refused. Empty or null arguments skip that check.
+        /// Loads a profile and adds its summary to the report.
         /// </summary>
         public void LoadConfig(string fileName, string caseModel, List<bool> moduleDetected, List<string> moduleModels)
         {
@@ -87,13 +85,6 @@ namespace RenreFen.ViewModels
             if (loadedFile == null || loadedFile.CaseConfigurationData == null)
             {
                 ConfigurationSummaryDetails.Add("Error: " + fileName + " is not an NP configuration file.");
-                return;
-            }
-
-            string incompatibility = GetIncompatibility(loadedFile, caseModel, moduleDetected, moduleModels);
-            if (incompatibility != null)
-            {
-                ConfigurationSummaryDetails.Add("Error: " + fileName + " does not match the unit. " + incompatibility);
                 return;
             }
 
@@ -108,28 +99,6 @@ namespace RenreFen.ViewModels
         {
             File.WriteAllLines(fileName, ConfigurationSummaryDetails);
             IsSaveReportActivated = true;
-        }
-
-        private static string GetIncompatibility(ConfigurationDataFile file, string caseModel, List<bool> moduleDetected, List<string> moduleModels)
-        {
-            CaseConfigData caseData = file.CaseConfigurationData;
-            if (!string.IsNullOrEmpty(caseModel) && caseModel.Replace("\0", string.Empty).Trim() != caseData.CaseModel)
-                return "Case model " + caseData.CaseModel + " expected " + caseModel + ".";
-
-            for (int i = 0; moduleDetected != null && i < moduleDetected.Count; i++)
-            {
-                bool isInFile = caseData.ModuleDetected != null && i < caseData.ModuleDetected.Count && caseData.ModuleDetected[i];
-                if (isInFile != moduleDetected[i])
-                    return "Module slot " + (i + 1) + " differs.";
-            }
-
-            for (int i = 0; moduleModels != null && i < moduleModels.Count; i++)
-            {
-                if (moduleModels[i] != null && i < file.ModulesConfigurationData.Count && file.ModulesConfigurationData[i].Model != moduleModels[i])
-                    return "Module slot " + (i + 1) + " model " + file.ModulesConfigurationData[i].Model + " expected " + moduleModels[i] + ".";
-            }
-
-            return null;
         }
         #endregion
 

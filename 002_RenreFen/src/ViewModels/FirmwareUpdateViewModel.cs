@@ -138,6 +138,8 @@ namespace RenreFen.ViewModels
 
             try
             {
+                // The loader opens the port itself: the program's link lets go of it first.
+                DataCom.Close();
                 using (Process loader = new Process())
                 {
                     string loaderName = IsBinFile ? BinConsoleFileName : ConsoleFileName;
