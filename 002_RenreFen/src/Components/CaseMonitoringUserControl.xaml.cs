@@ -46,6 +46,15 @@ namespace RenreFen.Components
         /// </summary>
         public void RefreshStatusRegisterDisplay()
         {
+            RefreshStatusRegisterDisplay(trvMainHeader, BasicParameters, BasicParameters?.StatusFan);
+        }
+
+        /// <summary>
+        /// Fills a status tree from the status registers of a case or a module (a module has no
+        /// fan status: statusFan is null).
+        /// </summary>
+        internal static void RefreshStatusRegisterDisplay(ItemsControl trvMainHeader, IBasicParameters BasicParameters, ActiveStatusFault statusFan)
+        {
             // Rebuilds the tree from scratch on each call, so faults that have cleared disappear
             // and nothing is added twice.
             try
@@ -62,16 +71,16 @@ namespace RenreFen.Components
                     if (BasicParameters.StatusWord.IsFaultPresent)
                     {
                         // Populate status word
-                        UpdateStatusRegisterTreeView(BasicParameters.StatusWord);
+                        UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusWord);
                         // Each register gets its own red branch, in this fixed order; null
                         // registers are skipped.
-                        if(BasicParameters.StatusInput!=null)  if (BasicParameters.StatusInput.IsFaultPresent)  UpdateStatusRegisterTreeView(BasicParameters.StatusInput);
-                        if (BasicParameters.StatusVout != null) if (BasicParameters.StatusVout.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusVout);
-                        if (BasicParameters.StatusIout != null) if (BasicParameters.StatusIout.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusIout);
-                        if (BasicParameters.StatusMfrSpecific != null) if (BasicParameters.StatusMfrSpecific.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusMfrSpecific);
-                        if (BasicParameters.StatusTemperature != null) if (BasicParameters.StatusTemperature.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusTemperature);
-                        if (BasicParameters.StatusFan != null) if (BasicParameters.StatusFan.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusFan);
-                        if (BasicParameters.StatusCML != null) if (BasicParameters.StatusCML.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusCML);
+                        if(BasicParameters.StatusInput!=null)  if (BasicParameters.StatusInput.IsFaultPresent)  UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusInput);
+                        if (BasicParameters.StatusVout != null) if (BasicParameters.StatusVout.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusVout);
+                        if (BasicParameters.StatusIout != null) if (BasicParameters.StatusIout.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusIout);
+                        if (BasicParameters.StatusMfrSpecific != null) if (BasicParameters.StatusMfrSpecific.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusMfrSpecific);
+                        if (BasicParameters.StatusTemperature != null) if (BasicParameters.StatusTemperature.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusTemperature);
+                        if (statusFan != null) if (statusFan.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, statusFan);
+                        if (BasicParameters.StatusCML != null) if (BasicParameters.StatusCML.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusCML);
                     }
                     else
                     {
@@ -89,11 +98,6 @@ namespace RenreFen.Components
             {
                 throw ex;
             }
-        }
-
-        void UpdateStatusRegisterTreeView(ActiveStatusFault activeStatusFault)
-        {
-            UpdateStatusRegisterTreeView(trvMainHeader, activeStatusFault);
         }
 
         /// <summary>

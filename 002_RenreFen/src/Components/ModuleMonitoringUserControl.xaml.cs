@@ -68,15 +68,7 @@ namespace RenreFen.Components
         {
             try
             {
-                ModuleCommandService tempModuleCommandService;
-                if (!IsSecondOutputActive)
-                {
-                    tempModuleCommandService = MainCommandServices.ModuleCommandService[slotLocation];
-                }
-                else
-                {
-                    tempModuleCommandService = MainCommandServices.ModuleCommandServiceOutput2[slotLocation];
-                }
+                ModuleCommandService tempModuleCommandService = MainCommandServices.GetModuleService(slotLocation, IsSecondOutputActive);
 
                 if (tempModuleCommandService != null)
                 {
@@ -128,51 +120,7 @@ namespace RenreFen.Components
         /// </summary>
         public void RefreshStatusRegisterDisplay()
         {
-            // Rebuilds the tree from scratch on each call, so faults that have cleared disappear
-            // and nothing is added twice.
-            try
-            {
-                if (BasicParameters != null)
-                {
-                    // When the status word is missing, the tree keeps the previous result.
-                    if (BasicParameters.StatusWord != null)
-                    {
-                        // Clear the fault
-                        trvMainHeader.Items.Clear();
-                        // if faults present
-                        if (BasicParameters.StatusWord.IsFaultPresent)
-                        {
-                            // Populate status word
-                            UpdateStatusRegisterTreeView(BasicParameters.StatusWord);
-                            // Each register gets its own red branch, in this fixed order; null
-                            // registers are skipped.
-                            if (BasicParameters.StatusInput != null) if (BasicParameters.StatusInput.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusInput);
-                            if (BasicParameters.StatusVout != null) if (BasicParameters.StatusVout.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusVout);
-                            if (BasicParameters.StatusIout != null) if (BasicParameters.StatusIout.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusIout);
-                            if (BasicParameters.StatusMfrSpecific != null) if (BasicParameters.StatusMfrSpecific.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusMfrSpecific);
-                            if (BasicParameters.StatusTemperature != null) if (BasicParameters.StatusTemperature.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusTemperature);
-                            if (BasicParameters.StatusCML != null) if (BasicParameters.StatusCML.IsFaultPresent) UpdateStatusRegisterTreeView(BasicParameters.StatusCML);
-                        }
-                        else
-                        {
-                            // Populate the good
-                            TreeViewItem item = new TreeViewItem();
-                            item.Header = "GOOD";
-                            item.Foreground = Brushes.White;
-                            trvMainHeader.Items.Add(item);
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                throw ex;
-            }
-        }
-
-        void UpdateStatusRegisterTreeView(ActiveStatusFault activeStatusFault)
-        {
-            CaseMonitoringUserControl.UpdateStatusRegisterTreeView(trvMainHeader, activeStatusFault);
+            CaseMonitoringUserControl.RefreshStatusRegisterDisplay(trvMainHeader, BasicParameters, null);
         }
         #endregion
         #region Listeners
