@@ -841,7 +841,8 @@ namespace RenreFen
                                         { ModuleDetailViewUserControl.IsModuleMemberOfGroup = CaseDetailViewUserControl.SelectedModuleFromGroup[moduleClicked]; }
                                     }
                                     ModuleDetailViewUserControl.IsModuleDualOutput = DashboardViewUserControl.IsModuleClickedDualOutput;
-                                    ModuleDetailViewUserControl.IsSecondOutputActive = DashboardViewUserControl.IsModuleSecondOutputClicked;
+                                    // A single-output tile opens output 1, whatever output-2 tile was clicked before.
+                                    ModuleDetailViewUserControl.IsSecondOutputActive = DashboardViewUserControl.IsModuleClickedDualOutput && DashboardViewUserControl.IsModuleSecondOutputClicked;
                                     ModuleDetailViewUserControl.SetActiveModule(moduleClicked);
                                     ModuleDetailViewUserControl.RefreshModuleModel(moduleModels[moduleClicked]);
                                     ModuleDetailViewUserControl.ChangeDetailTab(ModuleDetailsView.DetailTab.Monitoring);

@@ -160,6 +160,27 @@ namespace RenreFen.Tests
         }
 
         [Fact]
+        public void Detection_RefreshAfterTheDualOutputModuleIsTakenOut_ReportsItsSlotEmpty()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            Device device = DeviceFileTests.LoadDevice();
+            CommandGenerator.SetDevice(device);
+            MainCommandServices services = new MainCommandServices(TcpDevice.Case);
+            AutoDetection detection = new AutoDetection(device, TcpDevice.Case, 0);
+            Detect(detection, services);
+            Assert.True(detection.IsDualOutputPresent);
+
+            // Slot 2's dual-output module taken out; the refresh icon runs the detection again.
+            tcp.Device.SetRegister(TcpDevice.Case, 117, 0x0009);
+            Detect(detection, services);
+
+            Assert.Equal(0x0009, detection.ModuleDetected);
+            Assert.False(detection.IsDualOutputPresent);
+            Assert.Equal("EMPTY", detection.DetectModelModules[1]);
+            Assert.StartsWith("83-011-0012M", detection.DetectModelModules[3]);
+        }
+
+        [Fact]
         public void Detection_RefreshWhenTheCaseNoLongerAnswers_SweepFindsNothing_EndsOffline()
         {
             using TcpDevice tcp = new TcpDevice();

@@ -185,6 +185,13 @@ namespace RenreFen.Services
 						// is not taken for online on a refresh.
 						foreach (Command item in this.Commands)
 							item.Data = null;
+						// Nor are the slot models and dual-output flags of an earlier
+						// detection kept: a refresh shows the unit now attached.
+						for (int i = 0; i < m_DetectModelModules.Length; i++)
+						{
+							m_DetectModelModules[i] = "EMPTY";
+							m_ActiveDualOutputModule[i] = false;
+						}
 
 						foreach (Command item in this.Commands)
 						{
