@@ -163,6 +163,29 @@ namespace RenreFen.Tests
         }
 
         [Fact]
+        public void IOPolarityChangeAfterRefresh_StartsFromTheValueTheRefreshRead()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            tcp.Device.SetRegister(TcpDevice.Case, 0x96, 0x0001);
+            MainCommandServices services = Online();
+            CaseConfigurableParameters configuration = ReadConfiguration(services);
+
+            // The unit changes; the Refresh button's read and RefreshCaseConfigurableParameters.
+            tcp.Device.SetRegister(TcpDevice.Case, 0x96, 0x0006);
+            ReadAllBlocks(services);
+            configuration.RefreshBasicConfigParameters(true);
+            configuration.RefreshAdvanceConfigParameters();
+
+            // The ACOK active high radio.
+            configuration.ACOKActiveHigh = IConfigCaseParameters.ActiveLevel.ActiveHigh;
+            configuration.UpdateIOPolarityConfigFlagACOK();
+            Write(services, configuration);
+
+            Assert.True(configuration.IsUpdateSuccessful);
+            Assert.Equal(0x0007, tcp.Device.GetRegister(TcpDevice.Case, 0x96));
+        }
+
+        [Fact]
         public void ModuleGroupAndOneFaultShutdownEdits_AreWrittenAsAdvanceSettings_AndRegroupTheModules()
         {
             using TcpDevice tcp = new TcpDevice();

@@ -30,15 +30,34 @@ namespace RenreFen.Tests
 
         /// <summary>
         /// The change flags ModuleConfigurationUserControl.InitializedChangeFlag builds: a copy of
-        /// every configurable command of the output's service (the trim part of
-        /// ModuleMonitoringUserControl keeps the two trim registers only).
+        /// every command of the list (the trim part of ModuleMonitoringUserControl keeps the two
+        /// trim registers only).
         /// </summary>
-        private static List<BasicConfigurationChangeFlag> Flags(ModuleCommandService service, params byte[] lowBytes) =>
-            service.ConfigurableCommands.Where(c => lowBytes.Length == 0 || lowBytes.Contains((byte)c.Register))
-                   .Select(c => new BasicConfigurationChangeFlag { CommandReference = XMLSerializer.CreateObjectDeepCopy(c) }).ToList();
+        private static List<BasicConfigurationChangeFlag> Flags(List<CommandSequence> commands, params byte[] lowBytes) =>
+            commands.Where(c => lowBytes.Length == 0 || lowBytes.Contains((byte)c.Register))
+                    .Select(c => new BasicConfigurationChangeFlag { CommandReference = XMLSerializer.CreateObjectDeepCopy(c) }).ToList();
 
         private static CommandSequence Monitoring(ModuleCommandService service, byte lowByte) =>
             service.MonitoringCommands.First(c => (byte)c.Register == lowByte);
+
+        /// <summary>
+        /// Module Details opened on output 1 of a slot (0-based) as SetActiveModule opens it: the
+        /// change flags made first, then the loop's first read and the refresh the page shows.
+        /// </summary>
+        private static ModuleConfigurableParameters Open(MainCommandServices services, int slot)
+        {
+            ModuleCommandService service = MainCommandServices.ModuleCommandService[slot];
+            ModuleConfigurableParameters configuration = new ModuleConfigurableParameters()
+            {
+                SlotNumber = slot + 1,
+                BasicConfigurationChangeFlags = Flags(service.ConfigurableCommands),
+                AdvanceConfigurationChangeFlags = Flags(service.AdvanceConfigurableCommands),
+            };
+            Monitor(services, slot, false);
+            configuration.RefreshBasicConfigParameters(slot, false);
+            configuration.RefreshAdvanceConfigParameters(slot, false);
+            return configuration;
+        }
 
         /// <summary>
         /// BtnUpdate_Click of the configuration part, then ExecuteModuleWriteConfiguration of the
@@ -47,6 +66,11 @@ namespace RenreFen.Tests
         private static void Write(ModuleCommandService service, ModuleConfigurableParameters configuration)
         {
             configuration.UpdateBasicConfigParameters(false);
+            if (configuration.IsAdvanceConfigUpdateEnable)
+            {
+                configuration.UpdateAdvanceConfigFlagsBaseOnGeneratedCommandSequenceList();
+                configuration.UpdateAdvanceConfigParameters();
+            }
             configuration.IsUpdateSuccessful = true;
 
             service.EnableAdvanceConfigurationUpdate = configuration.IsAdvanceConfigUpdateEnable;
@@ -105,7 +129,7 @@ namespace RenreFen.Tests
             Assert.Equal(5.0, trim.VRefTrim);
 
             // The output 2 trim edited and updated: ExecuteWriteOutputTrimConfiguration on output 2.
-            trim.BasicConfigurationChangeFlags = Flags(output2, 133, 134);
+            trim.BasicConfigurationChangeFlags = Flags(output2.ConfigurableCommands, 133, 134);
             trim.VRefTrim = 5.1;
             trim.UpdateBasicConfigFlagNumericParameters(133, true);
             trim.UpdateBasicConfigParameters(true);
@@ -121,11 +145,8 @@ namespace RenreFen.Tests
         {
             using TcpDevice tcp = new TcpDevice();
             MainCommandServices services = CaseDetailsTests.Online();
-            Monitor(services, 0, false);
+            ModuleConfigurableParameters configuration = Open(services, 0);
             ModuleCommandService slot1 = MainCommandServices.ModuleCommandService[0];
-            ModuleConfigurableParameters configuration = new ModuleConfigurableParameters() { SlotNumber = 1, BasicConfigurationChangeFlags = Flags(slot1) };
-            configuration.RefreshBasicConfigParameters(0, false);
-            configuration.RefreshAdvanceConfigParameters(0, false);
             Assert.Equal(95.0, configuration.PGOOD_ON);
             Assert.Equal(ModuleBasicConfigParameters.ControlMode.Analog, configuration.OutputControlMode);
             Assert.Equal(2, configuration.VProgIProgProfile);
@@ -142,15 +163,55 @@ namespace RenreFen.Tests
         }
 
         [Fact]
-        public void OutputTrimChange_IsWrittenToTheModule_AndReadBack()
+        public void IOActiveLevelChange_KeepsTheOtherBitsReadFromTheModule()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            tcp.Device.SetRegister(TcpDevice.Case, 0x1096, 0x0101);
+            MainCommandServices services = CaseDetailsTests.Online();
+            ModuleConfigurableParameters configuration = Open(services, 0);
+
+            // The INHIBIT active high radio.
+            configuration.INHIBITActiveHigh = 1;
+            configuration.UpdateConfigFlagModule_IO_ACTIVE(false);
+            Write(MainCommandServices.ModuleCommandService[0], configuration);
+
+            Assert.Equal(0x0103, tcp.Device.GetRegister(TcpDevice.Case, 0x1096));
+        }
+
+        [Fact]
+        public void ProfileChange_SendsTheUneditedProfileRegistersAsRead()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            MainCommandServices services = CaseDetailsTests.Online();
+            ModuleConfigurableParameters configuration = Open(services, 0);
+
+            // Only the Vprog min box edited: TxtVprogRescaleMin_TextChanged.
+            configuration.VprogRescaleMin = 0.75;
+            configuration.UpdateAdvanceConfigFlagNumericParameters(139);
+            configuration.UpdateAdvanceConfigFlagNumericParameters(140);
+            configuration.UpdateAdvanceConfigFlagNumericParameters(141);
+            configuration.SetAdvanceCommandListBaseOnActiveProfile();
+            Write(MainCommandServices.ModuleCommandService[0], configuration);
+
+            Assert.True(configuration.IsUpdateSuccessful);
+            ushort[] profile = new ushort[6];
+            for (int i = 0; i < profile.Length; i++)
+                profile[i] = tcp.Device.GetRegister(TcpDevice.Case, (ushort)(0x108B + i));
+            Assert.Equal(new ushort[] { 0x0002, 75, 0x05A0, 0x0029, 0x03E8, 0x0029 }, profile);
+        }
+
+        [Fact]
+        public void OutputTrimChange_IsWrittenAlone_AndReadBack()
         {
             using TcpDevice tcp = new TcpDevice();
             MainCommandServices services = CaseDetailsTests.Online();
             Monitor(services, 0, false);
             ModuleBasicConfigParameters trim = new ModuleBasicConfigParameters() { SlotNumber = 1 };
-            trim.BasicConfigurationChangeFlags = Flags(MainCommandServices.ModuleCommandService[0], 133, 134);
+            trim.BasicConfigurationChangeFlags = Flags(MainCommandServices.ModuleCommandService[0].ConfigurableCommands, 133, 134);
             trim.RefreshOutputTrimConfigParameters(0, false);
             Assert.Equal(12.0, trim.VRefTrim);
+            // Slot 1 switched off from the dashboard after the read.
+            services.EnableModuleOperation(0, false);
 
             // The VREF trim box edited and Update clicked, then ExecuteWriteOutputTrimConfiguration.
             trim.VRefTrim = 12.25;
@@ -163,6 +224,7 @@ namespace RenreFen.Tests
             Assert.False(services.IsError);
             Assert.Equal(1225, tcp.Device.GetRegister(TcpDevice.Case, 0x1085));
             Assert.Equal(12.25, trim.VRefTrim);
+            Assert.Equal(0x0000, tcp.Device.GetRegister(TcpDevice.Case, 0x1084));
         }
 
         [Fact]
@@ -170,15 +232,12 @@ namespace RenreFen.Tests
         {
             using TcpDevice tcp = new TcpDevice();
             MainCommandServices services = CaseDetailsTests.Online();
-            Monitor(services, 3, false);
-            ModuleCommandService slot4 = MainCommandServices.ModuleCommandService[3];
-            ModuleConfigurableParameters configuration = new ModuleConfigurableParameters() { SlotNumber = 4, BasicConfigurationChangeFlags = Flags(slot4) };
-            configuration.RefreshBasicConfigParameters(3, false);
+            ModuleConfigurableParameters configuration = Open(services, 3);
 
             // The stand-in refuses writes to slot 4's PGOOD off (seed.txt).
             configuration.PGOOD_OFF = 90.0;
             configuration.UpdateBasicConfigFlagNumericParameters(166, false);
-            Write(slot4, configuration);
+            Write(MainCommandServices.ModuleCommandService[3], configuration);
 
             Assert.False(configuration.IsUpdateSuccessful);
             Assert.EndsWith("FAILED.", Assert.Single(configuration.GetUpdateSummaryStatus().Split(Environment.NewLine)));

@@ -128,6 +128,28 @@ namespace RenreFen.Models
         }
 
         /// <summary>
+        /// After a read: each flag not selected for writing takes the value its live command now
+        /// holds, so the next edit and write start from the value last read from the unit.
+        /// </summary>
+        public static void UpdateFromCommands(List<BasicConfigurationChangeFlag> configFlags, List<CommandSequence> commands)
+        {
+            if (configFlags != null && commands != null)
+            {
+                foreach (BasicConfigurationChangeFlag configFlag in configFlags)
+                {
+                    if (configFlag != null && configFlag.CommandReference != null && !configFlag.CommandReference.Select)
+                    {
+                        foreach (CommandSequence command in commands)
+                        {
+                            if (command.Register == configFlag.CommandReference.Register && command.Data != null)
+                                configFlag.CommandReference.Data = (byte[])command.Data.Clone();
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// The lines of the selected flags.
         /// </summary>
         public static List<string> GetSelectedEventLogDetails(List<BasicConfigurationChangeFlag> configFlags)

@@ -319,6 +319,7 @@ namespace RenreFen.Models
                 {
                     RefreshConfigParameters(command, includeGroupCommand);
                 }
+                BasicConfigurationChangeFlag.UpdateFromCommands(BasicConfigurationChangeFlags, MainCommandServices.CaseCommandService.ConfigurableCommands);
             }
         }
 
@@ -370,6 +371,7 @@ namespace RenreFen.Models
                 {
                     RefreshAdvanceConfigParameters(command);
                 }
+                BasicConfigurationChangeFlag.UpdateFromCommands(AdvanceConfigurationChangeFlags, MainCommandServices.CaseCommandService.AdvanceConfigurableCommands);
             }
             UpdateModuleGroupAssignment();
         }

@@ -103,6 +103,7 @@ namespace RenreFen.Models
             {
                 foreach (CommandSequence command in moduleCommandService.ConfigurableCommands)
                     RefreshBasicConfigParameters(command);
+                BasicConfigurationChangeFlag.UpdateFromCommands(BasicConfigurationChangeFlags, moduleCommandService.ConfigurableCommands);
             }
         }
 

@@ -471,6 +471,7 @@ namespace RenreFen.Models
             {
                 foreach (CommandSequence command in moduleCommandService.AdvanceConfigurableCommands)
                     RefreshAdvanceConfigParameters(command);
+                BasicConfigurationChangeFlag.UpdateFromCommands(AdvanceConfigurationChangeFlags, moduleCommandService.AdvanceConfigurableCommands);
             }
         }
 

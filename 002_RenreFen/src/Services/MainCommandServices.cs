@@ -361,23 +361,23 @@ namespace RenreFen.Services
         }
 
         /// <summary>
-        /// Writes the slot's basic configuration: every command when writeAll, as for the case,
-        /// otherwise the selected ones
+        /// Writes the slot's basic configuration: only the selected commands when selectedOnly, as
+        /// the output trim write asks, otherwise every command
         /// </summary>
-        public void ExecuteModuleConfigurableWriteCommand(BackgroundWorker worker, int slot, bool writeAll)
+        public void ExecuteModuleConfigurableWriteCommand(BackgroundWorker worker, int slot, bool selectedOnly)
         {
             ModuleCommandService service = ModuleCommandService[slot];
-            service.ExecuteModuleConfigurableWriteCommand(worker, writeAll);
+            service.ExecuteModuleConfigurableWriteCommand(worker, !selectedOnly);
             SetStatus(service.IsError, service.ErrorMessage);
         }
 
         /// <summary>
-        /// As ExecuteModuleConfigurableWriteCommand with writeAll, on the slot's output 2
+        /// The output trim write of the slot's output 2: its selected commands only
         /// </summary>
         public void ExecuteModuleConfigurableWriteCommandOutput2(BackgroundWorker worker, int slot)
         {
             ModuleCommandService service = ModuleCommandServiceOutput2[slot];
-            service.ExecuteModuleConfigurableWriteCommand(worker, true);
+            service.ExecuteModuleConfigurableWriteCommand(worker, false);
             SetStatus(service.IsError, service.ErrorMessage);
         }
 
