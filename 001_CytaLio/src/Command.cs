@@ -81,7 +81,8 @@ namespace CytaLio
             switch (DataFormatMode)
             {
                 case DataFormat.mode.ASCII_MODE:
-                    return Encoding.ASCII.GetString(bytes);
+                    // The registers pad short text with NUL; the text ends at the padding.
+                    return Encoding.ASCII.GetString(bytes).TrimEnd('\0');
                 case DataFormat.mode.VERSION_MODE:
                     return string.Join(".", bytes.Select(b => b.ToString("00")));
                 case DataFormat.mode.UINT16_BIT_MAP_MODE:

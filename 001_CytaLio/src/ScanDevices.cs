@@ -60,7 +60,7 @@ namespace CytaLio
         private static string ReadText(List<Command> commands, ushort register)
         {
             Command command = commands?.FirstOrDefault(c => c.Register == register && c.GroupCategory?.ToUpper() == "CASE");
-            return command == null ? string.Empty : command.ActualData.Replace("\0", string.Empty);
+            return command == null ? string.Empty : command.ActualData;
         }
 
         /// <summary>

@@ -46,6 +46,8 @@ namespace RenreFen
         private bool isPowerButtonVisible = false;
         private bool WriteModuleEnableState = false;
         private bool isConfigUpdateSuccessful = true;
+        private bool isConfigSaveReadPolled = false;
+        private bool isConfigSaveReadCompleted = false;
         private bool cancellingTabSelectionChange = false;
         private ConfigurationDataFile ConfigurationDataFile = new ConfigurationDataFile();
 
@@ -476,6 +478,7 @@ namespace RenreFen
                         // prepared for offline use.
                         isPolled = false;
                         SetRefreshButtonImage(false);
+                        SetOnlineMode(autodetect.ActiveMode);
                         modelReference.IsPowerOn = false;
 
                         LinkConfigurationDataFileToUserControlsConfigFlags();
@@ -595,6 +598,16 @@ namespace RenreFen
                                         {
                                             System.Threading.Thread.Sleep(1000);
                                         }
+                                    }
+
+                                    // A profile saved online holds every present module
+                                    // output's configuration: it is read before the save.
+                                    if (isConfigSaveReadPolled)
+                                    {
+                                        mainCommandServices.ExecuteReadConfigAllActiveModuleCommand();
+                                        isConfigSaveReadPolled = false;
+                                        isConfigSaveReadCompleted = true;
+                                        bw.ReportProgress(100, null);
                                     }
 
                                     // One time read for every tab change;
@@ -1081,6 +1094,12 @@ namespace RenreFen
                             Console.WriteLine("Updating data Log Display");
                         }
 
+                        if (isConfigSaveReadCompleted)
+                        {
+                            isConfigSaveReadCompleted = false;
+                            ConfigurationSetupFileUserControl.SaveSetupFileConfiguration();
+                        }
+
                         SetRefreshButtonImage(isPolled, isError);
                     }
                     else
@@ -1142,6 +1161,8 @@ namespace RenreFen
                 isPolled = false;
                 mainCommandServices.SetPolled(false);
                 SetRefreshButtonImage(isPolled, false);
+                // The link check ends the loop Offline.
+                SetOnlineMode(autodetect.ActiveMode);
                 if (isAbort)
                 {
                     isAbort = false;
@@ -2556,6 +2577,7 @@ namespace RenreFen
                         isAbort = true;
                         autodetect.ActiveMode = AutoDetection.UIMode.OfflineMode;
                         ConfigurationSetupFileUserControl.UIMode = autodetect.ActiveMode;
+                        SetOnlineMode(autodetect.ActiveMode);
                     }
                 }
                 // Handled stops this click from reaching Window_MouseDown, which would start a
@@ -3273,7 +3295,12 @@ namespace RenreFen
         {
             try
             {
-                ConfigurationSetupFileUserControl.SaveSetupFileConfiguration();
+                // Online the main loop reads the modules' configuration first; its progress
+                // report then saves.
+                if (isPolled && autodetect.ActiveMode == AutoDetection.UIMode.OnlineMode)
+                    isConfigSaveReadPolled = true;
+                else
+                    ConfigurationSetupFileUserControl.SaveSetupFileConfiguration();
             }
             catch (Exception ex)
             {

@@ -49,28 +49,13 @@ namespace RenreFen.Tests
         }
 
         /// <summary>
-        /// Later, the configuration of every present module output, read as the Module Details
-        /// page does.
-        /// </summary>
-        private static void ReadModuleConfigurations(AutoDetection detect, MainCommandServices services)
-        {
-            for (int slot = 0; slot < Device.MaxModule; slot++)
-            {
-                if (detect.ActiveModules[slot])
-                    services.ExecuteReadConfigActiveModuleCommand(null, slot);
-                if (detect.ActiveDualOutputModule[slot])
-                    services.ExecuteReadConfigActiveModuleCommandOutput2(null, slot);
-            }
-        }
-
-        /// <summary>
         /// The profile as LinkConfigurationDataFileToUserControlsConfigFlags builds it.
         /// </summary>
         private static ConfigurationDataFile LinkProfile(AutoDetection detect, bool isSimulationMode)
         {
             ConfigurationDataFile file = new ConfigurationDataFile() { IsDualOutputPresent = detect.IsDualOutputPresent };
             file.InitializedConfigFlags(isSimulationMode);
-            file.CaseConfigurationData.CaseModel = detect.Model.Replace("\0", string.Empty).Trim();
+            file.CaseConfigurationData.CaseModel = detect.Model;
             file.UpdateDetectedModules(detect.ActiveModules.ToList());
             file.UpdateDetectedDualOutputModules(detect.ActiveDualOutputModule.ToList());
             file.UpdateModuleModels(detect.DetectModelModules.ToList());
@@ -88,16 +73,17 @@ namespace RenreFen.Tests
         }
 
         [Fact]
-        public void OnlineProfile_SavedAndLoaded_EqualsItself_HoldsTheUnitsValues()
+        public void ProfileSavedRightAfterDetection_HoldsTheUnitsModuleValues_AndLoadsAsItself()
         {
             using TcpDevice tcp = new TcpDevice();
             AutoDetection detect = GoOnline(out MainCommandServices services);
             ConfigurationSetupFileViewModel page = new ConfigurationSetupFileViewModel() { UIMode = UIMode.OnlineMode, GeneratedConfigurationDataFile = LinkProfile(detect, false) };
-            ReadModuleConfigurations(detect, services);
             string path = NewProfilePath();
 
-            // Save online (ConfigurationSetupFileView.SaveSetupFileConfiguration): the flags take
-            // the values the unit holds now.
+            // SAVE online: the main loop reads every present module output's configuration, then
+            // ConfigurationSetupFileView.SaveSetupFileConfiguration gives the flags the values the
+            // unit holds now.
+            services.ExecuteReadConfigAllActiveModuleCommand();
             page.GeneratedConfigurationDataFile.InitializedConfigFlagSettingsBaseFromCommandService();
             page.SaveConfig(path);
             ConfigurationSetupFileViewModel loadPage = new ConfigurationSetupFileViewModel();
@@ -128,7 +114,7 @@ namespace RenreFen.Tests
             {
                 AutoDetection detect = GoOnline(out MainCommandServices services);
                 ConfigurationDataFile file = LinkProfile(detect, false);
-                ReadModuleConfigurations(detect, services);
+                services.ExecuteReadConfigAllActiveModuleCommand();
                 file.InitializedConfigFlagSettingsBaseFromCommandService();
                 string path = NewProfilePath();
                 new ConfigurationSetupFileViewModel() { GeneratedConfigurationDataFile = file }.SaveConfig(path);
@@ -266,7 +252,7 @@ namespace RenreFen.Tests
             CaseStaticParameters caseInformation = new CaseStaticParameters();
             caseInformation.Model = tables.CaseReferenceTable.First(c => c.PartNumber == "83-110-0001W").PartNumber;
             detect.Model = caseInformation.Model;
-            file.CaseConfigurationData.CaseModel = detect.Model.Replace("\0", string.Empty).Trim();
+            file.CaseConfigurationData.CaseModel = detect.Model;
             caseInformation.ActiveModuleSelection.ModuleBitmap[0].State = true;
             caseInformation.ActiveModuleSelection.ModuleBitmap[5].State = true;
             StatusRegister statusRegister = new StatusRegister();

@@ -57,6 +57,17 @@ namespace RenreFen.Tests
         }
 
         [Fact]
+        public void ModelReadFromTheUnit_EndsWithoutItsNulPadding()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            Command model = LoadDevice().GetCommand(2);
+            model.Address = TcpDevice.Case;
+
+            Assert.True(model.ExecuteRead());
+            Assert.Equal("83-108-0001W", model.ActualData);
+        }
+
+        [Fact]
         public void ScanDevices_FindsTheFirstResponder_AndStopsOnAbort()
         {
             using TcpDevice tcp = new TcpDevice();

@@ -101,6 +101,15 @@ namespace RenreFen.Tests
         }
 
         [Fact]
+        public void OfflineStart_OnAModuleSlot_FindsTheSlotNotActive()
+        {
+            // No online detection: BtnStart_Click's check of the chosen slot (Module Slot 4).
+            FirmwareUpdateViewModel update = new FirmwareUpdateViewModel();
+
+            Assert.False(update.ActiveModules[4 - 1]);
+        }
+
+        [Fact]
         public void ReadVersion_ReadsTheChosenTarget_CaseOrModuleSlotFromOne()
         {
             using TcpDevice tcp = new TcpDevice();

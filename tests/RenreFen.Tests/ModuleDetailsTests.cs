@@ -100,8 +100,8 @@ namespace RenreFen.Tests
             Assert.Equal(new[] { "OT WARNING" }, tree.Decode("Temperature", Monitoring(slot4, 0x76)).ActiveFaults);
             Assert.Equal(11.99, double.Parse(Monitoring(slot4, 0xB0).ActualData));
             Assert.Equal(14.0, double.Parse(Monitoring(slot4, 0xB1).ActualData));
-            Assert.Equal("83-011-0012M", information.Model.TrimEnd('\0'));
-            Assert.Equal("M0012-23110051", information.SerialNumber.TrimEnd('\0'));
+            Assert.Equal("83-011-0012M", information.Model);
+            Assert.Equal("M0012-23110051", information.SerialNumber);
             Assert.Equal("03.01.00.00", information.FWRevision);
             Assert.Equal(14.4, information.MfrVoutMax);
             Assert.Equal("15000", information.OperationTimeTotal);
@@ -125,7 +125,7 @@ namespace RenreFen.Tests
             Assert.False(services.IsError);
             Assert.All(output2.MonitoringCommands, c => Assert.Equal(0x61, c.Register >> 8));
             Assert.Equal(5.01, double.Parse(Monitoring(output2, 0xB0).ActualData));
-            Assert.Equal("83-021-1205M", information.Model.TrimEnd('\0'));
+            Assert.Equal("83-021-1205M", information.Model);
             Assert.Equal(5.0, trim.VRefTrim);
 
             // The output 2 trim edited and updated: ExecuteWriteOutputTrimConfiguration on output 2.

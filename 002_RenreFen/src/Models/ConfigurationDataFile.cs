@@ -141,8 +141,8 @@ namespace RenreFen.Models
         }
 
         /// <summary>
-        /// Gives each slot's entry its module model, without the NUL padding of the register read
-        /// (XML cannot hold it); a dual-output slot's second-output entry gets it too.
+        /// Gives each slot's entry its module model; a dual-output slot's second-output entry gets
+        /// it too.
         /// </summary>
         public void UpdateModuleModels(List<string> moduleModels)
         {
@@ -150,7 +150,7 @@ namespace RenreFen.Models
             {
                 for (int i = 0; i < moduleModels.Count; i++)
                 {
-                    string model = moduleModels[i].Replace("\0", string.Empty).Trim();
+                    string model = moduleModels[i];
                     if (ModulesConfigurationData != null && i < ModulesConfigurationData.Count)
                         ModulesConfigurationData[i].Model = model;
 

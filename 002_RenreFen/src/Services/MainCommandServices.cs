@@ -391,6 +391,19 @@ namespace RenreFen.Services
             ReadConfiguration(ModuleCommandServiceOutput2[slot]);
         }
 
+        /// <summary>
+        /// Reads the configuration of every present module output, both outputs of a dual output
+        /// module
+        /// </summary>
+        public void ExecuteReadConfigAllActiveModuleCommand()
+        {
+            foreach (var service in AllModuleServices())
+            {
+                if (service.IsPresent)
+                    ReadConfiguration(service);
+            }
+        }
+
         private void ReadConfiguration(ModuleCommandService service)
         {
             service.ExecuteStandardBlockData(PollingDelay);

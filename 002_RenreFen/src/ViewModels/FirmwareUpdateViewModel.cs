@@ -115,7 +115,10 @@ namespace RenreFen.ViewModels
         public string IPAddress { get; set; }
         public List<BootloadOption> BootloadConfig { get; set; }
         public string ActiveBootloaderOptionName { get; set; }
-        public bool[] ActiveModules { get; set; }
+        /// <summary>
+        /// The occupied slots, from the online detection; none until then.
+        /// </summary>
+        public bool[] ActiveModules { get; set; } = new bool[Device.MaxModule];
         public string[] ModuleModels { get; set; }
         public string CaseModel { get; set; }
         #endregion
