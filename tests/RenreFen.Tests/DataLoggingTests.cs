@@ -63,7 +63,10 @@ namespace RenreFen.Tests
                     rows.Add(service.DataLogString);
                     page.AppendDataDataToFile(string.Join(",", service.DataLogString));
                     if (service.IsSingleExecutionCommand || viewIsAbort)
+                    {
                         service.IsPolled = false;
+                        page.IsHeaderChangeDetected = false;
+                    }
                     service.IsSingleExecutionComplete = false;
                 }
                 if (rows.Count == stopAfterPass)
@@ -72,10 +75,15 @@ namespace RenreFen.Tests
             return rows;
         }
 
+        /// <summary>
+        /// BtnStart(Continuous)_Click: the header, and UpdateGridDataLogHeader's header line in the
+        /// log file when the header changed.
+        /// </summary>
         private static void Start(DataLoggingViewModel page, bool isSingle)
         {
             page.CreateHeaderForMultipleRegister();
-            page.SaveHeaderToLogCSVFile();
+            if (page.IsHeaderChangeDetected && page.EnableDataLogToFile)
+                page.SaveHeaderToLogCSVFile();
             SequenceCommandServices service = MainCommandServices.MainCommandSequenceService;
             service.IsAbort = false;
             service.IsSingleExecutionComplete = false;
@@ -128,6 +136,27 @@ namespace RenreFen.Tests
             Assert.Equal(3, rows[2].Count);
             Assert.Equal(4, File.ReadAllLines(page.LogFileName).Length);
             Assert.False(MainCommandServices.MainCommandSequenceService.IsPolled);
+        }
+
+        [Fact]
+        public void LogFileTickedAfterAScreenOnlyRun_StartsWithTheHeader()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            var (main, page) = StartPage();
+            Add(page, "CASE_READ_VIN");
+            page.IsHeaderChangeDetected = true;
+            Start(page, true);
+            RunMainLoop(main, page);
+
+            // Log to File ticked for the same list: CbxLogToFile_Click names the file.
+            page.LogFileName = Path.Combine(Directory.CreateTempSubdirectory().FullName, "log.csv");
+            page.EnableDataLogToFile = true;
+            Start(page, true);
+            RunMainLoop(main, page);
+
+            string[] lines = File.ReadAllLines(page.LogFileName);
+            Assert.Equal(2, lines.Length);
+            Assert.Equal("Date,Time,Loop,CASE_READ_VIN(192-00B4-R)", lines[0]);
         }
 
         [Fact]

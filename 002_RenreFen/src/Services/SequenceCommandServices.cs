@@ -45,9 +45,13 @@ namespace RenreFen.Services
                 if (CommandSequenceList != null)
                 {
 
-                    // Gates on the shared MainCommandSequenceService flag, not this instance's;
-                    // once a pass sets it true, later calls do nothing until it is cleared.
-                    if (MainCommandServices.MainCommandSequenceService.IsSingleExecutionComplete == false)
+                    // Gates on the shared MainCommandSequenceService flags, not this instance's;
+                    // once a pass sets complete, later calls do nothing until it is cleared. The
+                    // display clears IsPolled before complete when a run ends, so IsPolled is
+                    // read after complete: a loop pass that saw the run still polled does not
+                    // run it once more.
+                    if (MainCommandServices.MainCommandSequenceService.IsSingleExecutionComplete == false
+                        && MainCommandServices.MainCommandSequenceService.IsPolled)
                     {
                         string date = DateTime.Now.ToShortDateString();
                         string currentTime = DateTime.Now.ToLongTimeString();

@@ -325,6 +325,8 @@ namespace RenreFen.ViewModels
             set
             {
                 m_LogFileName = value;
+                // A new log file starts with the header line: the next run writes it.
+                IsHeaderChangeDetected = true;
                 OnPropertyChanged("LogFileName");
             }
         }
