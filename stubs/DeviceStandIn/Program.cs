@@ -1,3 +1,4 @@
+// Plain stand-in for the power-supply device and the ITS relay unit: the command line that starts StandIn.
 namespace DeviceStandIn;
 
 internal static class Program

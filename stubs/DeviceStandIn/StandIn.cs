@@ -288,7 +288,6 @@ public sealed class StandIn : IDisposable
     public int StartTcp(int port = 0)
     {
         var listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-        listener.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         listener.Bind(new IPEndPoint(IPAddress.Loopback, port));
         listener.Listen(64);
         lock (sockets) sockets.Add(listener);
@@ -361,7 +360,6 @@ public sealed class StandIn : IDisposable
     {
         var port = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1, false);
         int fd = (int)port.SafeFileHandle.DangerousGetHandle();
-        MakeRaw(fd);
         var thread = new Thread(() => ServeRtu(port, fd)) { IsBackground = true, Name = "StandIn RTU " + path };
         lock (threads) threads.Add(thread);
         thread.Start();
@@ -437,25 +435,6 @@ public sealed class StandIn : IDisposable
 
     [DllImport("libc", SetLastError = true)]
     private static extern int poll(ref PollFd fds, nuint count, int timeoutMs);
-
-    [DllImport("libc")] private static extern int tcgetattr(int fd, byte[] termios);
-    [DllImport("libc")] private static extern void cfmakeraw(byte[] termios);
-    [DllImport("libc")] private static extern int tcsetattr(int fd, int when, byte[] termios);
-
-    /// <summary>Raw mode (no echo, no line editing) in case whoever made the pty did not set it.</summary>
-    private static void MakeRaw(int fd)
-    {
-        var termios = new byte[256];   // larger than struct termios; cfmakeraw works in place
-        try
-        {
-            if (tcgetattr(fd, termios) == 0)
-            {
-                cfmakeraw(termios);
-                tcsetattr(fd, 0, termios);
-            }
-        }
-        catch (Exception) { /* not a terminal, or no libc */ }
-    }
 
     #endregion
 

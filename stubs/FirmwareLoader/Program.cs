@@ -4,9 +4,9 @@
 //   FirmwareLoader --file "<file>" --target CASE|MODULE<n> (--port <COM> --baud <n> | --ip <addr>)
 //                  --address 0xNN [--option "<bootloader option>"]
 // It does not talk to the device: it checks the file (.hex: every Intel HEX record well formed with
-// a correct checksum and an end-of-file record; .bin: readable and not empty), prints its progress
-// as "NN%" lines, which the view model shows, and ends with exit code 0 when the file is good,
-// 1 when it is not, 2 on wrong arguments.
+// a correct checksum and an end-of-file record; .bin: readable and not empty), prints as "NN%"
+// lines the share of the file checked, which the view model shows, and ends with exit code 0 when
+// the file is good, 1 when it is not, 2 on wrong arguments.
 
 namespace FirmwareLoader;
 
@@ -33,28 +33,36 @@ internal static class Program
         string link = options.TryGetValue("--ip", out string ip) ? ip : options["--port"] + " " + options["--baud"] + " baud";
         Console.WriteLine($"Firmware loader: {Path.GetFileName(file)} to {target} at {options["--address"]} over {link}");
 
-        byte[][] blocks;
         try
         {
-            blocks = Path.GetExtension(file).Equals(".hex", StringComparison.OrdinalIgnoreCase) ? ReadHex(file) : ReadBin(file);
+            if (Path.GetExtension(file).Equals(".hex", StringComparison.OrdinalIgnoreCase))
+                CheckHex(file);
+            else
+                CheckBin(file);
         }
         catch (Exception ex)
         {
             return Fail("Error: " + ex.Message, 1);
         }
 
-        // At most 20 steps, so a large image does not take long.
-        int steps = Math.Min(blocks.Length, 20);
-        Console.WriteLine($"Programming {blocks.Sum(block => block.Length)} bytes: 0%");
-        for (int i = 1; i <= steps; i++)
-        {
-            Thread.Sleep(20);
-            Console.WriteLine($"Programming: {i * 100 / steps}%");
-        }
+        // A module restarts into its new firmware; the case has no such wait.
         if (target != "CASE")
             Console.WriteLine("Waiting for module reset...");
         Console.WriteLine("Firmware update done: 100%");
         return 0;
+    }
+
+    /// <summary>
+    /// One "Checking: NN%" line each time the share of the file checked reaches another percent.
+    /// </summary>
+    private static void Report(long done, long total, ref int lastPercent)
+    {
+        int percent = (int)(done * 100 / total);
+        if (percent != lastPercent)
+        {
+            Console.WriteLine($"Checking: {percent}%");
+            lastPercent = percent;
+        }
     }
 
     /// <summary>
@@ -67,21 +75,20 @@ internal static class Program
     }
 
     /// <summary>
-    /// The data records of an Intel HEX file, each checked: ':' start, hex digits, length matching
-    /// the byte count, checksum (two's complement of the byte sum); an end-of-file record must close it.
+    /// Every record of an Intel HEX file checked: ':' start, hex digits, length matching the byte
+    /// count, checksum (two's complement of the byte sum); an end-of-file record must close it,
+    /// after at least one data record. Progress is the share of the records checked.
     /// </summary>
-    private static byte[][] ReadHex(string file)
+    private static void CheckHex(string file)
     {
-        var records = new List<byte[]>();
-        int lineNumber = 0;
-        foreach (string rawLine in File.ReadLines(file))
+        string[] lines = File.ReadAllLines(file).Select(line => line.Trim()).Where(line => line.Length > 0).ToArray();
+        int dataRecords = 0;
+        int lastPercent = -1;
+        for (int i = 0; i < lines.Length; i++)
         {
-            lineNumber++;
-            string line = rawLine.Trim();
-            if (line.Length == 0)
-                continue;
+            string line = lines[i];
             if (line[0] != ':' || line.Length < 11 || line.Length % 2 == 0)
-                throw new InvalidDataException($"line {lineNumber} is not an Intel HEX record");
+                throw new InvalidDataException($"record {i + 1} is not an Intel HEX record");
 
             byte[] record;
             try
@@ -90,30 +97,44 @@ internal static class Program
             }
             catch (FormatException)
             {
-                throw new InvalidDataException($"line {lineNumber} holds a character that is not hex");
+                throw new InvalidDataException($"record {i + 1} holds a character that is not hex");
             }
             if (record.Length != record[0] + 5)
-                throw new InvalidDataException($"line {lineNumber}: length {record[0]} does not match the record");
+                throw new InvalidDataException($"record {i + 1}: length {record[0]} does not match the record");
             if (record.Aggregate(0, (sum, b) => sum + b) % 256 != 0)
-                throw new InvalidDataException($"line {lineNumber}: checksum error");
+                throw new InvalidDataException($"record {i + 1}: checksum error");
 
-            byte type = record[3];
-            if (type == 0x01)
-                return records.Count > 0 ? records.ToArray() : throw new InvalidDataException("no data records");
-            if (type == 0x00)
-                records.Add(record[4..^1]);
+            if (record[3] == 0x01)
+            {
+                if (dataRecords == 0)
+                    throw new InvalidDataException("no data records");
+                Report(lines.Length, lines.Length, ref lastPercent);
+                return;
+            }
+            if (record[3] == 0x00)
+                dataRecords++;
+            Report(i + 1, lines.Length, ref lastPercent);
         }
         throw new InvalidDataException("no end-of-file record");
     }
 
     /// <summary>
-    /// A binary image in blocks of 256 bytes.
+    /// A binary image read through in blocks of 256 bytes; it must not be empty. Progress is the
+    /// share of the bytes read.
     /// </summary>
-    private static byte[][] ReadBin(string file)
+    private static void CheckBin(string file)
     {
-        byte[] image = File.ReadAllBytes(file);
+        using FileStream image = File.OpenRead(file);
         if (image.Length == 0)
             throw new InvalidDataException("the file is empty");
-        return image.Chunk(256).ToArray();
+        byte[] block = new byte[256];
+        long done = 0;
+        int lastPercent = -1;
+        int read;
+        while ((read = image.Read(block, 0, block.Length)) > 0)
+        {
+            done += read;
+            Report(done, image.Length, ref lastPercent);
+        }
     }
 }

@@ -70,7 +70,7 @@ namespace RenreFen.Tests
             Assert.False(update.IsUpdateOngoing);
             Assert.True(update.IsModuleFWUpdatePolled);
             Assert.False(update.IsCaseFWUpdatePolled);
-            Assert.Contains(50, progress);
+            Assert.Contains(progress, percent => percent > 0 && percent < 100);
             Assert.Equal(100, progress.Last());
             Assert.Contains("Module Slot 2", update.UpdateSummary);
             Assert.Contains("Result: Successful", update.UpdateSummary);

@@ -89,6 +89,26 @@ namespace RenreFen.Tests
         }
 
         [Fact]
+        public void Tcp_DeviceStopsWhileTheLinkIsOpen_NextReadAndWriteFail_DataComReportsTheLinkError()
+        {
+            using TcpDevice tcp = new TcpDevice();
+            ModBusInterface modbus = new ModBusInterface();
+            Assert.True(DataCom.Initialized());
+            byte[] data = new byte[2];
+            Assert.True(modbus.Func03_ReadHoldingRegisters(TcpDevice.Case, 0x0002, 1, ref data));
+
+            // The device stops and closes the connection the link holds open.
+            tcp.Device.Dispose();
+            short[] response = new short[8];
+
+            Assert.False(modbus.Func03_ReadHoldingRegisters(TcpDevice.Case, 0x0002, 1, ref data));
+            Assert.True(DataCom.isError);
+            Assert.False(string.IsNullOrEmpty(DataCom.ErrorMsg));
+            Assert.False(modbus.Func16_WriteMultipleRegister(TcpDevice.Case, 0x2100, 2, new ushort[] { 0x0102, 0x0304 }, ref response));
+            Assert.False(DataCom.IsConnected);
+        }
+
+        [Fact]
         public void Tcp_ReadFileRecord_ReturnsSeededRecord()
         {
             using TcpDevice tcp = new TcpDevice();

@@ -198,12 +198,12 @@ namespace CytaLio.ComInterface
             {
                 if (modbusTCPDevice != null)
                 {
-                    modbusTCPDevice.Receive(tcpIPResponse);
+                    int received = modbusTCPDevice.Receive(tcpIPResponse);
                     if (tcpIPResponse != null)
                     {
-                        // True whenever response had at least one byte, so an empty response array
-                        // is reported as a length error.
-                        if (tcpIPResponse.Length > 6)
+                        // A reply shorter than the Modbus TCP header is an error: a peer that
+                        // closed the connection gives 0 bytes.
+                        if (received > 6)
                         {
                             List<byte> responseData = new List<byte>();
                             // Drops the six header bytes and replaces response with a new array of
