@@ -2962,9 +2962,6 @@ namespace RenreFen
                     // The workers are static, so their handlers are removed here to stop them
                     // outliving this window.
                     DisposeMainBackgroundWorkerEvent();
-                    if (autoDetectBackgroundWorker.IsBusy)
-                        autodetect.AbortDeviceScanning(true);
-                    DataCom.Close();
                     Close();
                 }
             }
@@ -2972,10 +2969,6 @@ namespace RenreFen
             {
                 if (MessageBox.Show("Are you sure you want to close this application", "Warning", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
-                    // Detection may still be sweeping the addresses.
-                    if (autoDetectBackgroundWorker.IsBusy)
-                        autodetect.AbortDeviceScanning(true);
-                    DataCom.Close();
                     Close();
                 }
             }

@@ -1,6 +1,6 @@
-// Stand-in for the Microsoft.Xaml.Behaviors package, which no registry here serves: only the three
-// types MainNPWindow.xaml uses. On the named event of the element, each action sets the named
-// property of its target.
+// Stand-in for the Microsoft.Xaml.Behaviors.Wpf package: only the three types MainNPWindow.xaml
+// uses (Interaction.Triggers, EventTrigger, ChangePropertyAction). On the named event of the
+// element, each action sets the named property of its target.
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;

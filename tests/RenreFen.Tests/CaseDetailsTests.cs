@@ -16,32 +16,13 @@ namespace RenreFen.Tests
     /// </summary>
     public class CaseDetailsTests
     {
-        private static readonly bool[] SeededSlots = { true, true, false, true, false, false, false, false, false, false, false, false, false, false, false, false };
-        private static readonly bool[] DualOutputSlots = { false, true, false, false, false, false, false, false, false, false, false, false, false, false, false, false };
-
         /// <summary>
-        /// The services of the seeded case online, as ExecuteCheckCaseModel and the detection's
-        /// completion set them up: slots 1, 2 and 4, slot 2 with a second output.
+        /// The detection's completion after the start-up reads: the change flags of the
+        /// configuration file handed to the Details view's model, and
+        /// RefreshCaseConfigurableParameters.
         /// </summary>
-        internal static MainCommandServices Online()
+        private static CaseConfigurableParameters ReadConfiguration()
         {
-            CommandGenerator.SetDevice(DeviceFileTests.LoadDevice());
-            MainCommandServices services = new MainCommandServices(TcpDevice.Case);
-            services.SetModuleServices(TcpDevice.Case, SeededSlots);
-            services.SetCaseIsPolled(true);
-            services.SetModuleIsPolled(true);
-            services.SetModuleServicesForOutput2(TcpDevice.Case, SeededSlots, true, DualOutputSlots);
-            services.SetModule2ndOutputIsPolled(true, true, DualOutputSlots);
-            return services;
-        }
-
-        /// <summary>
-        /// The detection's completion: the start-up reads, the change flags of the configuration
-        /// file handed to the Details view's model, and RefreshCaseConfigurableParameters.
-        /// </summary>
-        private static CaseConfigurableParameters ReadConfiguration(MainCommandServices services)
-        {
-            ReadAllBlocks(services);
             ConfigurationDataFile file = new ConfigurationDataFile();
             file.InitializedConfigFlags(false);
             CaseConfigurableParameters configuration = new CaseConfigurableParameters
@@ -56,17 +37,6 @@ namespace RenreFen.Tests
             return configuration;
         }
 
-        private static void ReadAllBlocks(MainCommandServices services)
-        {
-            services.ExecuteCaseBlockCommand();
-            services.ExecuteAdditionalCaseBlockData();
-            services.ExecuteModuleGroupCommandBlockData();
-            services.ExecuteCaseModuleGroupBlockData();
-            services.UpdateCaseStaticCommand();
-            services.UpdateAllCaseBasicConfigurationCommand();
-            services.UpdateCaseAdvanceConfigurationCommand();
-        }
-
         /// <summary>
         /// BtnUpdate_Click, then ExecuteCaseWriteConfiguration of the main loop: the write, the read
         /// back of every block and the verification.
@@ -79,7 +49,7 @@ namespace RenreFen.Tests
 
             MainCommandServices.CaseCommandService.EnableAdvanceConfigurationUpdate = configuration.IsAdvanceConfigUpdateEnable;
             services.ExecuteCaseConfigurableWriteCommand(null, false);
-            ReadAllBlocks(services);
+            TcpDevice.ReadCase(services);
             configuration.ExecuteConfigVerification();
         }
 
@@ -90,7 +60,7 @@ namespace RenreFen.Tests
         public void CaseMonitoring_DecodesStatusBitsIntoFaultNames_AndReadings()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = Online();
+            TcpDevice.Online(out MainCommandServices services);
 
             // The Case Details page of the main loop.
             services.ExecuteCaseBlockCommand();
@@ -114,7 +84,7 @@ namespace RenreFen.Tests
         public void CaseInformation_ShowsTheSeededModelSerialAndFirmware()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = Online();
+            TcpDevice.Online(out MainCommandServices services);
             services.ExecuteCaseBlockCommand();
             services.UpdateCaseStaticCommand();
             // The view model's constructor also makes the monitoring model, whose brush needs WPF;
@@ -137,8 +107,8 @@ namespace RenreFen.Tests
         public void CaseConfiguration_ChangedHoldUp_IsWrittenVerifiedAndSavedToEeprom()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = Online();
-            CaseConfigurableParameters configuration = ReadConfiguration(services);
+            TcpDevice.Online(out MainCommandServices services);
+            CaseConfigurableParameters configuration = ReadConfiguration();
             Assert.Equal(1, configuration.ProgrammableHoldUp);
             Assert.Equal(IConfigCaseParameters.ActiveLevel.ActiveHigh, configuration.PGOODActiveHigh);
             Assert.Equal(12.0, configuration.ModuleGroupCommand.Group1VRef_Trim);
@@ -167,12 +137,12 @@ namespace RenreFen.Tests
         {
             using TcpDevice tcp = new TcpDevice();
             tcp.Device.SetRegister(TcpDevice.Case, 0x96, 0x0001);
-            MainCommandServices services = Online();
-            CaseConfigurableParameters configuration = ReadConfiguration(services);
+            TcpDevice.Online(out MainCommandServices services);
+            CaseConfigurableParameters configuration = ReadConfiguration();
 
             // The unit changes; the Refresh button's read and RefreshCaseConfigurableParameters.
             tcp.Device.SetRegister(TcpDevice.Case, 0x96, 0x0006);
-            ReadAllBlocks(services);
+            TcpDevice.ReadCase(services);
             configuration.RefreshBasicConfigParameters(true);
             configuration.RefreshAdvanceConfigParameters();
 
@@ -189,8 +159,8 @@ namespace RenreFen.Tests
         public void ModuleGroupAndOneFaultShutdownEdits_AreWrittenAsAdvanceSettings_AndRegroupTheModules()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = Online();
-            CaseConfigurableParameters configuration = ReadConfiguration(services);
+            TcpDevice.Online(out MainCommandServices services);
+            CaseConfigurableParameters configuration = ReadConfiguration();
             Assert.Equal(1, configuration.ModuleAssignedGroup[0]);
             Assert.Equal(0, configuration.ModuleAssignedGroup[1]);
             Assert.False(configuration.IsAdvanceConfigUpdateEnable);
@@ -214,11 +184,11 @@ namespace RenreFen.Tests
         public void AddressChange_MovesTheUnit_VerifiesAtTheNewAddress_AndTheProgramFollows()
         {
             using TcpDevice tcp = new TcpDevice();
-            StartTests.InWorkingDirectory(() =>
+            TcpDevice.InWorkingDirectory(() =>
             {
                 MainViewModel main = new MainViewModel();
-                MainCommandServices services = Online();
-                CaseConfigurableParameters configuration = ReadConfiguration(services);
+                TcpDevice.Online(out MainCommandServices services);
+                CaseConfigurableParameters configuration = ReadConfiguration();
                 Assert.Equal(TcpDevice.Case, configuration.DeviceAddress);
 
                 // BtnSetAddress_Click with E5 in the address box.

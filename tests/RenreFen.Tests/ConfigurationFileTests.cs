@@ -20,35 +20,6 @@ namespace RenreFen.Tests
     public class ConfigurationFileTests
     {
         /// <summary>
-        /// Detection and the start-up reads as the main window does them.
-        /// </summary>
-        private static AutoDetection GoOnline(out MainCommandServices services)
-        {
-            Device device = DeviceFileTests.LoadDevice();
-            CommandGenerator.SetDevice(device);
-            services = new MainCommandServices(TcpDevice.Case);
-            AutoDetection detect = new AutoDetection(device, TcpDevice.Case, 0);
-            detect.ExecuteScannedDevice(null);
-            detect.CheckActiveMode();
-            detect.ExecuteModuleModelCommand(null);
-            Assert.Equal(UIMode.OnlineMode, detect.ActiveMode);
-
-            services.SetModuleServices(TcpDevice.Case, detect.ActiveModules);
-            services.SetCaseIsPolled(true);
-            services.SetModuleIsPolled(true);
-            services.SetModuleServicesForOutput2(TcpDevice.Case, detect.ActiveModules, detect.IsDualOutputPresent, detect.ActiveDualOutputModule);
-            services.SetModule2ndOutputIsPolled(true, detect.IsDualOutputPresent, detect.ActiveDualOutputModule);
-            services.ExecuteCaseBlockCommand();
-            services.ExecuteAdditionalCaseBlockData();
-            services.ExecuteModuleGroupCommandBlockData();
-            services.ExecuteCaseModuleGroupBlockData();
-            services.UpdateCaseStaticCommand();
-            services.UpdateAllCaseBasicConfigurationCommand();
-            services.UpdateCaseAdvanceConfigurationCommand();
-            return detect;
-        }
-
-        /// <summary>
         /// The profile as LinkConfigurationDataFileToUserControlsConfigFlags builds it.
         /// </summary>
         private static ConfigurationDataFile LinkProfile(AutoDetection detect, bool isSimulationMode)
@@ -76,7 +47,7 @@ namespace RenreFen.Tests
         public void ProfileSavedRightAfterDetection_HoldsTheUnitsModuleValues_AndLoadsAsItself()
         {
             using TcpDevice tcp = new TcpDevice();
-            AutoDetection detect = GoOnline(out MainCommandServices services);
+            AutoDetection detect = TcpDevice.Online(out MainCommandServices services);
             ConfigurationSetupFileViewModel page = new ConfigurationSetupFileViewModel() { UIMode = UIMode.OnlineMode, GeneratedConfigurationDataFile = LinkProfile(detect, false) };
             string path = NewProfilePath();
 
@@ -112,7 +83,7 @@ namespace RenreFen.Tests
             DataCom.SetDevice(DataCom.ComType.TCPIP, new TCPIPSettings() { IpAddress = "127.0.0.1", Port = device.StartTcp() });
             try
             {
-                AutoDetection detect = GoOnline(out MainCommandServices services);
+                AutoDetection detect = TcpDevice.Online(out MainCommandServices services);
                 ConfigurationDataFile file = LinkProfile(detect, false);
                 services.ExecuteReadConfigAllActiveModuleCommand();
                 file.InitializedConfigFlagSettingsBaseFromCommandService();

@@ -12,16 +12,6 @@ namespace RenreFen.Tests
     /// </summary>
     public class DashboardControlTests
     {
-        private static AutoDetection Detect(out MainCommandServices services)
-        {
-            Device device = DeviceFileTests.LoadDevice();
-            CommandGenerator.SetDevice(device);
-            services = new MainCommandServices(TcpDevice.Case);
-            AutoDetection detection = new AutoDetection(device, TcpDevice.Case, 0);
-            StartupDetectionTests.Detect(detection, services);
-            return detection;
-        }
-
         /// <summary>
         /// ExecuteDashboardMonitoring: the case block with its monitoring and control commands, then
         /// every present module output.
@@ -54,7 +44,7 @@ namespace RenreFen.Tests
             // Readings where the case reports no module (slot 3) and no output 2 (slot 1).
             tcp.Device.SetRegister(TcpDevice.Case, 0x12B0, 0x04B0);
             tcp.Device.SetRegister(TcpDevice.Case, 0x60B0, 0x04B0);
-            AutoDetection detection = Detect(out MainCommandServices services);
+            AutoDetection detection = TcpDevice.Online(out MainCommandServices services);
 
             PollDashboard(services, detection);
 
@@ -82,10 +72,10 @@ namespace RenreFen.Tests
         {
             using TcpDevice tcp = new TcpDevice();
             tcp.Device.SetRegister(TcpDevice.Case, 0x0084, 0x0081);
-            AutoDetection detection = Detect(out MainCommandServices services);
+            AutoDetection detection = TcpDevice.Online(out MainCommandServices services);
             PollDashboard(services, detection);
 
-            StartTests.InWorkingDirectory(() =>
+            TcpDevice.InWorkingDirectory(() =>
             {
                 MainViewModel main = new MainViewModel();
                 main.RefreshMainOperationControlCommand();

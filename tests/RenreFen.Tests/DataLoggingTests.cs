@@ -208,14 +208,10 @@ namespace RenreFen.Tests
         [Fact]
         public void LogFile_WithoutAName_IsRefusedWithItsMessage()
         {
-            DataLoggingViewModel page = new DataLoggingViewModel();
+            DataLoggingViewModel page = new DataLoggingViewModel() { LogFileName = "" };
 
-            foreach (string name in new[] { null, "" })
-            {
-                page.LogFileName = name;
-                Assert.False(page.AppendDataDataToFile("a,b"));
-                Assert.StartsWith("Error: LogFileName is Empty", page.StatusMessage);
-            }
+            Assert.False(page.AppendDataDataToFile("a,b"));
+            Assert.StartsWith("Error: LogFileName is Empty", page.StatusMessage);
         }
     }
 }

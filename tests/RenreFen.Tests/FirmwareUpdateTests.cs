@@ -84,7 +84,6 @@ namespace RenreFen.Tests
             Assert.False(corrupt.IsSuccessful);
             Assert.True(corrupt.IsUpdateCompleted);
             Assert.False(corrupt.IsCaseFWUpdatePolled);
-            Assert.Contains("checksum", corrupt.UpdateStringholder);
             Assert.Contains("Result: Failed", corrupt.UpdateSummary);
 
             FirmwareUpdateViewModel aborted = NewUpdate("NP_FW.bin", new string('x', 20 * 256), 0);

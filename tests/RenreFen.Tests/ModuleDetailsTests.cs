@@ -85,7 +85,7 @@ namespace RenreFen.Tests
         public void SlotFromTheDetailsMenu_ShowsItsReadingsFaultsAndInformation()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
 
             // Slot 4 from the Details menu.
             Monitor(services, 3, false);
@@ -112,7 +112,7 @@ namespace RenreFen.Tests
         public void DualOutputSlot_Output2_IsReadAndTrimmedAt0x61_AndShowsTheModulesInformation()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
             // Slot 2 from the Details menu (output 1), then the Output 2 toggle.
             Monitor(services, 1, false);
             Monitor(services, 1, true);
@@ -144,7 +144,7 @@ namespace RenreFen.Tests
         public void ModuleConfigurationChange_IsWrittenToTheModuleAndVerified()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
             ModuleConfigurableParameters configuration = Open(services, 0);
             ModuleCommandService slot1 = MainCommandServices.ModuleCommandService[0];
             Assert.Equal(95.0, configuration.PGOOD_ON);
@@ -167,7 +167,7 @@ namespace RenreFen.Tests
         {
             using TcpDevice tcp = new TcpDevice();
             tcp.Device.SetRegister(TcpDevice.Case, 0x1096, 0x0101);
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
             ModuleConfigurableParameters configuration = Open(services, 0);
 
             // The INHIBIT active high radio.
@@ -182,7 +182,7 @@ namespace RenreFen.Tests
         public void ProfileChange_SendsTheUneditedProfileRegistersAsRead()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
             ModuleConfigurableParameters configuration = Open(services, 0);
 
             // Only the Vprog min box edited: TxtVprogRescaleMin_TextChanged.
@@ -204,7 +204,7 @@ namespace RenreFen.Tests
         public void OutputTrimChange_IsWrittenAlone_AndReadBack()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
             Monitor(services, 0, false);
             ModuleBasicConfigParameters trim = new ModuleBasicConfigParameters() { SlotNumber = 1 };
             trim.BasicConfigurationChangeFlags = Flags(MainCommandServices.ModuleCommandService[0].ConfigurableCommands, 133, 134);
@@ -231,7 +231,7 @@ namespace RenreFen.Tests
         public void WriteTheModuleRefuses_IsReportedAsFailed_AndStaysMarked()
         {
             using TcpDevice tcp = new TcpDevice();
-            MainCommandServices services = CaseDetailsTests.Online();
+            TcpDevice.Online(out MainCommandServices services);
             ModuleConfigurableParameters configuration = Open(services, 3);
 
             // The stand-in refuses writes to slot 4's PGOOD off (seed.txt).

@@ -60,7 +60,7 @@ namespace RenreFen.Tests
         public void Start_SettingsFileSetToTcp_LoadsDeviceFile_DetectsTheCaseOnline()
         {
             using TcpDevice tcp = new TcpDevice();
-            StartTests.InWorkingDirectory(() =>
+            TcpDevice.InWorkingDirectory(() =>
             {
                 new MainViewModel();
                 // As the README says: the first run writes the defaults, the user points them at TCP.
@@ -88,7 +88,7 @@ namespace RenreFen.Tests
         public void DeviceSettings_TcpChosenAndSaved_ReadBackAtNextStart_AndRetargetDataCom()
         {
             using TcpDevice tcp = new TcpDevice();
-            StartTests.InWorkingDirectory(() =>
+            TcpDevice.InWorkingDirectory(() =>
             {
                 MainViewModel model = new MainViewModel();
                 LoadLikeTheWindow(model, out MainCommandServices services);
@@ -163,11 +163,7 @@ namespace RenreFen.Tests
         public void Detection_RefreshAfterTheDualOutputModuleIsTakenOut_ReportsItsSlotEmpty()
         {
             using TcpDevice tcp = new TcpDevice();
-            Device device = DeviceFileTests.LoadDevice();
-            CommandGenerator.SetDevice(device);
-            MainCommandServices services = new MainCommandServices(TcpDevice.Case);
-            AutoDetection detection = new AutoDetection(device, TcpDevice.Case, 0);
-            Detect(detection, services);
+            AutoDetection detection = TcpDevice.Online(out MainCommandServices services);
             Assert.True(detection.IsDualOutputPresent);
 
             // Slot 2's dual-output module taken out; the refresh icon runs the detection again.
@@ -184,12 +180,7 @@ namespace RenreFen.Tests
         public void Detection_RefreshWhenTheCaseNoLongerAnswers_SweepFindsNothing_EndsOffline()
         {
             using TcpDevice tcp = new TcpDevice();
-            Device device = DeviceFileTests.LoadDevice();
-            CommandGenerator.SetDevice(device);
-            MainCommandServices services = new MainCommandServices(TcpDevice.Case);
-            AutoDetection detection = new AutoDetection(device, TcpDevice.Case, 0);
-            Detect(detection, services);
-            Assert.Equal(AutoDetection.UIMode.OnlineMode, detection.ActiveMode);
+            AutoDetection detection = TcpDevice.Online(out MainCommandServices services);
 
             // The refresh icon runs the detection again; now every address answers exception 0x0B.
             tcp.Device.RemoveUnit(TcpDevice.Case);

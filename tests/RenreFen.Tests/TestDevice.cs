@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using CytaLio;
 using DeviceStandIn;
+using RenreFen.Services;
 using Xunit;
 
 // DataCom is one link for the whole process: tests take turns.
@@ -27,6 +28,50 @@ namespace RenreFen.Tests
         {
             DataCom.Close();
             Device.Dispose();
+        }
+
+        /// <summary>
+        /// The program online with the stand-in as the detection's completion leaves it: the device
+        /// file loaded, the detection at the case's address with the services of what it found
+        /// (slots 1, 2 and 4, slot 2 with a second output), then the case's start-up reads.
+        /// </summary>
+        internal static AutoDetection Online(out MainCommandServices services)
+        {
+            Device device = DeviceFileTests.LoadDevice();
+            CommandGenerator.SetDevice(device);
+            services = new MainCommandServices(Case);
+            AutoDetection detection = new AutoDetection(device, Case, 0);
+            StartupDetectionTests.Detect(detection, services);
+            Assert.Equal(AutoDetection.UIMode.OnlineMode, detection.ActiveMode);
+            ReadCase(services);
+            return detection;
+        }
+
+        /// <summary>
+        /// The case's start-up reads, also the read behind the case Refresh: every block, then the
+        /// static, configuration and advance commands.
+        /// </summary>
+        internal static void ReadCase(MainCommandServices services)
+        {
+            services.ExecuteCaseBlockCommand();
+            services.ExecuteAdditionalCaseBlockData();
+            services.ExecuteModuleGroupCommandBlockData();
+            services.ExecuteCaseModuleGroupBlockData();
+            services.UpdateCaseStaticCommand();
+            services.UpdateAllCaseBasicConfigurationCommand();
+            services.UpdateCaseAdvanceConfigurationCommand();
+        }
+
+        /// <summary>
+        /// Runs the action with a new empty folder as the working directory, where the program
+        /// keeps AppConfig.mconfig.
+        /// </summary>
+        internal static void InWorkingDirectory(Action action)
+        {
+            string before = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("renrefen").FullName);
+            try { action(); }
+            finally { Directory.SetCurrentDirectory(before); }
         }
     }
 

@@ -7,7 +7,6 @@ namespace CytaLio.ComInterface
     {
         string ErrMEssage { get; set; }
         bool IsConnected { get; set; }
-        bool IsError { get; set; }
         bool Initialized();
         void Uninitialized();
         bool SendRequest(byte[] writeArray, ref byte[] readArray, ref string errorMessage, int timeIntervalms = 10);

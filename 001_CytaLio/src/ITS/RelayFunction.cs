@@ -417,8 +417,6 @@ namespace CytaLio.ITS
         /// <returns>Returns TRUE if successfull else FALSE</returns>
         public static bool SetDeviceAddress(byte deviceAddress)
         {
-            if (settings == null)
-                return false;
             settings.DeviceAddress = deviceAddress;
             return true;
         }

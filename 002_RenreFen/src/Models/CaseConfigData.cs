@@ -126,12 +126,7 @@ namespace RenreFen.Models
         /// </summary>
         public List<string> GetUpdateSummaryReport(bool isAdvanceConfigEnable = false)
         {
-            List<string> reportString = new List<string>();
-            reportString.Add(" ");
-            reportString.Add("****************************************************************************************");
-            reportString.Add("CASE CONFIGURATION SETTINGS");
-            reportString.Add($"CASE MODEL: {this.CaseModel}");
-            reportString.Add("****************************************************************************************");
+            List<string> reportString = GetReportHeader();
             List<string> basicReport = BasicConfigurationChangeFlag.GetSelectedEventLogDetails(BasicConfigurationChangeFlags);
             List<string> advanceReport = isAdvanceConfigEnable ? BasicConfigurationChangeFlag.GetSelectedEventLogDetails(AdvanceConfigurationChangeFlags) : new List<string>();
             reportString.Add(" ");
@@ -156,18 +151,27 @@ namespace RenreFen.Models
         /// </summary>
         public List<string> GetSummaryConfiguration()
         {
-            List<string> reportString = new List<string>();
-            reportString.Add(" ");
-            reportString.Add("****************************************************************************************");
-            reportString.Add("CASE CONFIGURATION SETTINGS");
-            reportString.Add($"CASE MODEL: {this.CaseModel}");
-            reportString.Add("****************************************************************************************");
+            List<string> reportString = GetReportHeader();
             reportString.Add(" ");
             reportString.Add("CASE BASIC CONFIGURATION");
             AddSummaryConfiguration(reportString, BasicConfigurationChangeFlags);
             reportString.Add(" ");
             reportString.Add("CASE ADVANCE CONFIGURATION");
             AddSummaryConfiguration(reportString, AdvanceConfigurationChangeFlags);
+            return reportString;
+        }
+
+        /// <summary>
+        /// The case header that both reports start with.
+        /// </summary>
+        private List<string> GetReportHeader()
+        {
+            List<string> reportString = new List<string>();
+            reportString.Add(" ");
+            reportString.Add("****************************************************************************************");
+            reportString.Add("CASE CONFIGURATION SETTINGS");
+            reportString.Add($"CASE MODEL: {this.CaseModel}");
+            reportString.Add("****************************************************************************************");
             return reportString;
         }
 

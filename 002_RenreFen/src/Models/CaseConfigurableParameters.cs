@@ -85,8 +85,6 @@ namespace RenreFen.Models
         public bool DeviceAddressEventUpdateSuccessful { get; set; }
         public bool DeviceBaudRateEventUpdateSuccessful { get; set; }
 
-        // The visibilities are stored as int so that the model can be built and used where WPF
-        // does not run; only reading or setting them needs the WPF type.
         private int m_GlobalEnableSetToVisible = (int)Visibility.Hidden;
         private int m_GroupCommandVisible = (int)Visibility.Visible;
         private int m_OneFaultShutdownVisible = (int)Visibility.Hidden;

@@ -84,8 +84,6 @@ namespace RenreFen.Models
             get => OutputControlMode == ControlMode.Analog && !IsVoltageSourceMode();
         }
 
-        // The visibilities are stored as int so that the model can be built and used where WPF
-        // does not run; only reading or setting them needs the WPF type.
         private int m_VrefIrefPanelVisibility = (int)Visibility.Visible;
         private int m_OutputFaultMultiplierPanelVisivility = (int)Visibility.Hidden;
 

@@ -3,7 +3,6 @@ using RenreFen.Services;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Linq;
 using System.Text;
 
 namespace RenreFen.ViewModels
@@ -81,15 +80,11 @@ namespace RenreFen.ViewModels
         }
 
         /// <summary>
-        /// Shows the records of one category (CASE, MODULEn, MODULEn_SLAVE), or all of them for
-        /// null.
+        /// Shows every record.
         /// </summary>
         public void UpdateDisplayForBlackbox(string groupCategory)
         {
-            if (groupCategory == null)
-                BlackBoxParameters = m_Records;
-            else
-                BlackBoxParameters = m_Records.Where(record => record.Category == groupCategory).ToList();
+            BlackBoxParameters = m_Records;
         }
 
         /// <summary>
@@ -108,8 +103,8 @@ namespace RenreFen.ViewModels
                 if (lines[i].Trim() == "")
                     continue;
 
-                List<string> fields = SplitCSVLine(lines[i]);
-                if (fields.Count != 4)
+                string[] fields = lines[i].Split(',');
+                if (fields.Length != 4)
                     return false;
 
                 records.Add(new BlackBoxRecord { Category = fields[0], Register = fields[1], Name = fields[2], Value = fields[3] });
@@ -126,7 +121,7 @@ namespace RenreFen.ViewModels
             csv.AppendLine(CSVHeader);
             foreach (BlackBoxRecord record in m_Records)
             {
-                csv.AppendLine(string.Join(",", new[] { record.Category, record.Register, record.Name, record.Value }.Select(QuoteCSVField)));
+                csv.AppendLine(string.Join(",", record.Category, record.Register, record.Name, record.Value));
             }
             File.WriteAllText(fileName, csv.ToString());
         }
@@ -148,49 +143,6 @@ namespace RenreFen.ViewModels
                 }
             }
             m_Records = records;
-        }
-
-        private static string QuoteCSVField(string field)
-        {
-            if (field == null)
-                return "";
-            if (field.Contains(",") || field.Contains("\""))
-                return "\"" + field.Replace("\"", "\"\"") + "\"";
-            return field;
-        }
-
-        private static List<string> SplitCSVLine(string line)
-        {
-            List<string> fields = new List<string>();
-            StringBuilder field = new StringBuilder();
-            bool isQuoted = false;
-            for (int i = 0; i < line.Length; i++)
-            {
-                char c = line[i];
-                if (isQuoted)
-                {
-                    if (c == '"' && i + 1 < line.Length && line[i + 1] == '"')
-                    {
-                        field.Append('"');
-                        i++;
-                    }
-                    else if (c == '"')
-                        isQuoted = false;
-                    else
-                        field.Append(c);
-                }
-                else if (c == '"')
-                    isQuoted = true;
-                else if (c == ',')
-                {
-                    fields.Add(field.ToString());
-                    field.Clear();
-                }
-                else
-                    field.Append(c);
-            }
-            fields.Add(field.ToString());
-            return fields;
         }
     }
 }

@@ -53,8 +53,6 @@ namespace RenreFen.ViewModels
         private DataTable m_DataLogTable = new DataTable();
         private int m_PollingDelay = 50;
         private int m_ActiveIndex = 0;
-        // Stored as int so that the view model can be built where WPF does not run; only
-        // reading or setting Visible needs the WPF type.
         private int m_Visible = (int)Visibility.Hidden;
         private List<string> m_ModbusCommandList = new List<string>();
         private bool m_IsSearchActive = false;
