@@ -101,10 +101,10 @@ namespace RenreFen.Tests
             tcp.Device.Dispose();
             short[] response = new short[8];
 
-            Assert.False(modbus.Func03_ReadHoldingRegisters(TcpDevice.Case, 0x0002, 1, ref data));
+            Assert.False(modbus.Func16_WriteMultipleRegister(TcpDevice.Case, 0x2100, 2, new ushort[] { 0x0102, 0x0304 }, ref response));
             Assert.True(DataCom.isError);
             Assert.False(string.IsNullOrEmpty(DataCom.ErrorMsg));
-            Assert.False(modbus.Func16_WriteMultipleRegister(TcpDevice.Case, 0x2100, 2, new ushort[] { 0x0102, 0x0304 }, ref response));
+            Assert.False(modbus.Func03_ReadHoldingRegisters(TcpDevice.Case, 0x0002, 1, ref data));
             Assert.False(DataCom.IsConnected);
         }
 

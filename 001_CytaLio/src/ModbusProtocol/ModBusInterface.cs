@@ -997,8 +997,8 @@ namespace CytaLio.ModbusProtocol
                 //Evaluate message
                 if (!this.IsErrorFound(response[1]))
                 {
-                    // Only RS485 replies are validated. On other link types any reply whose second
-                    // byte lacks bit 7 counts as success.
+                    // Only RS485 replies carry a CRC. On other link types a reply whose second byte
+                    // lacks bit 7 counts as success unless DataCom flagged an error.
                     if (DataCom.DeviceComType == DataCom.ComType.RS485)
                     {
                         if (this.CheckResponse(response))
@@ -1016,7 +1016,7 @@ namespace CytaLio.ModbusProtocol
                         }
                     }
                     else
-                        return true;
+                        return this.CheckResponse(response);
                 }
                 else
                 {
@@ -1084,8 +1084,8 @@ namespace CytaLio.ModbusProtocol
                 //Evaluate message
                 if (!this.IsErrorFound(response[1]))
                 {
-                    // On a link type other than RS485 the reply is not examined further and the
-                    // write is reported successful.
+                    // On a link type other than RS485 the reply is not examined further; the write
+                    // fails only when DataCom flagged an error.
                     if (DataCom.DeviceComType == DataCom.ComType.RS485)
                     {
                         if (this.CheckResponse(response))
@@ -1129,7 +1129,7 @@ namespace CytaLio.ModbusProtocol
                         }                        
                     }
                     else
-                        return true;
+                        return this.CheckResponse(response);
                 }
                 else
                 {
