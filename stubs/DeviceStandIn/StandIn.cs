@@ -329,7 +329,7 @@ public sealed class StandIn : IDisposable
                     frame[0] = header[0]; frame[1] = header[1];
                     Put(frame, 4, (ushort)reply.Length);
                     reply.CopyTo(frame, 6);
-                    client.Send(frame);   // the whole reply in one send: the client does one Receive
+                    client.Send(frame);   // the whole reply in one send
                 });
             }
         }

@@ -66,7 +66,8 @@ namespace CytaLio.ComInterface
             try
             {
                 // A fresh SerialPort replaces the field on every call; the instance it held before
-                // is not closed here.
+                // is closed first.
+                if (serialPort.IsOpen) serialPort.Close();
                 serialPort = new SerialPort();
                 if (PortSettings != null)
                 {
@@ -166,9 +167,13 @@ namespace CytaLio.ComInterface
             try
             {
                // SerialPort.Read returns once at least one byte is available and may deliver fewer
-               // than response.Length bytes; entries it does not reach keep their previous
-               // contents.
-               int nbr = serialPort.Read(response, 0, response.Length);
+               // than response.Length bytes: it is called again until the whole reply has come. A
+               // ReadTimeout without a byte fails the read.
+               int nbr = 0;
+               while (nbr < response.Length)
+               {
+                   nbr += serialPort.Read(response, nbr, response.Length - nbr);
+               }
                 Console.WriteLine("Error Number: " + nbr);
             }
             catch (Exception Ex)
@@ -236,6 +241,8 @@ namespace CytaLio.ComInterface
 
             int _nbrWritten = 0;
             bool status = true;
+            // The field is cleared first, so it tells of this request alone.
+            errMEssage = string.Empty;
             try
             {
                 if (IsConnected)
@@ -289,6 +296,8 @@ namespace CytaLio.ComInterface
 
             int _nbrWritten = 0;
             bool status = true;
+            // The field is cleared first, so it tells of this request alone.
+            errMEssage = string.Empty;
             try
             {
                 if (IsConnected)
@@ -374,8 +383,9 @@ namespace CytaLio.ComInterface
             Array.Sort(AllPorts);
             bool bStatus = false;
 
-            // serialPort is replaced before the search, whether or not a match is found, so a port
-            // opened earlier is no longer referenced.
+            // serialPort is replaced before the search, whether or not a match is found; a port
+            // opened earlier is closed first.
+            if (serialPort.IsOpen) serialPort.Close();
             serialPort = new SerialPort();
 
             try
@@ -409,6 +419,7 @@ namespace CytaLio.ComInterface
             catch (Exception Ex)
             {
                 ErMsg = string.Format("Problem Finding Serial Port Device.\\t\\r Error Code: {0}", Ex.Message);
+                return false;
             }
 
             if (bStatus == false)

@@ -90,10 +90,13 @@ namespace CytaLio.ComInterface
 
                 if (!modbusTCPDevice.Connected)
                 {
-                    // A socket that is bound but not connected is replaced by a fresh one rather
-                    // than reconnected.
+                    // A socket that is bound but not connected is closed and replaced by a fresh one
+                    // rather than reconnected.
                     if(modbusTCPDevice.IsBound)
+                    {
+                        modbusTCPDevice.Close();
                         modbusTCPDevice = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    }
 
                     if (Settings != null)
                     {
@@ -156,7 +159,7 @@ namespace CytaLio.ComInterface
 
                     if (modbusTCPDevice != null)
                     {
-                        modbusTCPDevice.Send(tcpIPRequest.ToArray());
+                        nbrWritten = modbusTCPDevice.Send(tcpIPRequest.ToArray());
                     }
                     else
                     {
@@ -198,12 +201,26 @@ namespace CytaLio.ComInterface
             {
                 if (modbusTCPDevice != null)
                 {
-                    int received = modbusTCPDevice.Receive(tcpIPResponse);
+                    // The reply may come in several segments: receive until the count of bytes the
+                    // header's length field gives has come (a short exception reply ends there).
+                    int received = 0;
+                    int expected = tcpIPResponse.Length;
+                    do
+                    {
+                        int count = modbusTCPDevice.Receive(tcpIPResponse, received, tcpIPResponse.Length - received, SocketFlags.None);
+                        if (count == 0)
+                            break;
+                        received += count;
+                        if (received >= 6)
+                            expected = Math.Min(tcpIPResponse.Length, 6 + ((tcpIPResponse[4] << 8) | tcpIPResponse[5]));
+                    }
+                    while (received < expected);
+
                     if (tcpIPResponse != null)
                     {
-                        // A reply shorter than the Modbus TCP header is an error: a peer that
-                        // closed the connection gives 0 bytes.
-                        if (received > 6)
+                        // A reply shorter than the Modbus TCP header or than its length field is an
+                        // error: a peer that closed the connection gives 0 bytes.
+                        if (received > 6 && received >= expected)
                         {
                             List<byte> responseData = new List<byte>();
                             // Drops the six header bytes and replaces response with a new array of
@@ -253,6 +270,8 @@ namespace CytaLio.ComInterface
 
             int _nbrWritten = 0;
             bool status = true;
+            // The field is cleared first, so it tells of this request alone.
+            errMEssage = string.Empty;
             try
             {
                 if (IsConnected)
@@ -281,8 +300,7 @@ namespace CytaLio.ComInterface
                     IsError = true;
                     errMEssage = "TCP Device Port Not Connected.";
                 }
-                // errorMessage is always overwritten with the errMEssage field on exit, including
-                // after success, so it carries whatever that field last held.
+                // errorMessage is overwritten with the errMEssage field on exit, empty after success.
                 errorMessage = errMEssage;
             }
             catch (Exception ex)

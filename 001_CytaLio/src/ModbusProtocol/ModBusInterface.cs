@@ -1357,10 +1357,9 @@ namespace CytaLio.ModbusProtocol
                 Console.WriteLine("Func03_ReadHoldingRegisters Return Byte Count: " + responseValues.Length);
                 if (responseValues != null)
                 {
-                    // Only replies of more than 6 data bytes, at least four registers, are
-                    // decoded; shorter ones and failed reads return an empty array. A trailing odd
-                    // byte is dropped.
-                    if (responseValues.Length > 6)
+                    // Every reply of at least one register is decoded; failed reads return an
+                    // empty array. A trailing odd byte is dropped.
+                    if (responseValues.Length > 1)
                     {
                         for (int i = 0; i + 1 < responseValues.Length; i += 2)
                         {
@@ -1391,7 +1390,9 @@ namespace CytaLio.ModbusProtocol
                 {
                     if (responseValues != null)
                     {
-                        if (responseValues.Length > 6)
+                        // A record of one register gives 5 bytes: data length, record length,
+                        // reference type and one word.
+                        if (responseValues.Length > 4)
                         {
                             // responseValues[1] is the record's length byte, which counts the
                             // reference type plus the data bytes. Data therefore sits at indices 3
