@@ -420,7 +420,7 @@ namespace RenreFen
                             mainCommandServices.UpdateCaseAdvanceConfigurationCommand();
 
                             CaseDetailViewUserControl.RefreshCaseConfigurableParameters(true);
-                            MainCommandServices.CaseCommandService.IsConfigDataUpdated = false;
+                            MainCommandServices.CaseCommandService.IsConfigDataUpdated = true;
                         }
 
                         if (autodetect.ModuleDetected > 0)
@@ -2548,10 +2548,13 @@ namespace RenreFen
                             mainCommandServices.IsAbort = isAbort = false;
                             if (!autoDetectBackgroundWorker.IsBusy)
                             {
-                                // Static info is reset so a reconnect rereads it, in case a
-                                // different unit is now attached.
+                                // Static info and configuration are reset so a reconnect rereads
+                                // them, in case a different unit is now attached.
                                 if (MainCommandServices.CaseCommandService != null)
+                                {
                                     MainCommandServices.CaseCommandService.IsStaticInfoUpdated = false;
+                                    MainCommandServices.CaseCommandService.IsConfigDataUpdated = false;
+                                }
 
                                 // View events are kept internal while detection fills the views.
                                 ModuleDetailViewUserControl.IsEventInternal = true;

@@ -14,12 +14,8 @@ namespace RenreFen
         public static readonly DependencyProperty ImageSourceProperty =
             DependencyProperty.Register("ImageSource", typeof(ImageSource), typeof(NavButton), new PropertyMetadata(null));
 
-        /// <summary>
-        /// The property is registered under the name "Uri" while the CLR wrapper is NavUri.
-        /// Bindings and styles must therefore use "Uri".
-        /// </summary>
         public static readonly DependencyProperty NavUriProperty =
-            DependencyProperty.Register("Uri", typeof(Uri), typeof(NavButton), new PropertyMetadata(null));
+            DependencyProperty.Register("NavUri", typeof(Uri), typeof(NavButton), new PropertyMetadata(null));
 
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(NavButton), new PropertyMetadata(null));

@@ -63,10 +63,7 @@ namespace RenreFen.Tests
                     rows.Add(service.DataLogString);
                     page.AppendDataDataToFile(string.Join(",", service.DataLogString));
                     if (service.IsSingleExecutionCommand || viewIsAbort)
-                    {
                         service.IsPolled = false;
-                        page.IsHeaderChangeDetected = false;
-                    }
                     service.IsSingleExecutionComplete = false;
                 }
                 if (rows.Count == stopAfterPass)
@@ -84,6 +81,7 @@ namespace RenreFen.Tests
             page.CreateHeaderForMultipleRegister();
             if (page.IsHeaderChangeDetected && page.EnableDataLogToFile)
                 page.SaveHeaderToLogCSVFile();
+            page.IsHeaderChangeDetected = false;
             SequenceCommandServices service = MainCommandServices.MainCommandSequenceService;
             service.IsAbort = false;
             service.IsSingleExecutionComplete = false;

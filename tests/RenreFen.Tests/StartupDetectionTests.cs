@@ -160,6 +160,24 @@ namespace RenreFen.Tests
         }
 
         [Fact]
+        public void Detection_TenSlotCase_GivesEachSlotItsOwnState()
+        {
+            AutoDetection detection = new AutoDetection(DeviceFileTests.LoadDevice(), TcpDevice.Case, 0);
+            detection.Model = "83-110-0001W";
+            // Modules in slots 1 and 12: the second row of five is at indexes 8-12.
+            detection.ModuleDetected = 0x0801;
+
+            DeviceConfiguration.ModuleState[] states = detection.ActiveModuleStates;
+
+            Assert.Equal(DeviceConfiguration.ModuleState.Active, states[0]);
+            Assert.Equal(DeviceConfiguration.ModuleState.EmptySlot, states[1]);
+            Assert.Equal(DeviceConfiguration.ModuleState.Unused, states[5]);
+            Assert.Equal(DeviceConfiguration.ModuleState.EmptySlot, states[8]);
+            Assert.Equal(DeviceConfiguration.ModuleState.Active, states[11]);
+            Assert.Equal(DeviceConfiguration.ModuleState.Unused, states[13]);
+        }
+
+        [Fact]
         public void Detection_RefreshAfterTheDualOutputModuleIsTakenOut_ReportsItsSlotEmpty()
         {
             using TcpDevice tcp = new TcpDevice();

@@ -160,7 +160,7 @@ namespace RenreFen.Components
             }
         }
         /// <summary>
-        /// Returns the ID of the first entry whose part number matches exactly, or 1 when nothing
+        /// Returns the ID of the first entry whose part number matches exactly, or -1 (no selection, the model text kept) when nothing
         /// matches; a null part number throws.
         /// </summary>
         int GetModelIndex(string modelPartnumber)
@@ -175,7 +175,7 @@ namespace RenreFen.Components
                     modelIndex = matchedModel.ID;
                 }
                 else
-                  modelIndex = 1;    
+                  modelIndex = -1;    
             }
             catch (Exception ex)
             {

@@ -199,7 +199,7 @@ namespace RenreFen.Components
             }
             catch (Exception ex)
             {
-                isError = false;
+                isError = true;
                 ErrorMessage = ex.Message;
             }
         }

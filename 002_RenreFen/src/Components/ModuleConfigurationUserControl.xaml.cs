@@ -132,9 +132,9 @@ namespace RenreFen.Components
         {
             try
             {
-                // The caption offers the opposite action: when the argument is true the text reads
-                // "Show".
-                if (IsAdvanceConfigVisible)
+                // The caption offers the action the click takes: "Show" while the panel is hidden,
+                // "Hide" while it is shown.
+                if (!IsAdvanceConfigVisible)
                 {
                     imgShowAdvanceConfig.Source = new BitmapImage(new Uri("/ImageIcon/arrow-down-32x32.png", UriKind.Relative));
                     txtShowAdvanceConfiCaption.Text = "Show Advance Configuration Details";

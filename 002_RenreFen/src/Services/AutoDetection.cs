@@ -777,8 +777,8 @@ namespace RenreFen.Services
 						}
 						else//Adjust the active modules
 						{
-							// For indexes 5-9 the bit is read from slot i + 3 (slots 8-12), while
-							// Active is written at i but EmptySlot at i + 3.
+							// For indexes 5-9 the bit is read from and the state written to slot
+							// i + 3 (slots 8-12).
 							int offset = 0;
 							if (i >= 5)
                             {
@@ -786,7 +786,7 @@ namespace RenreFen.Services
 							}
 
 							if (ActiveModules[i + offset])
-								states[i] = ModuleState.Active;
+								states[i + offset] = ModuleState.Active;
 							else
 								states[i + offset] = ModuleState.EmptySlot;
 						}

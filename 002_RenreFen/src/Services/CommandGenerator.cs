@@ -373,9 +373,9 @@ public static class CommandGenerator
 				{
 						foreach (Command command in ModuleBaseCommands)
 						{
-								// The register bound of 255 is compared against the full register,
-								// so any base command at 0x1000 or above is excluded here.
-								if (command != null && command.Register <= 255 && command.Enabled && (command.Transaction == Command.Transactions.SingleRead || command.Transaction == Command.Transactions.SingleWrite))
+								// The bound of 255 is the offset into the MODULE1 base range
+								// (0x1000-0x10FF), as the case's is into 0x0000-0x00FF.
+								if (command != null && command.Register <= 0x1000 + 255 && command.Enabled && (command.Transaction == Command.Transactions.SingleRead || command.Transaction == Command.Transactions.SingleWrite))
 								{
 										sequenceList.Add(XMLSerializer.CreateObjectDeepCopy<Command>(command));
 								}

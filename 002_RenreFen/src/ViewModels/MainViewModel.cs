@@ -180,9 +180,9 @@ namespace RenreFen.ViewModels
             }
             catch (Exception Ex)
             {
-                // If the load threw before the assignment, the constructed defaults are still in
-                // place and this branch does not run. The finally block below then keeps those
-                // defaults.
+                // The initializer's empty settings are dropped, so the defaults below are built
+                // when the load threw.
+                _MainAppSetting = null;
                 if (_MainAppSetting == null)
                 {
                     _MainAppSetting = new AppSettings();

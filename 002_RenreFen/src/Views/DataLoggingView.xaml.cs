@@ -54,8 +54,7 @@ namespace RenreFen.Views
 
         /// <summary>
         /// Running state of this view. Setting it turns the editing and start buttons off and the
-        /// stop button on, and shows the progress bar. Clearing it also resets the header-change
-        /// flag, so the next run reuses the table unless the list is edited again.
+        /// stop button on, and shows the progress bar.
         /// </summary>
         public bool Ispolled
         {
@@ -65,8 +64,6 @@ namespace RenreFen.Views
                 m_Ispolled = value;
                 EnableSequenceFunctionButtons(!m_Ispolled);
                 EnableProgressDisplay(m_Ispolled);
-                if (m_Ispolled == false)
-                    dataLoggingViewModel.IsHeaderChangeDetected = false;
             }
         }
 
@@ -146,6 +143,9 @@ namespace RenreFen.Views
                                 dataLoggingViewModel.SaveHeaderToLogCSVFile();
                             }
                         }
+                        // The table now matches the header: the next run reuses it unless the
+                        // list is edited again, also while this run goes on.
+                        dataLoggingViewModel.IsHeaderChangeDetected = false;
                     }
                     
                 }

@@ -393,6 +393,11 @@ namespace RenreFen.Views
 
         private void TabControl_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            // A selection made in a list or combo box inside a tab bubbles up here: only the tab
+            // control's own change is a tab change.
+            if (e.OriginalSource != this.mainTabControl)
+                return;
+
             // The stored value is "Case " followed by the tab header, for example "Case
             // Configuration". This runs before subscribers are notified, so they can read the new
             // value.

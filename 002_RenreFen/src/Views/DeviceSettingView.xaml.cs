@@ -20,10 +20,9 @@ namespace RenreFen.Views {
         public delegate void DeviceSettingSavedHandeler(object sender, EventArgs e);
         public event DeviceSettingSavedHandeler DeviceSettingSaved;
         /// <summary>
-        /// Static, so every instance's constructor replaces the worker shared by all instances;
-        /// Dispose unhooks handlers from whichever worker was created last.
+        /// Each view has its own worker; Dispose unhooks this view's handlers from it.
         /// </summary>
-        private static BackgroundWorker deviceBackgroundWorker;
+        private BackgroundWorker deviceBackgroundWorker;
         protected virtual void OnDeviceSettingSaved(object sender, EventArgs e) {
             DeviceSettingSaved?.Invoke(sender, e);
         }
@@ -334,8 +333,8 @@ namespace RenreFen.Views {
         }
 
         /// <summary>
-        /// Runs on a worker thread, yet its catch writes to a WPF TextBlock, which is only
-        /// accessible from the UI thread that created it.
+        /// Runs on a worker thread: its catch shows the error through the UI thread that created
+        /// the TextBlock.
         /// </summary>
         void deviceBackgroundWorker_DoWork(object sender, DoWorkEventArgs e) {
             try {
@@ -345,7 +344,7 @@ namespace RenreFen.Views {
                 }
             }
             catch (Exception ex) {
-                txtstatusDisplay.Text = "Error -> " + ex.Message;
+                Dispatcher.Invoke(() => txtstatusDisplay.Text = "Error -> " + ex.Message);
             }
         }
         void deviceBackgroundWorker_ProgressChanged(object send, ProgressChangedEventArgs e) {

@@ -27,10 +27,9 @@ namespace RenreFen.Views
         }
 
         /// <summary>
-        /// Static and shared by every instance. Each constructor replaces it, so only the most
-        /// recently built view owns the live worker.
+        /// Each view has its own worker, made by its constructor.
         /// </summary>
-        static BackgroundWorker fwBackgroundWorker = new BackgroundWorker();
+        BackgroundWorker fwBackgroundWorker = new BackgroundWorker();
 
         private FirmwareUpdateViewModel firmwareUpdateViewModel;
         public FirmwareUpdateView()

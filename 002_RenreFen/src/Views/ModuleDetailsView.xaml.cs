@@ -163,7 +163,7 @@ namespace RenreFen.Views {
                     this.moduleDetailsViewModel.ModuleConfigurableParameters.IsModuleMemberOfGroup = value;
                 }
                 if (this.moduleDetailsViewModel.BasicOutputTrimConfigParameters != null) {
-                    this.moduleDetailsViewModel.BasicOutputTrimConfigParameters.IsModuleMemberOfGroup = this.moduleDetailsViewModel.ModuleConfigurableParameters.IsModuleMemberOfGroup;
+                    this.moduleDetailsViewModel.BasicOutputTrimConfigParameters.IsModuleMemberOfGroup = value;
                 }
             }
         }
@@ -296,9 +296,9 @@ namespace RenreFen.Views {
 		{
 			if (MainCommandServices.ModuleCommandService != null)
 			{
-				// The service list is indexed by ActiveModule, which is 0 when there is no view
-				// model, so slot 0 is queried in that case.
-				var command = MainCommandServices.ModuleCommandService[ActiveModule];
+				// The service list of the output shown is indexed by ActiveModule, which is 0 when
+				// there is no view model, so slot 0 is queried in that case.
+				var command = MainCommandServices.GetModuleService(ActiveModule, this.IsSecondOutputActive);
 				if (command != null)
 				{
 					return command.IsConfigDataUpdated;
@@ -757,6 +757,10 @@ namespace RenreFen.Views {
         #region TabCOntrol
 
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            // A selection made in a list or combo box inside a tab bubbles up here: only the tab
+            // control's own change is a tab change.
+            if (e.OriginalSource != this.mainTabControl)
+                return;
             // The tab title uses a 1-based module number. For example, slot 0 is shown as "Module
             // 1 Details".
             this.ActiveModuleDetailTab = $"Module {this.moduleDetailsViewModel.ActiveCaseSlot + 1} Details";
