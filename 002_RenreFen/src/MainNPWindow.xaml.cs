@@ -731,10 +731,12 @@ namespace RenreFen
             }
             catch (Exception ex)
             {
+                // This runs on the worker thread: the window's controls are changed through its
+                // dispatcher.
                 Console.WriteLine("Error: " + ex.Message);
-                SetRefreshButtonImage(false, false);
+                Dispatcher.Invoke(() => SetRefreshButtonImage(false, false));
                 mainBackgroundWorker.CancelAsync();
-                DebuggerViewUserControl.UpdateSerialOutput("Main Background Worker Error: " + ex.Message);
+                Dispatcher.Invoke(() => DebuggerViewUserControl.UpdateSerialOutput("Main Background Worker Error: " + ex.Message));
             }
         }
 

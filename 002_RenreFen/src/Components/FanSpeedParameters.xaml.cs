@@ -145,7 +145,7 @@ namespace RenreFen.Components
             }
             catch (Exception ex)
             {
-                isError = false;
+                isError = true;
                 ErrorMessage = ex.Message;
             }
         }

@@ -158,14 +158,14 @@ namespace RenreFen.Services
                         }
 					}
 
-					// Not cleared when a read throws, because the catch below leaves this flag
-					// set.
+					// Also cleared by the catch below when a read throws.
 					isScanAddressDevicePolled = false;
 				}
 			}
 			catch(Exception ex)
 			{
 				isError = true;
+				isScanAddressDevicePolled = false;
 				ErrorMessage = ex.Message;
 			}
 			

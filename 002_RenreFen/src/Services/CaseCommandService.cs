@@ -367,7 +367,7 @@ namespace RenreFen.Services
                     int cmdLength = ConfigurableCommands.Count(); //calculate base on 100
                     int rItems = 0;
                     int percentComplete = 0;
-                    double basePercentCountValue = 100d / cmdLength;
+                    double basePercentCountValue = (double)percentReference / cmdLength;
 
                     foreach (var item in ConfigurableCommands)
                     {
@@ -438,7 +438,7 @@ namespace RenreFen.Services
                     int cmdLength = ConfigurableCommands.Count(); //calculate base on 100
                     int rItems = 0;
                     int percentComplete = 0;
-                    double basePercentCountValue = 100d / cmdLength;
+                    double basePercentCountValue = (double)percentReference / cmdLength;
                     //optimized the list base on the command
                     foreach (var item in ConfigurableCommands)
                     {
@@ -1288,6 +1288,8 @@ namespace RenreFen.Services
                                 {
                                     errorReadMsg = modBus.modbusStatus;
                                 }
+                                // The caller gets the reason the read failed.
+                                ErrorMessage = errorReadMsg;
                             }
                             else
                             {
@@ -1312,6 +1314,7 @@ namespace RenreFen.Services
                         }
                         catch (Exception ex)
                         {
+                            DataCom.Close();
                             throw (ex);
                         }
 
@@ -1402,6 +1405,8 @@ namespace RenreFen.Services
                                 {
                                     errorReadMsg = modBus.modbusStatus;
                                 }
+                                // The caller gets the reason the read failed.
+                                ErrorMessage = errorReadMsg;
                             }
                             else
                             {
@@ -1425,6 +1430,7 @@ namespace RenreFen.Services
                         }
                         catch (Exception ex)
                         {
+                            DataCom.Close();
                             throw (ex);
                         }
 
@@ -1540,6 +1546,8 @@ namespace RenreFen.Services
                                 {
                                     errorReadMsg = modBus.modbusStatus;
                                 }
+                                // The caller gets the reason the read failed.
+                                ErrorMessage = errorReadMsg;
                             }
                             else
                             {
@@ -1563,10 +1571,16 @@ namespace RenreFen.Services
                         }
                         catch (Exception ex)
                         {
+                            DataCom.Close();
                             throw (ex);
                         }
 
                         DataCom.Close();
+                    }
+                    else
+                    {
+                        IsError = true;
+                        ErrorMessage = DataCom.ErrorMsg;
                     }
 
                 }
@@ -1666,6 +1680,8 @@ namespace RenreFen.Services
                                 {
                                     errorReadMsg = modBus.modbusStatus;
                                 }
+                                // The caller gets the reason the read failed.
+                                ErrorMessage = errorReadMsg;
                             }
                             else
                             {
@@ -1689,10 +1705,16 @@ namespace RenreFen.Services
                         }
                         catch (Exception ex)
                         {
+                            DataCom.Close();
                             throw (ex);
                         }
 
                         DataCom.Close();
+                    }
+                    else
+                    {
+                        IsError = true;
+                        ErrorMessage = DataCom.ErrorMsg;
                     }
 
                 }
@@ -1792,6 +1814,8 @@ namespace RenreFen.Services
                                 {
                                     errorReadMsg = modBus.modbusStatus;
                                 }
+                                // The caller gets the reason the read failed.
+                                ErrorMessage = errorReadMsg;
                             }
                             else
                             {
@@ -1815,10 +1839,16 @@ namespace RenreFen.Services
                         }
                         catch (Exception ex)
                         {
+                            DataCom.Close();
                             throw (ex);
                         }
 
                         DataCom.Close();
+                    }
+                    else
+                    {
+                        IsError = true;
+                        ErrorMessage = DataCom.ErrorMsg;
                     }
 
                 }
@@ -1917,6 +1947,8 @@ namespace RenreFen.Services
                                 {
                                     errorReadMsg = modBus.modbusStatus;
                                 }
+                                // The caller gets the reason the read failed.
+                                ErrorMessage = errorReadMsg;
                             }
                             else
                             {
@@ -1940,10 +1972,16 @@ namespace RenreFen.Services
                         }
                         catch (Exception ex)
                         {
+                            DataCom.Close();
                             throw (ex);
                         }
 
                         DataCom.Close();
+                    }
+                    else
+                    {
+                        IsError = true;
+                        ErrorMessage = DataCom.ErrorMsg;
                     }
 
                 }
@@ -2007,6 +2045,7 @@ namespace RenreFen.Services
             }
             catch (Exception ex)
             {
+                IsError = true;
                 ErrorMessage = ex.Message;
             }
         }
@@ -2039,6 +2078,7 @@ namespace RenreFen.Services
             }
             catch (Exception ex)
             {
+                IsError = true;
                 ErrorMessage = ex.Message;
             }
         }

@@ -58,7 +58,7 @@ namespace RenreFen.ViewModels
         private bool m_IsSearchActive = false;
         private string m_SeachCommandString = "";
         private bool m_EnableDataLogToFile = false;
-        private string m_LogFileName = "DataLog.xlsm";
+        private string m_LogFileName = "DataLog.csv";
         private string m_SequenceFileName = "Untitiled_RegisterSequenceList.mseq";
         private string m_StatusMessage = "";
 
@@ -362,7 +362,8 @@ namespace RenreFen.ViewModels
 
         /// <summary>
         /// Deletes any existing log file and starts a new one with the header line. Returns false
-        /// only when DataLogHeader is null. An empty header returns true without touching the file.
+        /// when DataLogHeader is null or the header line is not written. An empty header returns
+        /// true without touching the file.
         /// </summary>
         public bool SaveHeaderToLogCSVFile()
         {
@@ -380,7 +381,7 @@ namespace RenreFen.ViewModels
                         File.Delete(fileFullPath); //Clear Existing Log File
 
                     //Append Data to File
-                    AppendDataDataToFile(HeaderToAppend);
+                    retVal = AppendDataDataToFile(HeaderToAppend);
                 }
             }
             else

@@ -183,6 +183,7 @@ namespace RenreFen.ViewModels
                 // The initializer's empty settings are dropped, so the defaults below are built
                 // when the load threw.
                 _MainAppSetting = null;
+                IsError = true;
                 if (_MainAppSetting == null)
                 {
                     _MainAppSetting = new AppSettings();
@@ -292,8 +293,8 @@ namespace RenreFen.ViewModels
 
         #region public Method
         /// <summary>
-        /// Returns true only when the file opens and yields a Device. On an exception CloseDb is
-        /// skipped and the error is recorded in ErrorMessage.
+        /// Returns true only when the file opens and yields a Device. On an exception the file is
+        /// closed and the error is recorded in ErrorMessage.
         /// </summary>
         private bool LoadSelectedDevice(string configFilePath )
         {
@@ -314,6 +315,7 @@ namespace RenreFen.ViewModels
             }
             catch (Exception ex)
             {
+                XDbBase.CloseDb();
                 IsError = true;
                 ErrorMessage = ex.Message;
             }
@@ -336,13 +338,14 @@ namespace RenreFen.ViewModels
 
             catch (Exception ex)
             {
+                XDbBase.CloseDb();
                 ErrorMessage = "Scan Device: " + ex.Message;
             }
 
         }
 
         /// <summary>
-        /// The return value is always true, so callers must check IsError to detect a failed save.
+        /// Returns false, with IsError set, when the save fails.
         /// </summary>
         public bool ApplicationSettingSave()
         {
@@ -356,6 +359,7 @@ namespace RenreFen.ViewModels
             }
             catch (Exception ex)
             {
+                isSaved = false;
                 IsError = true;
                 ErrorMessage = ex.Message;
             }

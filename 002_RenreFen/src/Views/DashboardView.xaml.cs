@@ -219,8 +219,8 @@ namespace RenreFen.Views
         }
 
         /// <summary>
-        /// This loads the dashboard command sets on the view model. Any exception raised here is
-        /// swallowed, so the caller is not told if the commands failed to load.
+        /// This loads the dashboard command sets on the view model. An exception raised here goes
+        /// to the caller, so a failed load is not taken for a loaded one.
         /// </summary>
         public void InitializedCommandServices()
         {
@@ -232,9 +232,9 @@ namespace RenreFen.Views
                     dashboardViewModel.InitilizedControlCommandForDashboardOnly();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                throw ex;
             }
         }
 

@@ -67,13 +67,12 @@ namespace RenreFen.Views
                             {
                                 // Once more than resetLogLimit (500) lines are shown, the list is
                                 // cleared and reseeded with one banner line. The message that
-                                // triggered the reset is neither shown nor buffered.
+                                // triggered the reset is then shown and buffered as any other.
                                 if (debuggerViewModel.SerialOutputBinding.Count > this.resetLogLimit)
                                 {
                                     debuggerViewModel.SerialOutputBinding.Clear();
                                     debuggerViewModel.SerialOutputBinding.Add("Welcome to AE BelvaRen GUI");
                                 }
-                                else
                                 {
                                     convertedstring = message.Replace("|", ",");
                                     Console.WriteLine("Converted datalog for csv: " + convertedstring);

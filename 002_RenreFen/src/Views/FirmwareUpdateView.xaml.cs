@@ -327,11 +327,10 @@ namespace RenreFen.Views
 
                             if (activemodule == true)
                             {
-                                // File-to-target matching goes only by the path text, upper-cased.
-                                // Any path containing "CASE" (directory names included) is refused
-                                // for a module slot, so "NPCASE" is already covered by the second
-                                // test.
-                                if (firmwareUpdateViewModel.BinaryFile.ToUpper().Contains("NPCASE") == true || firmwareUpdateViewModel.BinaryFile.ToUpper().Contains("CASE") == true)
+                                // File-to-target matching goes only by the file name, upper-cased.
+                                // Any name containing "CASE" is refused for a module slot, so
+                                // "NPCASE" is already covered by the second test.
+                                if (Path.GetFileName(firmwareUpdateViewModel.BinaryFile).ToUpper().Contains("NPCASE") == true || Path.GetFileName(firmwareUpdateViewModel.BinaryFile).ToUpper().Contains("CASE") == true)
                                 {
                                     MessageBox.Show(String.Format("Incorrect NP Module Firmware Binary File. \n\r{0} is for NP Case and not for NP Module.\n\rPlease load correct binary file.", firmwareUpdateViewModel.BinaryFile), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                                 }
@@ -346,10 +345,9 @@ namespace RenreFen.Views
                         }
                         else
                         {
-                            // For the case target, any path containing "MODULE" anywhere,
-                            // directory included, is refused. Other names pass without a content
-                            // check.
-                            if (firmwareUpdateViewModel.BinaryFile.ToUpper().Contains("MODULE") == true)
+                            // For the case target, any file name containing "MODULE" is
+                            // refused. Other names pass without a content check.
+                            if (Path.GetFileName(firmwareUpdateViewModel.BinaryFile).ToUpper().Contains("MODULE") == true)
                             {
                                 MessageBox.Show(String.Format("Incorrect NP Case Firmware Binary File. \n\r{0} is for NP Module and not for NP Case.\n\rPlease load correct binary file.", firmwareUpdateViewModel.BinaryFile), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
