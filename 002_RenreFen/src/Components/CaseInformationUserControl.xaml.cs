@@ -160,8 +160,8 @@ namespace RenreFen.Components
             }
         }
         /// <summary>
-        /// Returns the ID of the first entry whose part number matches exactly, or -1 (no selection, the model text kept) when nothing
-        /// matches; a null part number throws.
+        /// Returns the ID of the first entry whose part number matches exactly, or -1 (no selection,
+        /// so the model text is kept) when nothing matches; a null part number throws.
         /// </summary>
         int GetModelIndex(string modelPartnumber)
         {
