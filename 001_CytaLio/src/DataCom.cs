@@ -73,7 +73,7 @@ namespace CytaLio
                 IsConnected = isOpen;
                 if (!isOpen)
                 {
-                    Fail(device.ErrMEssage);
+                    Fail(device.ErrMessage);
                     // A socket whose connect failed cannot connect again: the next try gets a new one.
                     device = CreateDevice();
                 }

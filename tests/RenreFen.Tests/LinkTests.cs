@@ -100,9 +100,9 @@ namespace RenreFen.Tests
         {
             using PtyPair pty = new PtyPair();
             DeviceRS485 link = new DeviceRS485() { PortSettings = new Comports() { PortName = pty.ProgramEnd, Baudrate = 115200, DataBits = 8, PortStopBits = System.IO.Ports.StopBits.One } };
-            Assert.True(link.Initialized(), link.ErrMEssage);
+            Assert.True(link.Initialized(), link.ErrMessage);
             // The second opening closes the first port: one handle holds the line.
-            Assert.True(link.Initialized(), link.ErrMEssage);
+            Assert.True(link.Initialized(), link.ErrMessage);
             string line = new FileInfo(pty.ProgramEnd).ResolveLinkTarget(true).FullName;
             int handles = 0;
             foreach (string handle in Directory.GetFiles("/proc/self/fd"))

@@ -14,7 +14,7 @@ namespace CytaLio.ComInterface
     {
         //Variables
         private SerialPort serialPort = new SerialPort();
-        private string errMEssage = string.Empty;
+        private string errMessage = string.Empty;
 
         #region "Constructors"
         /// <summary>
@@ -36,7 +36,7 @@ namespace CytaLio.ComInterface
         /// <summary>
         /// Error Message
         /// </summary>
-        public String ErrMEssage { get { return errMEssage;} set { errMEssage = value;} }
+        public String ErrMessage { get { return errMessage;} set { errMessage = value;} }
 
         /// <summary>
         /// Indicate if the Serial Device Port is connected
@@ -73,7 +73,7 @@ namespace CytaLio.ComInterface
                 {
                      // enableAsync is passed as false; every other line parameter and both
                      // timeouts come from PortSettings.
-                     IsConnected = OpenPort(PortSettings.PortName, ref errMEssage,
+                     IsConnected = OpenPort(PortSettings.PortName, ref errMessage,
                                                                       PortSettings.Baudrate,
                                                                       PortSettings.PortParity,
                                                                       PortSettings.DataBits,
@@ -89,7 +89,7 @@ namespace CytaLio.ComInterface
                 {
                     IsConnected = false;
                     IsError = true;
-                    errMEssage = "PortSettings equal to null. Please set value on this property first, before Initializing this device.";
+                    errMessage = "PortSettings equal to null. Please set value on this property first, before Initializing this device.";
                 }
                 
             }
@@ -97,10 +97,10 @@ namespace CytaLio.ComInterface
             {
 
                 IsError = true;
-                errMEssage = Ex.Message;
+                errMessage = Ex.Message;
             }
 
-            Console.WriteLine(errMEssage);
+            Console.WriteLine(errMessage);
             return IsConnected;
            
         }
@@ -242,7 +242,7 @@ namespace CytaLio.ComInterface
             int _nbrWritten = 0;
             bool status = true;
             // The field is cleared first, so it tells of this request alone.
-            errMEssage = string.Empty;
+            errMessage = string.Empty;
             try
             {
                 if (IsConnected)
@@ -263,26 +263,26 @@ namespace CytaLio.ComInterface
                         if (!Read(ref readArray, ref errorMessage))
                         {
                             status = false;
-                            errMEssage = "Serial Device Get Request Response Failed.";
+                            errMessage = "Serial Device Get Request Response Failed.";
                         }
                     }
                     else
                     {
                         status = false;
-                        errMEssage = "Send Serial Device Request Failed.";
+                        errMessage = "Send Serial Device Request Failed.";
                     }
                 }
                 else
                 {
                     status = false;
-                    errMEssage = "Serial Device Port Not open.";
+                    errMessage = "Serial Device Port Not open.";
                 }
-                errorMessage = errMEssage;
+                errorMessage = errMessage;
             }
             catch (Exception ex)
             {
                 IsError = true;
-                errorMessage = errMEssage = ex.Message;
+                errorMessage = errMessage = ex.Message;
                 status = false;
             }
            
@@ -297,7 +297,7 @@ namespace CytaLio.ComInterface
             int _nbrWritten = 0;
             bool status = true;
             // The field is cleared first, so it tells of this request alone.
-            errMEssage = string.Empty;
+            errMessage = string.Empty;
             try
             {
                 if (IsConnected)
@@ -312,26 +312,26 @@ namespace CytaLio.ComInterface
                         if (!ReadArray(ref readArray, ref errorMessage))
                         {
                             status = false;
-                            errMEssage = "Serial Device Get Request Response Failed.";
+                            errMessage = "Serial Device Get Request Response Failed.";
                         }
                     }
                     else
                     {
                         status = false;
-                        errMEssage = "Send Serial Device Request Failed.";
+                        errMessage = "Send Serial Device Request Failed.";
                     }
                 }
                 else
                 {
                     status = false;
-                    errMEssage = "Serial Device Port Not open.";
+                    errMessage = "Serial Device Port Not open.";
                 }
-                errorMessage = errMEssage;
+                errorMessage = errMessage;
             }
             catch (Exception ex)
             {
                 IsError = true;
-                errorMessage = errMEssage = ex.Message;
+                errorMessage = errMessage = ex.Message;
                 status = false;
             }
 
@@ -345,7 +345,7 @@ namespace CytaLio.ComInterface
         /// </summary>
         public void Uninitialized()
         {
-            ClosePort(ref errMEssage);
+            ClosePort(ref errMessage);
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace CytaLio.ComInterface
             catch (Exception Ex)
             {
                 IsError = true;
-                errMEssage = Ex.Message;
+                errMessage = Ex.Message;
             }
         }
         

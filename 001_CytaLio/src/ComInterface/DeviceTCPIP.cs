@@ -17,7 +17,7 @@ namespace CytaLio.ComInterface
         private Socket modbusTCPDevice;
         private byte[] modbusTCPDefaultPacketData;
         private IPEndPoint IPEndPointDefault;
-        public string errMEssage = string.Empty;
+        public string errMessage = string.Empty;
 
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace CytaLio.ComInterface
         /// <summary>
         /// Error Message
         /// </summary>
-        public String ErrMEssage { get { return errMEssage; } set { errMEssage = value; } }
+        public String ErrMessage { get { return errMessage; } set { errMessage = value; } }
 
         public TCPIPSettings Settings { get; set; }
 
@@ -121,7 +121,7 @@ namespace CytaLio.ComInterface
             catch (Exception ex)
             {
                 status = false;
-                ErrMEssage = "TCP Socket initialization failed." + ex.Message;
+                ErrMessage = "TCP Socket initialization failed." + ex.Message;
                 IsError = true;
                 IsConnected = false;
             }
@@ -164,21 +164,21 @@ namespace CytaLio.ComInterface
                     else
                     {
                         status = false;
-                        ErrMEssage = ErMsg = "TCP Socket not initialized.";
+                        ErrMessage = ErMsg = "TCP Socket not initialized.";
                         IsError = true;
                     }
                 }
                 else
                 {
                     status = false;
-                    ErrMEssage = ErMsg = "Write Data Byte Empty.";
+                    ErrMessage = ErMsg = "Write Data Byte Empty.";
                     IsError = true;
                 }
             }
             catch (Exception Ex)
             {
                 status = false;
-                ErrMEssage = ErMsg = Ex.Message;
+                ErrMessage = ErMsg = Ex.Message;
                 IsError = true;
             }
             return status;
@@ -235,7 +235,7 @@ namespace CytaLio.ComInterface
                         else
                         {
                             status = false;
-                            ErrMEssage = ErMsg = "TCP Response Data Length Incorret.";
+                            ErrMessage = ErMsg = "TCP Response Data Length Incorret.";
                             IsError = true;
                         }
                     }
@@ -243,14 +243,14 @@ namespace CytaLio.ComInterface
                 else
                 {
                     status = false;
-                    ErrMEssage = ErMsg = "TCP Socket not initialized.";
+                    ErrMessage = ErMsg = "TCP Socket not initialized.";
                     IsError = true;
                 }
             }
             catch (Exception Ex)
             {
                 status = false;
-                ErrMEssage = ErMsg = Ex.Message;
+                ErrMessage = ErMsg = Ex.Message;
                 IsError = true;
             }
             return status;
@@ -271,7 +271,7 @@ namespace CytaLio.ComInterface
             int _nbrWritten = 0;
             bool status = true;
             // The field is cleared first, so it tells of this request alone.
-            errMEssage = string.Empty;
+            errMessage = string.Empty;
             try
             {
                 if (IsConnected)
@@ -283,14 +283,14 @@ namespace CytaLio.ComInterface
                         if (!Read(ref readArray, ref errorMessage))
                         {
                             status = false;
-                            errMEssage = "TCP Device Get Request Response Failed.";
+                            errMessage = "TCP Device Get Request Response Failed.";
                             IsError = true;
                         }
                     }
                     else
                     {
                         status = false;
-                        errMEssage = "Send TCP Device Request Failed.";
+                        errMessage = "Send TCP Device Request Failed.";
                         IsError = true;
                     }
                 }
@@ -298,15 +298,15 @@ namespace CytaLio.ComInterface
                 {
                     status = false;
                     IsError = true;
-                    errMEssage = "TCP Device Port Not Connected.";
+                    errMessage = "TCP Device Port Not Connected.";
                 }
-                // errorMessage is overwritten with the errMEssage field on exit, empty after success.
-                errorMessage = errMEssage;
+                // errorMessage is overwritten with the errMessage field on exit, empty after success.
+                errorMessage = errMessage;
             }
             catch (Exception ex)
             {
                 IsError = true;
-                errorMessage = errMEssage = ex.Message;
+                errorMessage = errMessage = ex.Message;
                 status = false;
             }
 
@@ -334,7 +334,7 @@ namespace CytaLio.ComInterface
                 }
                 catch (Exception Ex)
                 {
-                    errMEssage = Ex.Message;
+                    errMessage = Ex.Message;
                     IsError = true;
                 }
             }

@@ -5,7 +5,7 @@ namespace CytaLio.ComInterface
     /// </summary>
     public interface ICommInterface
     {
-        string ErrMEssage { get; set; }
+        string ErrMessage { get; set; }
         bool IsConnected { get; set; }
         bool Initialized();
         void Uninitialized();
