@@ -187,13 +187,13 @@ namespace RenreFen.Tests
         {
             using TcpDevice tcp = new TcpDevice();
             DataCom.Initialized();
-            RecordFile record = new RecordFile() { FileNumber = 1, RecordNumber = 0, Lenght = 4 };
+            RecordFile record = new RecordFile() { FileNumber = 1, RecordNumber = 0, Length = 4 };
 
             ushort[] words = new ModBusInterface().ReadSingleFileRecord(TcpDevice.Case, record);
 
             Assert.Equal(tcp.Device.GetFileRecord(TcpDevice.Case, 1, 0, 4), words);
             Assert.Contains(words, w => w != 0);
-            record.Lenght = 1;
+            record.Length = 1;
             Assert.Equal(tcp.Device.GetFileRecord(TcpDevice.Case, 1, 0, 1), new ModBusInterface().ReadSingleFileRecord(TcpDevice.Case, record));
         }
     }

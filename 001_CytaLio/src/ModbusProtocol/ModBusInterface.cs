@@ -189,7 +189,7 @@ namespace CytaLio.ModbusProtocol
                         // A write sub-request is the 7-byte header plus 2 bytes per register.
                         // Example: a 4-register record adds 15. The running byte total wraps past
                         // 255.
-                        byteLength += (byte)(recordFile.Lenght * 2 + 7);                        
+                        byteLength += (byte)(recordFile.Length * 2 + 7);                        
                         recordDataList.AddRange(recordFile.GetRecordParameterDataForWriteRecord());
                     }
                     messageList.Add(byteLength);
@@ -1164,7 +1164,7 @@ namespace CytaLio.ModbusProtocol
                     totalRecord = 0;
                     foreach (var recordFile in recordFileParameters)
                     {
-                        dataLength += recordFile.Lenght;
+                        dataLength += recordFile.Length;
                         totalRecord++;
                     }                    
                 }

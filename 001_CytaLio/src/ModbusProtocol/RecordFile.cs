@@ -14,7 +14,7 @@ namespace CytaLio.ModbusProtocol
         /// <summary>
         /// Number of registers of the record.
         /// </summary>
-        public ushort Lenght { get; set; }
+        public ushort Length { get; set; }
         /// <summary>
         /// Register values sent by a write record.
         /// </summary>
@@ -23,13 +23,13 @@ namespace CytaLio.ModbusProtocol
         public IEnumerable<byte> GetRecordParameterDataForReadRecord()
         {
             return new byte[] { ReferenceType, (byte)(FileNumber >> 8), (byte)FileNumber,
-                                (byte)(RecordNumber >> 8), (byte)RecordNumber, (byte)(Lenght >> 8), (byte)Lenght };
+                                (byte)(RecordNumber >> 8), (byte)RecordNumber, (byte)(Length >> 8), (byte)Length };
         }
 
         public IEnumerable<byte> GetRecordParameterDataForWriteRecord()
         {
             List<byte> data = new List<byte>(GetRecordParameterDataForReadRecord());
-            for (int i = 0; i < Lenght; i++)
+            for (int i = 0; i < Length; i++)
             {
                 ushort value = (RecordData != null && i < RecordData.Length) ? RecordData[i] : (ushort)0;
                 data.Add((byte)(value >> 8));
