@@ -46,7 +46,7 @@ namespace CytaLio
         /// <summary>
         /// The entry of a device from case commands already read at the address.
         /// </summary>
-        public ScanDeviceAttribute GetActiveDeviceInfromation(byte address, List<Command> staticCommands)
+        public ScanDeviceAttribute GetActiveDeviceInformation(byte address, List<Command> staticCommands)
         {
             return new ScanDeviceAttribute()
             {
@@ -107,7 +107,7 @@ namespace CytaLio
                 if (commands[0].ExecuteRead())
                 {
                     commands.Skip(1).ToList().ForEach(c => c.ExecuteRead());
-                    AddDetectedDeviceToList(GetActiveDeviceInfromation((byte)address, commands));
+                    AddDetectedDeviceToList(GetActiveDeviceInformation((byte)address, commands));
                     if (stopAtFirst)
                         return true;
                 }

@@ -449,7 +449,7 @@ namespace RenreFen
                         CaseDetailViewUserControl.AddressConfigChangeFlags = ConfigurationDataFile.CaseConfigurationData.AddressConfigChangeFlags;
                         CaseDetailViewUserControl.BaudRateConfigChangeFlags = ConfigurationDataFile.CaseConfigurationData.BaudRateConfigChangeFlags;
 
-                        ScanDeviceAttribute scannedData = DeviceSettingViewUserControl.GetActiveDeviceInfromation(modelReference.MainAppSetting.DeviceAddress);
+                        ScanDeviceAttribute scannedData = DeviceSettingViewUserControl.GetActiveDeviceInformation(modelReference.MainAppSetting.DeviceAddress);
                         DeviceSettingViewUserControl.ClearDetectDeviceList();
                         DeviceSettingViewUserControl.AddDetectedDeviceToList(scannedData);
 

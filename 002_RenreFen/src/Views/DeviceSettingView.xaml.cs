@@ -156,12 +156,12 @@ namespace RenreFen.Views {
         /// <summary>
         /// Returns an empty ScanDeviceAttribute when no scanner exists, rather than null.
         /// </summary>
-        public ScanDeviceAttribute GetActiveDeviceInfromation(byte address) {
+        public ScanDeviceAttribute GetActiveDeviceInformation(byte address) {
 
             ScanDeviceAttribute scanDevice = new ScanDeviceAttribute();
             try {
                 if (deviceSettingViewModel.ScannedDevices != null) {
-                    scanDevice = deviceSettingViewModel.ScannedDevices.GetActiveDeviceInfromation(address, CaseCommandService.StaticCommands);
+                    scanDevice = deviceSettingViewModel.ScannedDevices.GetActiveDeviceInformation(address, CaseCommandService.StaticCommands);
                 }
             }
             catch (Exception ex) {
