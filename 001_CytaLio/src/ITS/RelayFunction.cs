@@ -127,7 +127,7 @@ namespace CytaLio.ITS
         #region "Serial Device Login Register Address"
         /// <summary>
         /// Eight consecutive register addresses, 0x58 to 0x5F, passed as the register argument of
-        /// SendFc6 by ReadModuleStatus.
+        /// SendFc3 by ReadModuleStatus.
         /// </summary>
         public enum Modules : ushort
         {
@@ -188,7 +188,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(port.PortName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
                             short[] responseValue = new short[8];
-                            modBusTransaction.SendFc3(settings.DeviceAddress, 172, (ushort)relayState, ref responseValue);
+                            modBusTransaction.SendFc6(settings.DeviceAddress, 172, (ushort)relayState, ref responseValue);
                             _MessagesString = modBusTransaction.SendMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -238,7 +238,7 @@ namespace CytaLio.ITS
                             // The write goes to the node at settings.DeviceAddress. That field is
                             // not changed here, so later calls keep addressing the old node until
                             // the caller updates settings.DeviceAddress.
-                            modBusTransaction.SendFc3(settings.DeviceAddress, 170, (ushort)NewAddress, ref responseValue);
+                            modBusTransaction.SendFc6(settings.DeviceAddress, 170, (ushort)NewAddress, ref responseValue);
                             _MessagesString = modBusTransaction.SendMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -285,7 +285,7 @@ namespace CytaLio.ITS
                             // Unlike the other methods, this addresses the node given as the
                             // argument, not settings.DeviceAddress. address stays 0 when any check
                             // or the port open fails, so 0 also means failure.
-                            modBusTransaction.SendFc6(newDeviceAddress, 170, 1, ref address);
+                            modBusTransaction.SendFc3(newDeviceAddress, 170, 1, ref address);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -334,7 +334,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(portName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
                             short[] responseValue = new short[8];
-                            modBusTransaction.SendFc3(settings.DeviceAddress, 172, (ushort)relayState, ref responseValue);
+                            modBusTransaction.SendFc6(settings.DeviceAddress, 172, (ushort)relayState, ref responseValue);
                             _MessagesString = modBusTransaction.SendMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -378,7 +378,7 @@ namespace CytaLio.ITS
                         short value = 0;
                         if (modBusTransaction.Open(port.PortName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
-                            modBusTransaction.SendFc6(settings.DeviceAddress, 85, 1, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, 85, 1, ref value);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -459,7 +459,7 @@ namespace CytaLio.ITS
                         // from settings.
                         if (modBusTransaction.Open(portName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
-                            modBusTransaction.SendFc6(settings.DeviceAddress, register, 1, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, register, 1, ref value);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -533,7 +533,7 @@ namespace CytaLio.ITS
 
                         if (modBusTransaction.Open(port.PortName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
-                            modBusTransaction.SendFc6(settings.DeviceAddress, (ushort)ModuleRegisters, 1, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, (ushort)ModuleRegisters, 1, ref value);
                             // BitConverter.GetBytes on a short always returns two bytes. On a
                             // little-endian host, index 0 is the low byte and is the only one
                             // inspected.
@@ -602,7 +602,7 @@ namespace CytaLio.ITS
 
                         if (modBusTransaction.Open(portName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
-                            modBusTransaction.SendFc6(settings.DeviceAddress, (ushort)ModuleRegisters, 1, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, (ushort)ModuleRegisters, 1, ref value);
                             byte[] valueBits = BitConverter.GetBytes(value);
                             string stringBits = "00";
 
@@ -667,7 +667,7 @@ namespace CytaLio.ITS
 
                         if (modBusTransaction.Open(portName, port.Baudrate, port.DataBits, port.PortParity, port.PortStopBits))
                         {
-                            modBusTransaction.SendFc6(settings.DeviceAddress, (ushort)ModuleRegisters, 1, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, (ushort)ModuleRegisters, 1, ref value);
                             byte[] valueBits = BitConverter.GetBytes(value);
                             string stringBits = "00";
 

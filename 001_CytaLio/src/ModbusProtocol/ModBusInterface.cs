@@ -1326,7 +1326,7 @@ namespace CytaLio.ModbusProtocol
         /// <summary>
         /// Writes one register (function 06).
         /// </summary>
-        public bool SendFc3(byte address, ushort register, ushort value, ref short[] responseValues)
+        public bool SendFc6(byte address, ushort register, ushort value, ref short[] responseValues)
         {
             return Func06_WriteSingleRegister(address, register, value, ref responseValues);
         }
@@ -1335,7 +1335,7 @@ namespace CytaLio.ModbusProtocol
         /// Reads count holding registers (function 03) and gives back the first one; value is left
         /// unchanged when the read fails.
         /// </summary>
-        public bool SendFc6(byte address, ushort register, ushort count, ref short value)
+        public bool SendFc3(byte address, ushort register, ushort count, ref short value)
         {
             byte[] data = new byte[count * 2];
             bool isRead = Func03_ReadHoldingRegisters(address, register, count, ref data);
