@@ -94,7 +94,7 @@ namespace CytaLio
                     int bits = Math.Min(bytes.Length, 8) * 8;
                     double value = raw;
                     if (!DisableTwosComplement && bits > 0 && bits < 64 && (raw >> (bits - 1) & 1) == 1)
-                        value = (double)raw - Math.Pow(2, bits);
+                        value = raw - Math.Pow(2, bits);
                     return Math.Round(value * Multiplier, 6).ToString(CultureInfo.CurrentCulture);
             }
         }

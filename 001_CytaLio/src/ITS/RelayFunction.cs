@@ -34,7 +34,7 @@ namespace CytaLio.ITS
         /// </summary>
         public static DeviceAddress GetDeviceAddress(byte address)
         {
-            DeviceAddress device = new DeviceAddress();
+            DeviceAddress device;
             switch (address)
             {
                 case 0:
@@ -816,8 +816,7 @@ namespace CytaLio.ITS
     {
         public Settings()
         {
-            // 0xD0 is DeviceAddress_D0, the same value GetDeviceAddress(0) yields.
-            DeviceAddress = 0XD0;
+            DeviceAddress = (byte)RelayFunction.DeviceAddress.DeviceAddress_D0;
             PortSettings = new Comports();
             StartTime = "00:00:00";  
             // 12 * 60 = 720 for each of the four timers.

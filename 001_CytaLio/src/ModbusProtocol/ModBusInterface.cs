@@ -37,8 +37,7 @@ namespace CytaLio.ModbusProtocol
             WriteSingleRegister = 0x06,
             WriteMultipleRegister = 0x10,
             /// <summary>
-            /// Decimal 20 and 21, i.e. 0x14 and 0x15. BuildMessage compares the type against these
-            /// same numbers.
+            /// Decimal 20 and 21, i.e. 0x14 and 0x15.
             /// </summary>
             ReadFileRecord = 20,
             WriteFileRecord = 21
@@ -72,7 +71,6 @@ namespace CytaLio.ModbusProtocol
         {
             //Function to calculate CRC
             ushort CRCFull = 0xFFFF;
-            byte CRCHigh = 0xFF, CRCLow = 0xFF;
             char CRCLSB;
 
             // The "- 2" skips the CRC slots, so building and checking a frame share the same byte
@@ -92,8 +90,8 @@ namespace CytaLio.ModbusProtocol
             }
             // CRC[0] holds the low byte, which Modbus transmits first, so builders place CRC[0]
             // before CRC[1] at the end of the frame.
-            CRC[1] = CRCHigh = (byte)((CRCFull >> 8) & 0xFF);
-            CRC[0] = CRCLow = (byte)(CRCFull & 0xFF);
+            CRC[1] = (byte)((CRCFull >> 8) & 0xFF);
+            CRC[0] = (byte)(CRCFull & 0xFF);
         }
 
         private void BuildMessage(byte address, byte type, ref byte[] message)
@@ -167,7 +165,7 @@ namespace CytaLio.ModbusProtocol
 
             if (recordFileParameter != null)
             {
-                if (type == 20)
+                if (type == (byte)FunctionCode.ReadFileRecord)
                 {
                     // Every read sub-request is taken as 7 bytes, so the byte count is records ×
                     // 7. Example: 3 records give 21. The cast wraps above 36 records.
@@ -179,7 +177,7 @@ namespace CytaLio.ModbusProtocol
                         messageList.AddRange(recordFile.GetRecordParameterDataForReadRecord());                        
                     }
                 }
-                else if (type == 21)
+                else if (type == (byte)FunctionCode.WriteFileRecord)
                 {
                     byteLength = 0;
 
@@ -475,12 +473,12 @@ namespace CytaLio.ModbusProtocol
                         //..: ex: address(1) + Function(1) + start Address(2) + Register(4) + CRC(2)
                         for (int i = 0; i < (response.Length - 5) / 2; i++)
                         {
-                            // Each value joins reply bytes 3+2i (high) and 4+2i (low). The short
-                            // cast turns words of 0x8000 and above negative. responseValues must
-                            // hold at least (response.Length - 5) / 2 entries.
-                            responseValues[i] = (short)response[(2 * i) + 3];
+                            // Each value joins reply bytes 3+2i (high) and 4+2i (low). As a short,
+                            // a word of 0x8000 and above is negative. responseValues must hold at
+                            // least (response.Length - 5) / 2 entries.
+                            responseValues[i] = response[(2 * i) + 3];
                             responseValues[i] <<= 8;
-                            responseValues[i] += (short)response[(2 * i) + 4];
+                            responseValues[i] += response[(2 * i) + 4];
                         }
 
                         if (functionCode == FunctionCode.WriteSingleCoil || functionCode == FunctionCode.WriteSingleRegister)
