@@ -1450,9 +1450,9 @@ namespace RenreFen
                                 if (moduleCommand.IsPolled)
                                 {
                                     moduleCommand.ExecuteStaticCommand(worker);
-                                    moduleCommand.ExecuteConfigurablecCommand(worker);
+                                    moduleCommand.ExecuteConfigurableCommand(worker);
 
-                                    moduleCommand.ExecuteAdvanceConfigurablecCommand(worker);
+                                    moduleCommand.ExecuteAdvanceConfigurableCommand(worker);
                                 }
                             }
                         }
@@ -1659,7 +1659,7 @@ namespace RenreFen
                     // Execute Configuration Read Command
                     if (!selectedCommandService.IsConfigDataUpdated)
                     {
-                        selectedCommandService.ExecuteConfigurablecCommand(null);
+                        selectedCommandService.ExecuteConfigurableCommand(null);
                         ModuleDetailViewUserControl.IsReadOutputTrimConfigPolled = true;
                         ModuleDetailViewUserControl.IsReadConfigPolled = true;
                         worker.ReportProgress(100);

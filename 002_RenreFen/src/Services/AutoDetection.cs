@@ -21,14 +21,14 @@ namespace RenreFen.Services
 			OfflineMode,
 			SimulationMode
 		}
-		string[] m_DetectModelModules = new string[16] { "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY",
+		string[] m_DetectModelModules = new string[Device.MaxModule] { "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY",
 			"EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY"};
-		ModuleState[] m_DetectModelStates = new ModuleState[16] 
+		ModuleState[] m_DetectModelStates = new ModuleState[Device.MaxModule] 
 		{ ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot,
 			ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot,
 			ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot,
 			ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot, ModuleState.EmptySlot};
-		bool[] m_ActiveDualOutputModule = new bool[16];
+		bool[] m_ActiveDualOutputModule = new bool[Device.MaxModule];
 		/// <summary>
 		/// Register order is the read order: 2 model, 117 module map, 38 firmware/mode, 0 model ID.
 		/// </summary>
@@ -505,67 +505,67 @@ namespace RenreFen.Services
 
 				switch (tempCMD.Register)
 				{
-					case (ushort)(0x1000 + 0x02)://Module 1 Model
+					case 0x1000 + 0x02://Module 1 Model
 						m_DetectModelModules[0] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[0] = isDualOutput;
 						break;
-					case (ushort)(0x1100 + 0x02)://Module 2 Model
+					case 0x1100 + 0x02://Module 2 Model
 						m_DetectModelModules[1] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[1] = isDualOutput;
 						break;
-					case (ushort)(0x1200 + 0x02)://Module 3 Model
+					case 0x1200 + 0x02://Module 3 Model
 						m_DetectModelModules[2] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[2] = isDualOutput;
 						break;
-					case (ushort)(0x1300 + 0x02)://Module 4 Model
+					case 0x1300 + 0x02://Module 4 Model
 						m_DetectModelModules[3] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[3] = isDualOutput;
 						break;
-					case (ushort)(0x1400 + 0x02)://Module 5 Model
+					case 0x1400 + 0x02://Module 5 Model
 						m_DetectModelModules[4] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[4] = isDualOutput;
 						break;
-					case (ushort)(0x1500 + 0x02)://Module 6 Model
+					case 0x1500 + 0x02://Module 6 Model
 						m_DetectModelModules[5] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[5] = isDualOutput;
 						break;
-					case (ushort)(0x1600 + 0x02)://Module 7 Model
+					case 0x1600 + 0x02://Module 7 Model
 						m_DetectModelModules[6] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[6] = isDualOutput;
 						break;
-					case (ushort)(0x1700 + 0x02)://Module 8 Model
+					case 0x1700 + 0x02://Module 8 Model
 						m_DetectModelModules[7] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[7] = isDualOutput;
 						break;
-					case (ushort)(0x1800 + 0x02)://Module 9 Model
+					case 0x1800 + 0x02://Module 9 Model
 						m_DetectModelModules[8] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[8] = isDualOutput;
 						break;
-					case (ushort)(0x1900 + 0x02)://Module 10 Model
+					case 0x1900 + 0x02://Module 10 Model
 						m_DetectModelModules[9] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[9] = isDualOutput;
 						break;
-					case (ushort)(0x1A00 + 0x02)://Module 11 Model
+					case 0x1A00 + 0x02://Module 11 Model
 						m_DetectModelModules[10] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[10] = isDualOutput;
 						break;
-					case (ushort)(0x1B00 + 0x02)://Module 12 Model
+					case 0x1B00 + 0x02://Module 12 Model
 						m_DetectModelModules[11] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[11] = isDualOutput;
 						break;
-					case (ushort)(0x1C00 + 0x02)://Module 13 Model
+					case 0x1C00 + 0x02://Module 13 Model
 						m_DetectModelModules[12] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[12] = isDualOutput;
 						break;
-					case (ushort)(0x1D00 + 0x02)://Module 14 Model
+					case 0x1D00 + 0x02://Module 14 Model
 						m_DetectModelModules[13] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[13] = isDualOutput;
 						break;
-					case (ushort)(0x1E00 + 0x02)://Module 15 Model
+					case 0x1E00 + 0x02://Module 15 Model
 						m_DetectModelModules[14] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[14] = isDualOutput;
 						break;
-					case (ushort)(0x1F00 + 0x02)://Module 16 Model
+					case 0x1F00 + 0x02://Module 16 Model
 						m_DetectModelModules[15] = tempCMD.ActualData;
 						m_ActiveDualOutputModule[15] = isDualOutput;
 						break;
@@ -630,13 +630,13 @@ namespace RenreFen.Services
 		/// <summary>
 		/// Generate an array of boolean corresponding to each of 16 modules
 		/// </summary>
-		/// <param name="bal">Bit Array Location register map source</param>
+		/// <param name="moduleBitmap">Bit Array Location register map source</param>
 		/// <returns></returns>
-		static bool[] GetActiveModules(int bal = 0)
+		static bool[] GetActiveModules(int moduleBitmap = 0)
 		{
-			bool[] moduleDetected = new bool[16];
-			int lsbRegister = GetModuleLSBRegister(bal); //For registers 1-8
-			int msbRegister = GetModuleMSBRegister(bal); // For register 9 to 16
+			bool[] moduleDetected = new bool[Device.MaxModule];
+			int lsbRegister = GetModuleLSBRegister(moduleBitmap); //For registers 1-8
+			int msbRegister = GetModuleMSBRegister(moduleBitmap); // For register 9 to 16
 
 			// Bits are rendered as a zero-padded 8-character string per byte, MSB byte first, then
 			// walked left to right while the index counts down, so the last character (bit 0 of
@@ -661,12 +661,12 @@ namespace RenreFen.Services
 		}
 		private string[] GetModuleModels(bool[] activeModules)
 		{
-			string[] models = new string[16] { "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", 
+			string[] models = new string[Device.MaxModule] { "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", 
 				"EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY", "EMPTY" };
 
 			if (ModuleModelCommands != null)
 			{
-				if (ModuleModelCommands.Count >= 16)
+				if (ModuleModelCommands.Count >= Device.MaxModule)
 				{
 
 					for (int j = 0; j < ModuleModelCommands.Count; j++)
@@ -689,18 +689,17 @@ namespace RenreFen.Services
 		/// <summary>
 		/// Gets module status. Three values are accepted: Active, Empty, Unused
 		/// </summary>
-		/// <param name="ActiveModules">Array of 16 to represent up to 16 modules</param>
-		/// <param name="ActiveDualOutputModules">Array of 16 to represent up to 16 modules</param>
+		/// <param name="activeModules">Array of 16 to represent up to 16 modules</param>
+		/// <param name="activeDualOutputModules">Array of 16 to represent up to 16 modules</param>
 		/// <returns></returns>
-		private ModuleState[] GetModuleStates(bool[] ActiveModules, bool[] ActiveDualOutputModules = null)
+		private ModuleState[] GetModuleStates(bool[] activeModules, bool[] activeDualOutputModules = null)
 		{
-			ModuleState[] states = new ModuleState[16];
+			ModuleState[] states = new ModuleState[Device.MaxModule];
 
-			bool[] activeModuleLocations = ActiveModules;
 
 			if(!string.IsNullOrEmpty(this.Model))
             {
-				for (int i = 0; i < ActiveModules.Length; i++)
+				for (int i = 0; i < activeModules.Length; i++)
 				{
 					// The model prefix selects the chassis layout; a model matching none of these
 					// prefixes leaves every state at its default value.
@@ -720,7 +719,7 @@ namespace RenreFen.Services
 								}
 								else//for pad 8-15 only
 								{
-									if (ActiveDualOutputModules[i - 8])//for dual output module
+									if (activeDualOutputModules[i - 8])//for dual output module
 										states[i] = ModuleState.Active;
 										
 									else//for single output module
@@ -731,7 +730,7 @@ namespace RenreFen.Services
 						}
 						else
 						{
-							if (ActiveModules[i])
+							if (activeModules[i])
 								states[i] = ModuleState.Active;
 							else
 								states[i] = ModuleState.EmptySlot;
@@ -748,7 +747,7 @@ namespace RenreFen.Services
 								states[i] = ModuleState.Unused;
 							else
 							{
-								if (ActiveDualOutputModules[i - 8])
+								if (activeDualOutputModules[i - 8])
 									states[i] = ModuleState.Active;
 								else
 									states[i] = ModuleState.Unused;
@@ -756,7 +755,7 @@ namespace RenreFen.Services
 						}
 						else
 						{
-							if (ActiveModules[i])
+							if (activeModules[i])
 								states[i] = ModuleState.Active;
 							else
 								states[i] = ModuleState.EmptySlot;
@@ -785,7 +784,7 @@ namespace RenreFen.Services
 								offset = 3;
 							}
 
-							if (ActiveModules[i + offset])
+							if (activeModules[i + offset])
 								states[i + offset] = ModuleState.Active;
 							else
 								states[i + offset] = ModuleState.EmptySlot;
@@ -795,7 +794,7 @@ namespace RenreFen.Services
 					}
 					else if (this.Model.StartsWith("83-116"))
 					{
-						if (ActiveModules[i])
+						if (activeModules[i])
                         {
 							states[i] = ModuleState.Active;
 						}
@@ -821,20 +820,19 @@ namespace RenreFen.Services
 		/// Index 0 becomes the least significant bit, the inverse of GetActiveModules; fewer than
 		/// 16 entries return 0.
 		/// </summary>
-		public static uint ConvertBoolArrayToInt(List<bool> ModuleDetected)
+		public static uint ConvertBoolArrayToInt(List<bool> activeModules)
         {
-			byte[] value = new byte[2];
 			uint result = 0;
 
-			if (ModuleDetected != null)
+			if (activeModules != null)
             {
-				if (ModuleDetected.Count >= 16)
+				if (activeModules.Count >= Device.MaxModule)
 				{
-					string[] binaryArray = new string[ModuleDetected.Count];
+					string[] binaryArray = new string[activeModules.Count];
 
-					for (int i = 0; i < ModuleDetected.Count; i++)
+					for (int i = 0; i < activeModules.Count; i++)
 					{
-						binaryArray[i] = Convert.ToInt16(ModuleDetected[i]).ToString();
+						binaryArray[i] = Convert.ToInt16(activeModules[i]).ToString();
 					}
 
 					//Reverse

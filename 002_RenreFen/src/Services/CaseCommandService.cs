@@ -97,9 +97,9 @@ namespace RenreFen.Services
             if (!DataCom.isError)
             {
                 if (pollingDelay < pollingDelayLoLimit)
-                    Thread.Sleep((int)pollingDelayLoLimit);
+                    Thread.Sleep(pollingDelayLoLimit);
                 else
-                    Thread.Sleep((int)pollingDelay);
+                    Thread.Sleep(pollingDelay);
             }
             else
             {
@@ -548,9 +548,9 @@ namespace RenreFen.Services
                         {
                             for (int i = 0; i < ActiveModuleGroup.Length; i++)
                             {
-                                var moduleDetected = ActiveModuleGroup[i];
+                                var isGroupActive = ActiveModuleGroup[i];
 
-                                if (moduleDetected)
+                                if (isGroupActive)
                                 {
                                     ushort moduleGroupRegister = moduleGroupList[i];
                                     var moduleCommand = ConfigurableCommands.Where(grpCmd => grpCmd.Register == moduleGroupRegister);
@@ -931,7 +931,7 @@ namespace RenreFen.Services
                     {
                         if (activeModules != null)
                         {
-                            if (activeModules.Length >= 16)
+                            if (activeModules.Length >= Device.MaxModule)
                             {
                                 ushort moduleStartAddress = startRegister;
                                 for (int i = 0; i < activeModules.Length; i++)
@@ -992,7 +992,7 @@ namespace RenreFen.Services
                     {
                         if (activeModules != null)
                         {
-                            if (activeModules.Length >= 16)
+                            if (activeModules.Length >= Device.MaxModule)
                             {
                                 ushort moduleStartAddress = startRegister;
                                 for (int i = 0; i < activeModules.Length; i++)
@@ -1030,7 +1030,7 @@ namespace RenreFen.Services
 
                         if (dualOutputActiveModules != null)
                         {
-                            if (dualOutputActiveModules.Length >= 16)
+                            if (dualOutputActiveModules.Length >= Device.MaxModule)
                             {
                                 ushort moduleStartAddress = startRegister;
                                 for (int i = 0; i < dualOutputActiveModules.Length; i++)
@@ -1111,13 +1111,13 @@ namespace RenreFen.Services
 
                             bitmapRegister.UpdateCommandRegister(tempItem.Data);
 
-                            Bitmapped statusRegister = bitmapRegister.BitmapRegisters[7]; //MSB Bit
+                            Bitmapped enableBit = bitmapRegister.BitmapRegisters[7]; //MSB Bit
 
-                            if (statusRegister != null)
+                            if (enableBit != null)
                             {
-                                if (statusRegister.State != enable)
+                                if (enableBit.State != enable)
                                 {
-                                    statusRegister.State = enable;
+                                    enableBit.State = enable;
 
                                     tempItem.Data = bitmapRegister.GetBitmapValue();
 
@@ -1385,7 +1385,6 @@ namespace RenreFen.Services
                             {
                                 if (DataCom.isError)
                                 {
-                                    errorReadMsg = DataCom.ErrorMsg;
                                     errorReadMsg = DataCom.ErrorMsg;
                                     if (CommandDataServers != null)
                                     {
@@ -2015,7 +2014,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 
@@ -2064,7 +2063,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 
@@ -2097,7 +2096,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 
@@ -2134,7 +2133,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
 
                             if (register >= 0x5000 && register <= 0x5200)
                             {
@@ -2170,7 +2169,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 
@@ -2211,7 +2210,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 
@@ -2248,7 +2247,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 
@@ -2279,7 +2278,7 @@ namespace RenreFen.Services
                         {
                             var cmd = item;
 
-                            ushort register = (ushort)item.Register;
+                            ushort register = item.Register;
                             byte low = (byte)(register & 0xff);
                             byte high = (byte)(register >> 8 & 0xff);
 

@@ -23,7 +23,7 @@ namespace RenreFen.Services
         /// Returns an empty array when DataStorage is null or the range runs past its end. Example:
         /// start 254 and length 3 gives 257, which is greater than 256, so nothing is returned.
         /// </summary>
-        public byte[] GetDataBytes(ushort startAddress, ushort dataLenght)
+        public byte[] GetDataBytes(ushort startAddress, ushort dataLength)
         {
             List<byte> dataBytes = new List<byte>();
 
@@ -31,7 +31,7 @@ namespace RenreFen.Services
             {
                 // The sum is computed as int, so two large ushort values cannot wrap around the
                 // bounds check.
-                int loopLimit = startAddress + dataLenght;
+                int loopLimit = startAddress + dataLength;
                 if (loopLimit <= DataStorage.Length)
                 {
                     for (int count = startAddress; count < loopLimit; count++)

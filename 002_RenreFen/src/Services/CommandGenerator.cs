@@ -42,11 +42,11 @@ public static class CommandGenerator
 		/// first caseCoveredSlot slots. caseCoveredSlot must not exceed the number of ModuleAddress
 		/// values. The case commands themselves are added uncopied.
 		/// </summary>
-		public static List<Command> GetAllCommandList(int caseCoveredSlot, bool isDualOutputDedetected = false)
+		public static List<Command> GetAllCommandList(int caseCoveredSlot, bool isDualOutputDetected = false)
 		{
 				List<Command> commandList = new List<Command>();
 
-				var moduleAddressesDec = Enum
+				var moduleAddresses = Enum
 						.GetValues(typeof(ModuleAddress))
 						.Cast<ModuleAddress>()  
 						.ToArray();
@@ -64,17 +64,16 @@ public static class CommandGenerator
 										// The deep copy lets the shared ModuleBaseCommands entry
 										// keep its original register and name while this copy is
 										// renamed and relocated.
-										var registerHex = commandChild.Register;
-										byte byte1 = (byte)(registerHex & 0xFF);
-										byte byte2 = (byte)((registerHex >> 8) & 0xFF);
+										var register = commandChild.Register;
+										byte lowByte = (byte)(register & 0xFF);
 										// The slot's ModuleAddress value becomes the high byte and
 										// replaces the base command's own high byte. For example,
 										// base 0x1075 with an address value of 0x20 gives 0x2075.
 										// The cast to byte keeps only the low 8 bits of the enum
 										// value.
-										int byte22dec = (byte)moduleAddressesDec[i] * 256;
+										int moduleRegisterBase = (byte)moduleAddresses[i] * 256;
 
-										commandChild.Register = (ushort)(byte22dec + byte1);
+										commandChild.Register = (ushort)(moduleRegisterBase + lowByte);
 										commandChild.GroupCategory = "MODULE" + (i + 1);
 										// Base names starting with "MODULE" get that prefix
 										// swapped for the group, so "MODULE_VOUT" becomes
@@ -93,7 +92,7 @@ public static class CommandGenerator
 								}
 						}
 
-						if (isDualOutputDedetected)
+						if (isDualOutputDetected)
 						{
 								foreach (Command command in ModuleBaseCommands) //MODULE BASED
 								{
@@ -106,12 +105,11 @@ public static class CommandGenerator
 												if (command.Register >= 0x1070)
 												{
 														var commandChild = XMLSerializer.CreateObjectDeepCopy<Command>(command);
-														var registerHex = commandChild.Register;
-														byte byte1 = (byte)(registerHex & 0xFF);
-														byte byte2 = (byte)((registerHex >> 8) & 0xFF);
-														int byte22dec = (byte)moduleAddressesDec[i + 16] * 256;
+														var register = commandChild.Register;
+														byte lowByte = (byte)(register & 0xFF);
+														int moduleRegisterBase = (byte)moduleAddresses[i + 16] * 256;
 
-														commandChild.Register = (ushort)(byte22dec + byte1);
+														commandChild.Register = (ushort)(moduleRegisterBase + lowByte);
 														commandChild.GroupCategory = "MODULE" + (i + 1) + "_V2";
 														if (commandChild.Name.StartsWith("MODULE"))
 														{
@@ -142,7 +140,7 @@ public static class CommandGenerator
 		{
 				List<Command> commandList = new List<Command>();
 
-				ModuleAddress[] moduleAddressesDec = Enum
+				ModuleAddress[] moduleAddresses = Enum
 						.GetValues(typeof(ModuleAddress))
 						.Cast<ModuleAddress>()
 						.ToArray();
@@ -164,11 +162,11 @@ public static class CommandGenerator
 												if (command != null)
 												{
 														var commandChild = XMLSerializer.CreateObjectDeepCopy<Command>(command);
-														var registerHex = commandChild.Register;
-														byte byte1 = (byte)(registerHex & 0xFF);
-														int byte22dec = (byte)moduleAddressesDec[i] * 256;
+														var register = commandChild.Register;
+														byte lowByte = (byte)(register & 0xFF);
+														int moduleRegisterBase = (byte)moduleAddresses[i] * 256;
 
-														commandChild.Register = (ushort)(byte22dec + byte1);
+														commandChild.Register = (ushort)(moduleRegisterBase + lowByte);
 														commandChild.GroupCategory = "MODULE" + (i + 1);
 														if (commandChild.Name.StartsWith("MODULE"))
 														{
@@ -192,14 +190,14 @@ public static class CommandGenerator
 														//OUTPUT 1
 
 														var commandChild = XMLSerializer.CreateObjectDeepCopy<Command>(command);
-														var registerHex = commandChild.Register;
-														byte byte1 = (byte)(registerHex & 0xFF);
+														var register = commandChild.Register;
+														byte lowByte = (byte)(register & 0xFF);
 
 														// Low bytes 0x8B to 0x95 are skipped for output 1
 														// and produce no command, so those registers appear
 														// for a dual-output module only through output 2
 														// when they also pass its filter.
-														if (byte1 >= 0x8B && byte1 <= 0x95) //139 to 149
+														if (lowByte >= 0x8B && lowByte <= 0x95) //139 to 149
 														{
 
 														}
@@ -212,9 +210,9 @@ public static class CommandGenerator
 																// Same relocation as the single-output case: the
 																// high byte comes from the slot's ModuleAddress, the
 																// low byte from the base command.
-																int byte22dec = (byte)moduleAddressesDec[i] * 256;
+																int moduleRegisterBase = (byte)moduleAddresses[i] * 256;
 
-																commandChild.Register = (ushort)(byte22dec + byte1);
+																commandChild.Register = (ushort)(moduleRegisterBase + lowByte);
 																commandChild.GroupCategory = "MODULE" + (i + 1) + "_OUTPUT1";
 																if (commandChild.Name.StartsWith("MODULE"))
 																{
@@ -241,12 +239,12 @@ public static class CommandGenerator
 
 													
 														var commandChild = XMLSerializer.CreateObjectDeepCopy<Command>(command);
-														var registerHex = commandChild.Register;
-														byte byte1 = (byte)(registerHex & 0xFF);
+														var register = commandChild.Register;
+														byte lowByte = (byte)(register & 0xFF);
 
 														// Low bytes 0x8C to 0x92 (140 to 146) are skipped
 														// for output 2 and produce no command.
-														if (byte1 >= 0x8C && byte1 <= 0x92) //140 to 146
+														if (lowByte >= 0x8C && lowByte <= 0x92) //140 to 146
 														{
 
 														}
@@ -256,14 +254,14 @@ public static class CommandGenerator
 																// Output 2 keeps only commands whose low byte is
 																// 0x70 or above (112 to 255), excluding the skipped
 																// 0x8C to 0x92 window.
-																if (byte1 >= 0x70) //112 to 255
+																if (lowByte >= 0x70) //112 to 255
 																{
 																		// Output 2 uses the address sixteen entries further
 																		// into ModuleAddress, so that enum must hold at
 																		// least i + 17 values or this index throws.
-																		int byte22dec = (byte)moduleAddressesDec[i + 16] * 256;
+																		int moduleRegisterBase = (byte)moduleAddresses[i + 16] * 256;
 
-																		commandChild.Register = (ushort)(byte22dec + byte1);
+																		commandChild.Register = (ushort)(moduleRegisterBase + lowByte);
 																		commandChild.GroupCategory = "MODULE" + (i + 1) + "_OUTPUT2";
 																		if (commandChild.Name.StartsWith("MODULE"))
 																		{
@@ -308,11 +306,11 @@ public static class CommandGenerator
 		public static List<Command> GetCommands(List<ushort> registerList)
 		{
 				var cmdList = new List<Command>();
-						foreach (ushort registerHex in registerList)
+						foreach (ushort register in registerList)
 						{
 								if (NPDevice != null)
 								{
-										var cmd = NPDevice.GetCommand(registerHex);
+										var cmd = NPDevice.GetCommand(register);
 										if (cmd != null)
 										{
 												cmdList.Add(cmd);
@@ -431,7 +429,7 @@ public static class CommandGenerator
 				return commands;
 		}
 
-		// New method to get CommandSequence list related to Blackbox services
+		// Gets the CommandSequence list related to Blackbox services
 		public static List<CommandSequence> GetBlackboxCommandSequence()
 		{
 				var commandSequences = new List<CommandSequence>();
@@ -476,8 +474,8 @@ public static class CommandGenerator
 				return commandSequences;
 		}
 
-		// Existing method to get commands
-		private static List<Command> GetModuleCommands(string seachString = "MODULE1")
+		// Gets the enabled commands of a group category
+		private static List<Command> GetModuleCommands(string searchString = "MODULE1")
 		{
 				var commands = new List<Command>();
 
@@ -485,8 +483,8 @@ public static class CommandGenerator
 				{
 						// The non-short-circuit & still evaluates both sides; the result is the
 						// same as && here. The comparison is case-insensitive only on the command
-						// side, so seachString must be upper case.
-						var moduleCommands = NPDevice.Commands.Where(cmd => cmd.GroupCategory.ToUpper() == seachString & cmd.Enabled);
+						// side, so searchString must be upper case.
+						var moduleCommands = NPDevice.Commands.Where(cmd => cmd.GroupCategory.ToUpper() == searchString & cmd.Enabled);
 						if (moduleCommands != null)
 						{
 								commands.AddRange(moduleCommands.ToList());
@@ -516,7 +514,7 @@ public static class CommandGenerator
 				return filteredCommands;
 		}
 
-		// New method to get CommandSequence list related to Case services
+		// Gets the CommandSequence list related to Case services
 		public static List<CommandSequence> GetCaseCommandSequence(Command.CommandServicesCategory servicesCategory)
 		{
 				var commandSequences = new List<CommandSequence>();
@@ -557,7 +555,7 @@ public static class CommandGenerator
 				return commandSequences;
 		}
 
-		// New method to filter ModuleBaseCommands based on ServicesCategory and populate a new list
+		// Filters ModuleBaseCommands based on ServicesCategory and populate a new list
 		public static List<Command> GetModuleCommands(Command.CommandServicesCategory servicesCategory)
 		{
 				var filteredCommands = new List<Command>();
@@ -576,7 +574,7 @@ public static class CommandGenerator
 				return filteredCommands;
 		}
 
-		// New method to get CommandSequence list related to Module services
+		// Gets the CommandSequence list related to Module services
 		public static List<CommandSequence> GetModuleCommandSequence(Command.CommandServicesCategory servicesCategory)
 		{
 				var commandSequences = new List<CommandSequence>();

@@ -112,12 +112,12 @@ namespace RenreFen.Services
             ReadCommands(worker, StaticCommands);
         }
 
-        public void ExecuteConfigurablecCommand(BackgroundWorker worker)
+        public void ExecuteConfigurableCommand(BackgroundWorker worker)
         {
             ReadCommands(worker, ConfigurableCommands);
         }
 
-        public void ExecuteAdvanceConfigurablecCommand(BackgroundWorker worker)
+        public void ExecuteAdvanceConfigurableCommand(BackgroundWorker worker)
         {
             ReadCommands(worker, AdvanceConfigurableCommands);
         }
