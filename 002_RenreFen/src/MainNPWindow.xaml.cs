@@ -28,18 +28,18 @@ namespace RenreFen
         string Version = "V00.12.18";
         private DashboardViewModel dashboardViewModel = new DashboardViewModel();
         private MainViewModel.Pages activePage = MainViewModel.Pages.Dashboard;
-        private string[] moduleModels = new string[16];
-        private string[] moduleModelsOutput2 = new string[16];
+        private string[] moduleModels = new string[Device.MaxModule];
+        private string[] moduleModelsOutput2 = new string[Device.MaxModule];
         private int ActiveSlotDashboardModuleEnable = 0;
         private int ActiveModule = 0;
-        private MenuItem[] detailContextMenuItem = new MenuItem[16];
+        private MenuItem[] detailContextMenuItem = new MenuItem[Device.MaxModule];
         private bool isPolled = false;
         private bool isAbort = false;
         private bool isError = false;
         private bool processUpdateCaseModel = false;
         private bool isCaseDetailTabChange = false;
         private bool isModuleDetailTabChange = false;
-        private bool Isproceed = false;
+        private bool isProceed = false;
         private bool isModuleSecondOutputClicked = false;
         private bool isModuleSecondOutputActive = false;
         private bool isPowerButtonEnable = false;
@@ -284,7 +284,7 @@ namespace RenreFen
         {
             if (autodetect.isPolled)
             {
-                string comPortAdddressString = "";
+                string comPortAddressString = "";
                 Command command = (Command)e.UserState;
                 Console.WriteLine("Auto Detect Progress Event Activated");
 
@@ -296,16 +296,16 @@ namespace RenreFen
                             if (modelReference.MainAppSetting != null)
                                 if (modelReference.MainAppSetting.PortSettings != null)
                                 {
-                                    comPortAdddressString = "[" + modelReference.MainAppSetting.PortSettings.PortName + "]";
+                                    comPortAddressString = "[" + modelReference.MainAppSetting.PortSettings.PortName + "]";
                                     if (modelReference.MainAppSetting.ComInterface == DataCom.ComType.RS485)
                                     {
-                                        comPortAdddressString = "[" + modelReference.MainAppSetting.PortSettings.PortName + "]";
+                                        comPortAddressString = "[" + modelReference.MainAppSetting.PortSettings.PortName + "]";
                                     }
                                     else if (modelReference.MainAppSetting.ComInterface == DataCom.ComType.TCPIP)
                                     {
-                                        comPortAdddressString = "[" + modelReference.MainAppSetting.TCPIPSettings.IpAddress + "]";
+                                        comPortAddressString = "[" + modelReference.MainAppSetting.TCPIPSettings.IpAddress + "]";
                                     }
-                                    modelReference.StatusString = string.Format("Auto Scan Detection on {0} Device Address: 0x{1} Ongoing...  Please Wait...", comPortAdddressString, e.ProgressPercentage.ToString("X").PadLeft(2, '0'));
+                                    modelReference.StatusString = string.Format("Auto Scan Detection on {0} Device Address: 0x{1} Ongoing...  Please Wait...", comPortAddressString, e.ProgressPercentage.ToString("X").PadLeft(2, '0'));
                                 }
                     }
                     else
@@ -456,7 +456,7 @@ namespace RenreFen
                         DeviceSettingViewUserControl.RefreshScanDeviceList();
                         SetRefreshButtonImage(isPolled);
                         SetOnlineMode(autodetect.ActiveMode);
-                        SetPowerButtonVisiblity(autodetect.FWRevision);
+                        SetPowerButtonVisibility(autodetect.FWRevision);
 
                         // The tab and page are set together because the main loop selects reads by
                         // activePage, not by the selected tab.
@@ -482,7 +482,7 @@ namespace RenreFen
                         modelReference.IsPowerOn = false;
 
                         LinkConfigurationDataFileToUserControlsConfigFlags();
-                        DataLoggingViewUserControl.SetCommandList(16);
+                        DataLoggingViewUserControl.SetCommandList(Device.MaxSlot);
 
                         if (modelReference.MainAppSetting.ComInterface == DataCom.ComType.RS485)
                         {
@@ -578,19 +578,19 @@ namespace RenreFen
                                             if (activePage == MainViewModel.Pages.DebugUtilities)
                                             {
                                                 if (DebuggerViewUserControl.IsSerialOutputLogEnable)
-                                                    Isproceed = true;
+                                                    isProceed = true;
                                                 else
-                                                    Isproceed = false;
+                                                    isProceed = false;
                                             }
                                             else
-                                                Isproceed = true;
+                                                isProceed = true;
                                         }
                                         else
                                         {
-                                            Isproceed = false;
+                                            isProceed = false;
                                         }
 
-                                        if (Isproceed)
+                                        if (isProceed)
                                         {
                                             ExecuteDashboardMonitoring(bw);
                                         }
@@ -679,7 +679,6 @@ namespace RenreFen
                                     // FW Update routine
                                     if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.Ispolled)
                                     {
-                                        //  Add condition so that this must be execute once
                                         if (!FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsUpdateCompleted)
                                         {
                                             cancellingTabSelectionChange = true;
@@ -745,7 +744,7 @@ namespace RenreFen
         /// UserState is a single Command result for the status bar and debugger; null means a block
         /// of work has finished and the active page should refresh from the service data.
         /// </summary>
-        private void mainBackgroundWorker_ProgressChanged(object send, ProgressChangedEventArgs e)
+        private void mainBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             try
             {
@@ -754,9 +753,9 @@ namespace RenreFen
                     Command command = (Command)e.UserState;
                     if (command != null)
                     {
-                        string ss = string.Format("[0x{0}] {1} : {2}", command.RegisterHex, command.Name, command.ActualData);
-                        Console.WriteLine(ss);
-                        modelReference.StatusString = ss;
+                        string commandStatus = string.Format("[0x{0}] {1} : {2}", command.RegisterHex, command.Name, command.ActualData);
+                        Console.WriteLine(commandStatus);
+                        modelReference.StatusString = commandStatus;
                         DebuggerViewUserControl.UpdateSerialOutput(command);
                         // The error state of the most recent command drives the refresh icon at
                         // the end of this handler.
@@ -1154,7 +1153,7 @@ namespace RenreFen
         /// Polling state and the indicator are reset so that a refresh click can start auto
         /// detection again.
         /// </summary>
-        private void mainBackgroundWorker_RunWorkerCompleted(object send, RunWorkerCompletedEventArgs e)
+        private void mainBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
@@ -1313,7 +1312,6 @@ namespace RenreFen
                 {
                     if (modelReference.MainAppSetting.NPReferenceTables != null)
                     {
-                        // Added additional checking for Non scanned Case Model.
                         if (autodetect.Model != null)
                         {
                             // The model string read from the device may contain NUL padding, which
@@ -1954,7 +1952,7 @@ namespace RenreFen
         {
             try
             {
-                byte contextRegister = 132;
+                byte controlRegister = 132;
                 if (ConfigurationDataFile != null)
                 {
                     if (ConfigurationDataFile.ModulesConfigurationData != null)
@@ -1972,12 +1970,12 @@ namespace RenreFen
                                     long address = commandReferenceSequence.Register;
                                     // Only the low byte of the register address is compared. A
                                     // register 0x0184 has low byte 0x84, which is 132.
-                                    byte id = (byte)(address & 255L);
-                                    if (id == contextRegister)
+                                    byte registerLowByte = (byte)(address & 255L);
+                                    if (registerLowByte == controlRegister)
                                     {
                                         StatusRegister statusRegister = (StatusRegister)commandReferenceSequence.DataFormat;
                                         statusRegister.UpdateCommandRegister(commandReferenceSequence.Data);
-                                        Bitmapped state = (Bitmapped)statusRegister.BitmapRegisters[7];
+                                        Bitmapped state = statusRegister.BitmapRegisters[7];
 
                                         if (state != null)
                                         {
@@ -2007,18 +2005,18 @@ namespace RenreFen
         /// the major is 6. An empty revision leaves visibility as it is, and a non-numeric major
         /// throws to the caller.
         /// </summary>
-        private void SetPowerButtonVisiblity(string FWRevision)
+        private void SetPowerButtonVisibility(string FWRevision)
         {
             try
             {
                 if (FWRevision != string.Empty)
                 {
-                    string[] s = FWRevision.ToUpper().Split('.');
-                    if (s != null)
+                    string[] revisionParts = FWRevision.ToUpper().Split('.');
+                    if (revisionParts != null)
                     {
-                        if (s.Length >= 1)
+                        if (revisionParts.Length >= 1)
                         {
-                            int major = int.Parse(s[0]);
+                            int major = int.Parse(revisionParts[0]);
                             if (major >= 6)
                             {
                                 imgAppIcon.Visibility = Visibility.Hidden;
@@ -2250,8 +2248,7 @@ namespace RenreFen
                 worker.ReportProgress(100);
                 System.Threading.Thread.Sleep(100);
                 // Save Command
-                string retSaveEeprom = MainCommandServices.CaseCommandService.ExecuteSaveCommand();
-                ConfigurationSetupFileUserControl.AddDDataStringToConfigurationSummaryDetails(retSaveEeprom);
+                ConfigurationSetupFileUserControl.AddDDataStringToConfigurationSummaryDetails(MainCommandServices.CaseCommandService.ExecuteSaveCommand());
 
                 // Update final Status.
                 string endConfigTime = DateTime.Now.TimeOfDay.ToString();
@@ -3333,7 +3330,6 @@ namespace RenreFen
                         if (autodetect.ModuleDetected > 0)
                         {
                             SetContextMenuForDetectedModule();
-                            // added this line to get correct module model for simulation mode when loading .db file
                             if(ConfigurationDataFile.ModulesConfigurationData !=null)
                             {
                                 // Each stored module model is placed at its assigned slot before
@@ -3524,7 +3520,6 @@ namespace RenreFen
                     if (selectedModuleGroup != null)
                     {
                         StatusRegister statusRegister = new StatusRegister();
-                        byte[] modulesBytes;
 
                         for (int i = 0; i < selectedModuleGroup.ModuleBitmap.Count; i++)
                         {
@@ -3540,8 +3535,7 @@ namespace RenreFen
                             statusRegister.BitmapRegisters[i].State = selectedModuleGroup.ModuleBitmap[i].State;
                         }
 
-                        modulesBytes = statusRegister.GetBitmapValue();
-                        autodetect.ModuleDetected = Command.ConvertDataByteToHex(modulesBytes);
+                        autodetect.ModuleDetected = Command.ConvertDataByteToHex(statusRegister.GetBitmapValue());
                         DashboardViewUserControl.SetActiveModulesState(autodetect.ActiveModuleStates);
                         // The file's module list is replaced from the new bit value so a save
                         // reflects the simulated layout.
