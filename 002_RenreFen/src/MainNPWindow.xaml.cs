@@ -80,18 +80,18 @@ namespace RenreFen
                 // CurrentChanging on the items view allows a tab change to be cancelled before it
                 // happens.
                 mainTabControl.Items.CurrentChanging += new CurrentChangingEventHandler(mainTabControl_CurrentChanging);
-                CaseDetailViewUserControl.TabSelectionChanged += new DetailsView.TabSelectionChangedHandeler(CaseDetailViewUserControl_TabSelectionChanged); ;
-                CaseDetailViewUserControl.ModuleSelectionChanged += new DetailsView.ActiveModuleSelectionChangeHandeler(CaseDetailViewUserControl_ModuleSelectionChanged);
-                CaseDetailViewUserControl.ModelIDSelectionChanged += new DetailsView.ModelIDSelectionChangeHandeler(CaseDetailViewUserControl_ModelIDSelectionChanged);
+                CaseDetailViewUserControl.TabSelectionChanged += new DetailsView.TabSelectionChangedHandler(CaseDetailViewUserControl_TabSelectionChanged); ;
+                CaseDetailViewUserControl.ModuleSelectionChanged += new DetailsView.ActiveModuleSelectionChangeHandler(CaseDetailViewUserControl_ModuleSelectionChanged);
+                CaseDetailViewUserControl.ModelIDSelectionChanged += new DetailsView.ModelIDSelectionChangeHandler(CaseDetailViewUserControl_ModelIDSelectionChanged);
                 ConfigurationSetupFileUserControl.SaveSetupConfigurationFileClicked += new ConfigurationSetupFileView.SaveSetupConfigurationFileEventHandler(ConfigurationSetupFileUserControl_SaveSetupConfigurationFileClicked);
                 ConfigurationSetupFileUserControl.LoadSetupConfigurationFileClicked += new ConfigurationSetupFileView.LoadSetupConfigurationFileEventHandler(ConfigurationSetupFileUserControl_LoadSetupConfigurationFileClicked);
-                ModuleDetailViewUserControl.ModulePartNumberSelectionChanged += new ModuleDetailsView.ModulePartNumberSelectionChangeHandeler(ModuleDetailViewUserControl_ModulePartNumberSelectionChanged);
-                ModuleDetailViewUserControl.ModuleCodeTextChanged += new ModuleDetailsView.ModuleCodeTextChangeHandeler(ModuleDetailViewUserControl_ModuleCodeTextChanged);
-                ModuleDetailViewUserControl.DualOutputModuleSelectOutputChanged += new ModuleDetailsView.DualOutputModuleSelectOutputChangeHandeler(ModuleDetailViewUserControl_DualOutputModuleSelectOutputChanged);
+                ModuleDetailViewUserControl.ModulePartNumberSelectionChanged += new ModuleDetailsView.ModulePartNumberSelectionChangeHandler(ModuleDetailViewUserControl_ModulePartNumberSelectionChanged);
+                ModuleDetailViewUserControl.ModuleCodeTextChanged += new ModuleDetailsView.ModuleCodeTextChangeHandler(ModuleDetailViewUserControl_ModuleCodeTextChanged);
+                ModuleDetailViewUserControl.DualOutputModuleSelectOutputChanged += new ModuleDetailsView.DualOutputModuleSelectOutputChangeHandler(ModuleDetailViewUserControl_DualOutputModuleSelectOutputChanged);
   
-                DeviceSettingViewUserControl.DeviceSettingSaved += new DeviceSettingView.DeviceSettingSavedHandeler(DeviceSettingViewUserControl_DeviceSettingSaved);
-                DashboardViewUserControl.ModuleEnableClicked += new DashboardView.ModuleEnableClickHandeler(DashboardViewUserControl_ModuleEnableClicked);
-                ModuleDetailViewUserControl.TabSelectionChanged += new ModuleDetailsView.TabSelectionChangedHandeler(ModuleDetailViewUserControl_TabSelectionChanged); ;
+                DeviceSettingViewUserControl.DeviceSettingSaved += new DeviceSettingView.DeviceSettingSavedHandler(DeviceSettingViewUserControl_DeviceSettingSaved);
+                DashboardViewUserControl.ModuleEnableClicked += new DashboardView.ModuleEnableClickHandler(DashboardViewUserControl_ModuleEnableClicked);
+                ModuleDetailViewUserControl.TabSelectionChanged += new ModuleDetailsView.TabSelectionChangedHandler(ModuleDetailViewUserControl_TabSelectionChanged); ;
                 // Events stay internal until the first polling start clears this flag.
                 ModuleDetailViewUserControl.IsEventInternal = true;
                 this.MouseDown += new MouseButtonEventHandler(Window_MouseDown);
@@ -182,10 +182,10 @@ namespace RenreFen
         {
             try
             {
-                if (DashboardViewUserControl.ActiveModuleSlotParamemterClicked > 0)
-                    ActiveSlotDashboardModuleEnable = DashboardViewUserControl.ActiveModuleSlotParamemterClicked - 1;
+                if (DashboardViewUserControl.ActiveModuleSlotParameterClicked > 0)
+                    ActiveSlotDashboardModuleEnable = DashboardViewUserControl.ActiveModuleSlotParameterClicked - 1;
                 else
-                    ActiveSlotDashboardModuleEnable = DashboardViewUserControl.ActiveModuleSlotParamemterClicked;
+                    ActiveSlotDashboardModuleEnable = DashboardViewUserControl.ActiveModuleSlotParameterClicked;
                 isModuleSecondOutputClicked = DashboardViewUserControl.IsModuleSecondOutputClicked;
                 WriteModuleEnableState = DashboardViewUserControl.WriteModuleEnableState;
                 if (autodetect.ActiveMode == AutoDetection.UIMode.SimulationMode)
@@ -677,7 +677,7 @@ namespace RenreFen
                                     }
 
                                     // FW Update routine
-                                    if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.Ispolled)
+                                    if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsPolled)
                                     {
                                         if (!FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsUpdateCompleted)
                                         {
@@ -842,10 +842,10 @@ namespace RenreFen
                                     // moduleClicked is the zero-based index used for every array
                                     // below. Slot 3 becomes index 2.
                                     int moduleClicked = 0;
-                                    if (DashboardViewUserControl.ActiveModuleSlotParamemterClicked > 0)
-                                        moduleClicked = DashboardViewUserControl.ActiveModuleSlotParamemterClicked - 1;
+                                    if (DashboardViewUserControl.ActiveModuleSlotParameterClicked > 0)
+                                        moduleClicked = DashboardViewUserControl.ActiveModuleSlotParameterClicked - 1;
                                     else
-                                        moduleClicked = DashboardViewUserControl.ActiveModuleSlotParamemterClicked;
+                                        moduleClicked = DashboardViewUserControl.ActiveModuleSlotParameterClicked;
 
                                     if (CaseDetailViewUserControl.SelectedModuleFromGroup != null)
                                     {
@@ -1047,7 +1047,7 @@ namespace RenreFen
                                 // Case or module firmware completion triggers a single reread of
                                 // static information, so the new firmware revision is displayed.
                                 // Each flag is cleared after its reread.
-                                if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.Ispolled)
+                                if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsPolled)
                                 {
                                     if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsUpdateCompleted)
                                     {
@@ -1746,7 +1746,7 @@ namespace RenreFen
                 if (MainCommandServices.MainCommandSequenceService.IsSingleExecutionCommand)
                 {
                     MainCommandServices.MainCommandSequenceService.IsPolled = false;
-                    DataLoggingViewUserControl.Ispolled = false;
+                    DataLoggingViewUserControl.IsPolled = false;
                     if (mainCommandServices.IsAbort)
                         mainCommandServices.IsAbort = false;
 
@@ -1758,7 +1758,7 @@ namespace RenreFen
                         if (mainCommandServices.IsAbort)
                             mainCommandServices.IsAbort = false;
                         MainCommandServices.MainCommandSequenceService.IsPolled = false;
-                        DataLoggingViewUserControl.Ispolled = false;
+                        DataLoggingViewUserControl.IsPolled = false;
                     }
                 }
                 MainCommandServices.MainCommandSequenceService.IsSingleExecutionComplete = false;
@@ -2868,7 +2868,7 @@ namespace RenreFen
             {
                 if (MainCommandServices.IsMainPolled)
                 {
-                    if (!FirmwareUpdateViewUserControl.FirmwareUpdateParameters.Ispolled)
+                    if (!FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsPolled)
                     {
                         isPowerButtonEnable = modelReference.IsPowerOn;                       
                         modelReference.IsWriteMainOperationPolled = true;
@@ -2932,7 +2932,7 @@ namespace RenreFen
                 }
                 else
                 {
-                    if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.Ispolled)
+                    if (FirmwareUpdateViewUserControl.FirmwareUpdateParameters.IsPolled)
                     {
                         if (MessageBox.Show("Firmware Update is still ongoing.\n\r Closing application not recommended. \n\r Are you sure you want to close this application?", "Warning", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                         {

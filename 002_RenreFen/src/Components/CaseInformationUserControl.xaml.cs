@@ -27,9 +27,9 @@ namespace RenreFen.Components
         ObservableCollection<CaseNPModel> m_CaseReferenceTable = new ObservableCollection<CaseNPModel>();
         CaseStaticParameters m_BasicParameters = new CaseStaticParameters();
         // Declare the delegate
-        public delegate void ModelIDSelectionChangeHandeler(object sender, EventArgs e);
+        public delegate void ModelIDSelectionChangeHandler(object sender, EventArgs e);
         // Declare the event using the delegate
-        public event ModelIDSelectionChangeHandeler ModelIDSelectionChanged;
+        public event ModelIDSelectionChangeHandler ModelIDSelectionChanged;
 
         // Define the protected virtual method to raise the event
         protected virtual void OnModelIDSelectionChanged(object sender, EventArgs e)
@@ -39,9 +39,9 @@ namespace RenreFen.Components
 
 
         // Declare the delegate
-        public delegate void ActiveModuleSelectionChangeHandeler(object sender, EventArgs e);
+        public delegate void ActiveModuleSelectionChangeHandler(object sender, EventArgs e);
         // Declare the event using the delegate
-        public event ActiveModuleSelectionChangeHandeler ModuleSelectionChanged;
+        public event ActiveModuleSelectionChangeHandler ModuleSelectionChanged;
 
         // Define the protected virtual method to raise the event
         protected virtual void OnModuleSelectionChanged(object sender, EventArgs e)

@@ -24,9 +24,9 @@ namespace RenreFen.Components
         ModuleStaticParameters m_BasicParameters = new ModuleStaticParameters();
 
         // Declare the delegate
-        public delegate void ModulePartNumberSelectionChangeHandeler(object sender, EventArgs e);
+        public delegate void ModulePartNumberSelectionChangeHandler(object sender, EventArgs e);
         // Declare the event using the delegate
-        public event ModulePartNumberSelectionChangeHandeler ModulePartNumberSelectionChanged;
+        public event ModulePartNumberSelectionChangeHandler ModulePartNumberSelectionChanged;
 
         protected virtual void OnModulePartNumberSelectionChanged(object sender, EventArgs e)
         {
@@ -34,9 +34,9 @@ namespace RenreFen.Components
         }
 
         // Declare the delegate
-        public delegate void ModuleCodeTextChangeHandeler(object sender, EventArgs e);
+        public delegate void ModuleCodeTextChangeHandler(object sender, EventArgs e);
         // Declare the event using the delegate
-        public event ModuleCodeTextChangeHandeler ModuleCodeTextChanged;
+        public event ModuleCodeTextChangeHandler ModuleCodeTextChanged;
 
         protected virtual void OnModuleCodeTextChanged(object sender, EventArgs e)
         {

@@ -34,7 +34,7 @@ namespace RenreFen.Services
 		/// </summary>
 		List<ushort> registers = new List<ushort> { 2, 117, 38, 0 };
 		#endregion
-		#region Contructor
+		#region Constructor
 		public AutoDetection(Device referenceDevice, byte deviceAddress = 224, int pollingDelay = 100)
 		{
 

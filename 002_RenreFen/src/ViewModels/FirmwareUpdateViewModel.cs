@@ -79,7 +79,7 @@ namespace RenreFen.ViewModels
         /// Set by the view when an update is requested; the view clears it once the result is
         /// shown.
         /// </summary>
-        public bool Ispolled { get; set; }
+        public bool IsPolled { get; set; }
         public bool IsAbort { get; set; }
         public bool IsSuccessful { get; set; }
         public bool IsUpdateOngoing { get; set; }

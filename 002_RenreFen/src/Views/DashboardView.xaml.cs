@@ -31,8 +31,8 @@ namespace RenreFen.Views
         /// Subscribers receive the slot control as sender and the original PropertyChangedEventArgs
         /// as e.
         /// </summary>
-        public delegate void ModuleEnableClickHandeler(object sender, EventArgs e);
-        public event ModuleEnableClickHandeler ModuleEnableClicked;
+        public delegate void ModuleEnableClickHandler(object sender, EventArgs e);
+        public event ModuleEnableClickHandler ModuleEnableClicked;
         /// <summary>
         /// The ?. operator makes this a no-op while nothing is subscribed.
         /// </summary>
@@ -95,7 +95,7 @@ namespace RenreFen.Views
             Module16.PropertyChanged += Module16_PropertyChanged;
         }
 
-        #region PROPRIETIES
+        #region PROPERTIES
         /// <summary>
         /// Reading this returns false whenever the view model is null.
         /// </summary>
@@ -275,14 +275,14 @@ namespace RenreFen.Views
         /// Refreh the module parameters
         /// </summary>
         /// <param name="isUpdateSelectedCommandOnly"></param>
-        public void RefreshModuleBasicParameters(bool isUpdateSelectedCommandOnly = true, bool isModuleOutputIsPresent = false)
+        public void RefreshModuleBasicParameters(bool isUpdateSelectedCommandOnly = true, bool isDualOutputPresent = false)
         {
             try
             {
                 dashboardViewModel.RefreshModuleBasicParameters(isUpdateSelectedCommandOnly);
                 // The second-output refresh runs only when the caller says one is present, and
                 // always after the first-output refresh.
-                if (isModuleOutputIsPresent)
+                if (isDualOutputPresent)
                 {
                     dashboardViewModel.RefreshModuleBasicParametersForNP05AndNP05(isUpdateSelectedCommandOnly);
                 }
@@ -345,9 +345,9 @@ namespace RenreFen.Views
         /// The detection array goes to the view model as it is. Unlike the other refresh methods,
         /// there is no try block here.
         /// </summary>
-        public void UpdateOutputModuleLabelModuleModelForNP08AndNP05(bool[] dualOutputModuleDtection)
+        public void UpdateOutputModuleLabelModuleModelForNP08AndNP05(bool[] dualOutputModuleDetection)
         {
-            dashboardViewModel.UpdateOutputModuleLabelModuleModelForNP08AndNP05(dualOutputModuleDtection);
+            dashboardViewModel.UpdateOutputModuleLabelModuleModelForNP08AndNP05(dualOutputModuleDetection);
         }
 
         /// <summary>
@@ -405,7 +405,7 @@ namespace RenreFen.Views
         /// <summary>
         /// Returns 0 before any click, and otherwise the SlotNumber of the last clicked slot.
         /// </summary>
-        public int ActiveModuleSlotParamemterClicked
+        public int ActiveModuleSlotParameterClicked
         {
             get
             {
@@ -469,7 +469,7 @@ namespace RenreFen.Views
         /// <summary>
         /// Module1 handler. The other fifteen handlers follow the same pattern for their own slot.
         /// An enable click stores the slot and the enable state before the event is raised, so
-        /// ModuleEnableClicked subscribers can read ActiveModuleSlotParamemterClicked,
+        /// ModuleEnableClicked subscribers can read ActiveModuleSlotParameterClicked,
         /// WriteModuleEnableState and IsModuleSecondOutputClicked for this click.
         /// </summary>
         private void Module1_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -36,16 +36,16 @@ namespace RenreFen.Views
 
         private DataLoggingViewModel dataLoggingViewModel;
         private bool isCommandSelectionCollapsed = false;
-        private GridLength oldLenght = new GridLength(350);
+        private GridLength oldLength = new GridLength(350);
         private double defaultMinimumWidth = 95;
         modbusRequest request = modbusRequest.SendActiveRequest;
 
-        private bool m_Ispolled = false;
+        private bool m_IsPolled = false;
 
         public DataLoggingView()
         {
             InitializeComponent();
-            oldLenght = new GridLength(commandSelectionColumn.ActualWidth);
+            oldLength = new GridLength(commandSelectionColumn.ActualWidth);
             dataLoggingViewModel = new DataLoggingViewModel();
             this.DataContext = dataLoggingViewModel;
         }
@@ -56,14 +56,14 @@ namespace RenreFen.Views
         /// Running state of this view. Setting it turns the editing and start buttons off and the
         /// stop button on, and shows the progress bar.
         /// </summary>
-        public bool Ispolled
+        public bool IsPolled
         {
-            get { return m_Ispolled; }
+            get { return m_IsPolled; }
             set
             {
-                m_Ispolled = value;
-                EnableSequenceFunctionButtons(!m_Ispolled);
-                EnableProgressDisplay(m_Ispolled);
+                m_IsPolled = value;
+                EnableSequenceFunctionButtons(!m_IsPolled);
+                EnableProgressDisplay(m_IsPolled);
             }
         }
 
@@ -440,7 +440,7 @@ namespace RenreFen.Views
             }
             else
             {
-                   commandSelectionColumn.Width = new GridLength(95); // Collapsing
+                   commandSelectionColumn.Width = new GridLength(defaultMinimumWidth); // Collapsing
                     isCommandSelectionCollapsed = true;
 
  
@@ -490,7 +490,7 @@ namespace RenreFen.Views
             try
             {
                 // Opening a file is ignored while a run is active.
-                if (Ispolled == false)
+                if (IsPolled == false)
                 {
                     OpenFileDialog openFileDialog = new OpenFileDialog();
 
@@ -769,10 +769,10 @@ namespace RenreFen.Views
 
                                         if (retVal == true)
                                         {
-                                            // IsAbort is derived from Ispolled, so it is always
+                                            // IsAbort is derived from IsPolled, so it is always
                                             // false when a run starts.
-                                            Ispolled = true;
-                                            IsAbort = !Ispolled;
+                                            IsPolled = true;
+                                            IsAbort = !IsPolled;
 
                                             dataLoggingViewModel.Visible = Visibility.Visible;
                                             MainCommandServices.MainCommandSequenceService.IsAbort = IsAbort;
@@ -783,7 +783,7 @@ namespace RenreFen.Views
                                             // The service's polled flag is set last. By the time
                                             // it is raised, the abort and mode flags for this run
                                             // are already in place.
-                                            MainCommandServices.MainCommandSequenceService.IsPolled = Ispolled;
+                                            MainCommandServices.MainCommandSequenceService.IsPolled = IsPolled;
 
                                         }
 
@@ -860,8 +860,8 @@ namespace RenreFen.Views
 
                                         if (retVal == true)
                                         {
-                                            Ispolled = true;
-                                            IsAbort = !Ispolled;
+                                            IsPolled = true;
+                                            IsAbort = !IsPolled;
 
                                             dataLoggingViewModel.Visible = Visibility.Visible;
                                             MainCommandServices.MainCommandSequenceService.IsAbort = IsAbort;
@@ -869,7 +869,7 @@ namespace RenreFen.Views
                                             // False makes the service repeat the selected
                                             // registers until the run is aborted.
                                             MainCommandServices.MainCommandSequenceService.IsSingleExecutionCommand = false;
-                                            MainCommandServices.MainCommandSequenceService.IsPolled = Ispolled;
+                                            MainCommandServices.MainCommandSequenceService.IsPolled = IsPolled;
 
                                         }
 
@@ -922,12 +922,12 @@ namespace RenreFen.Views
                 {
                     // The abort is sent only once per run; repeated clicks while the abort is
                     // pending do nothing.
-                    if (Ispolled == true)
+                    if (IsPolled == true)
                     {
                         if (IsAbort == false)
                         {
                             // Stop only raises the abort flag. Running state and the buttons are
-                            // restored when Ispolled is cleared later, not here.
+                            // restored when IsPolled is cleared later, not here.
                             MainCommandServices.MainCommandSequenceService.IsAbort = IsAbort = true;
 
 

@@ -46,10 +46,10 @@ namespace RenreFen.Views
                 // events. Owners therefore subscribe here and do not need to reach the child
                 // control.
                 this.CaseInformationParameters.ModuleSelectionChanged +=
-                  new CaseInformationUserControl.ActiveModuleSelectionChangeHandeler(CaseInformationParameters_ModuleSelectionChanged);
+                  new CaseInformationUserControl.ActiveModuleSelectionChangeHandler(CaseInformationParameters_ModuleSelectionChanged);
 
                 this.CaseInformationParameters.ModelIDSelectionChanged +=
-                  new CaseInformationUserControl.ModelIDSelectionChangeHandeler(CaseInformationParameters_ModelIDSelectionChanged);
+                  new CaseInformationUserControl.ModelIDSelectionChangeHandler(CaseInformationParameters_ModelIDSelectionChanged);
             }
             catch (Exception e)
             {
@@ -62,22 +62,22 @@ namespace RenreFen.Views
         /// </summary>
         public enum DetailTab { Monitoring, Information, BasicConfig }
 
-        public event TabSelectionChangedHandeler TabSelectionChanged;
-        public delegate void TabSelectionChangedHandeler(object sender, EventArgs e);
+        public event TabSelectionChangedHandler TabSelectionChanged;
+        public delegate void TabSelectionChangedHandler(object sender, EventArgs e);
         protected virtual void OnTabSelectionChanged(object sender, EventArgs e)
         {
             this.TabSelectionChanged?.Invoke(sender, e);
         }
 
-        public event ModelIDSelectionChangeHandeler ModelIDSelectionChanged;
-        public delegate void ModelIDSelectionChangeHandeler(object sender, EventArgs e);
+        public event ModelIDSelectionChangeHandler ModelIDSelectionChanged;
+        public delegate void ModelIDSelectionChangeHandler(object sender, EventArgs e);
         protected virtual void OnModelIDSelectionChanged(object sender, EventArgs e)
         {
             this.ModelIDSelectionChanged?.Invoke(sender, e);
         }
 
-        public event ActiveModuleSelectionChangeHandeler ModuleSelectionChanged;
-        public delegate void ActiveModuleSelectionChangeHandeler(object sender, EventArgs e);
+        public event ActiveModuleSelectionChangeHandler ModuleSelectionChanged;
+        public delegate void ActiveModuleSelectionChangeHandler(object sender, EventArgs e);
         protected virtual void OnModuleSelectionChanged(object sender, EventArgs e)
         {
             this.ModuleSelectionChanged?.Invoke(sender, e);
@@ -406,11 +406,11 @@ namespace RenreFen.Views
             this.OnTabSelectionChanged(sender, e);
         }
 
-        public void UpdateAdvanceConfigFlagModuleConfigValid(int moduleConfigVali)
+        public void UpdateAdvanceConfigFlagModuleConfigValid(int moduleConfigValid)
         {
             try
             {
-                this.CaseConfigurationParameters.UpdateAdvanceConfigFlagModuleConfigValid(moduleConfigVali);
+                this.CaseConfigurationParameters.UpdateAdvanceConfigFlagModuleConfigValid(moduleConfigValid);
             }
             catch (Exception e)
             {
@@ -884,13 +884,13 @@ namespace RenreFen.Views
                         bool isCaseVersion6AndAbove = false;
 
                         // Update FW revision
-                        String firmwareRevsionString = this.DetailsViewModel.CaseStaticParameters.FWRevision;
+                        String firmwareRevisionString = this.DetailsViewModel.CaseStaticParameters.FWRevision;
 
                         // An empty revision leaves the case flagged as below version 6. A null
                         // revision passes this check and throws at ToUpper.
-                        if (firmwareRevsionString != String.Empty)
+                        if (firmwareRevisionString != String.Empty)
                         {
-                            String[] firmwareRevisions = firmwareRevsionString.ToUpper().Split('.');
+                            String[] firmwareRevisions = firmwareRevisionString.ToUpper().Split('.');
                             if (firmwareRevisions != null)
                             {
                                 if (firmwareRevisions.Length >= 1)

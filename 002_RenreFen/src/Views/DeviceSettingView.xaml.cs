@@ -17,8 +17,8 @@ namespace RenreFen.Views {
     /// Interaction logic for DeviceSettingView.xaml
     /// </summary>
     public partial class DeviceSettingView : UserControl {
-        public delegate void DeviceSettingSavedHandeler(object sender, EventArgs e);
-        public event DeviceSettingSavedHandeler DeviceSettingSaved;
+        public delegate void DeviceSettingSavedHandler(object sender, EventArgs e);
+        public event DeviceSettingSavedHandler DeviceSettingSaved;
         /// <summary>
         /// Each view has its own worker; Dispose unhooks this view's handlers from it.
         /// </summary>

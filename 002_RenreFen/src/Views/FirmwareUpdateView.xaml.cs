@@ -64,11 +64,11 @@ namespace RenreFen.Views
             {
                 if (firmwareUpdateViewModel != null)
                 {
-                    // Work runs only offline with Ispolled set. Otherwise DoWork returns at once
+                    // Work runs only offline with IsPolled set. Otherwise DoWork returns at once
                     // and RunWorkerCompleted fires with no update done.
                     if (!firmwareUpdateViewModel.IsAppOnline)
                     {
-                        if (firmwareUpdateViewModel.Ispolled == true)
+                        if (firmwareUpdateViewModel.IsPolled == true)
                         {
                             // Runs on the worker thread. Progress and completion come back through
                             // ReportProgress and the completion event, which BackgroundWorker
@@ -216,26 +216,26 @@ namespace RenreFen.Views
 
 
                             }
-                            // Summary, clearing Ispolled and re-enabling Start come after the
+                            // Summary, clearing IsPolled and re-enabling Start come after the
                             // success or failure branches, so they run for aborted, failed and
                             // successful runs alike.
                             FirmwareUpdateParameters.ProcessSummaryUpdate();
-                            // Clearing Ispolled allows the next Start. BtnStart_Click refuses to
+                            // Clearing IsPolled allows the next Start. BtnStart_Click refuses to
                             // run while it is true.
-                            FirmwareUpdateParameters.Ispolled = false;
+                            FirmwareUpdateParameters.IsPolled = false;
                             EnableStartButton(true);
                         }
 
                     }
 
                 }
-                else FirmwareUpdateParameters.Ispolled = false;
+                else FirmwareUpdateParameters.IsPolled = false;
 
 
             }
             catch (Exception error)
             {
-                FirmwareUpdateParameters.Ispolled = false;
+                FirmwareUpdateParameters.IsPolled = false;
                 throw error;
             }
         }
@@ -306,7 +306,7 @@ namespace RenreFen.Views
 
         private void BtnStart_Click(object sender, RoutedEventArgs e)
         {
-            if (!firmwareUpdateViewModel.Ispolled)
+            if (!firmwareUpdateViewModel.IsPolled)
             {
                 // An unset null BinaryFile is not equal to "" and so passes this check, which then
                 // fails at GetExtension/ToLower.
@@ -359,7 +359,7 @@ namespace RenreFen.Views
                         {
 
                             // Reset order matters: the flags and display are cleared and the
-                            // buttons locked before Ispolled is set and the worker starts, so the
+                            // buttons locked before IsPolled is set and the worker starts, so the
                             // first progress report never sees last run's completion or abort
                             // state.
                             firmwareUpdateViewModel.IsSuccessful = false;
@@ -370,13 +370,13 @@ namespace RenreFen.Views
                             // The combo index is the target: 0 the case, N module slot N.
                             firmwareUpdateViewModel.ModuleForUpdate = selectedMicrocontroller;
                             EnableStartButton(false);
-                            firmwareUpdateViewModel.Ispolled = true;
+                            firmwareUpdateViewModel.IsPolled = true;
                             // Nothing is started when the app is online, yet the buttons are
-                            // locked and Ispolled is set. This handler never releases them.
+                            // locked and IsPolled is set. This handler never releases them.
                             if (!firmwareUpdateViewModel.IsAppOnline)
                             {
                                 // The worker is only started when idle. If it is still busy,
-                                // Ispolled stays true and the buttons stay locked, and nothing is
+                                // IsPolled stays true and the buttons stay locked, and nothing is
                                 // started.
                                 if (!fwBackgroundWorker.IsBusy)
                                 {
@@ -469,7 +469,7 @@ namespace RenreFen.Views
         {
             try
             {
-                if (!firmwareUpdateViewModel.Ispolled)
+                if (!firmwareUpdateViewModel.IsPolled)
                 {
                     firmwareUpdateViewModel.ModuleForUpdate = cmbMicrocontroller.SelectedIndex;
                     lblStatusDisplay.Foreground = Brushes.White;

@@ -23,7 +23,7 @@ namespace RenreFen.Views {
         /// </summary>
         public bool IsEventInternal { get; set; }= true;
 
-        #region Connstructors
+        #region Constructors
 
         /// <summary>
         /// The moduleDetailsViewModel field initializer runs before this body, so the view model is
@@ -36,14 +36,14 @@ namespace RenreFen.Views {
                 this.ModuleMonitoringParameters.BasicParameters = moduleDetailsViewModel.ModuleBasicParameters;
                 this.ModuleMonitoringParameters.BasicOutputTrimConfigParameters = moduleDetailsViewModel.BasicOutputTrimConfigParameters;
                 this.ModuleInformationParameters.BasicParameters = moduleDetailsViewModel.ModuleStaticParameters;
-                this.ModuleInformationParameters.ModulePartNumberSelectionChanged += new Components.ModuleInformationUserControl.ModulePartNumberSelectionChangeHandeler(this.ModuleInformationUserControl_ModulePartNumberSelectionChanged);
-                this.ModuleInformationParameters.ModuleCodeTextChanged += new Components.ModuleInformationUserControl.ModuleCodeTextChangeHandeler(this.ModuleInformationUserControl_ModuleCodeTextChanged);
+                this.ModuleInformationParameters.ModulePartNumberSelectionChanged += new Components.ModuleInformationUserControl.ModulePartNumberSelectionChangeHandler(this.ModuleInformationUserControl_ModulePartNumberSelectionChanged);
+                this.ModuleInformationParameters.ModuleCodeTextChanged += new Components.ModuleInformationUserControl.ModuleCodeTextChangeHandler(this.ModuleInformationUserControl_ModuleCodeTextChanged);
 
                 this.ModuleConfigurationParameters.BasicParameters = moduleDetailsViewModel.ModuleConfigurableParameters;
                 // Module addresses in enum declaration order, indexed by case slot. Output 1 uses
                 // index slot and output 2 uses index 16 + slot, so the enum needs at least 16 +
                 // slot + 1 values or the lookup throws IndexOutOfRangeException.
-                this.valuesAsArray = ((IEnumerable<ModuleAddress>)Enum.GetValues(typeof(ModuleAddress))).Cast<ModuleAddress>().ToArray<ModuleAddress>();
+                this.moduleAddresses = ((IEnumerable<ModuleAddress>)Enum.GetValues(typeof(ModuleAddress))).ToArray<ModuleAddress>();
                 // Each assignment runs SetDualOutputSelection, so these two lines push the
                 // single-output state to the toggle panel and both child controls at startup.
                 this.IsModuleDualOutput = false;
@@ -56,35 +56,35 @@ namespace RenreFen.Views {
 
         #endregion
 
-        #region Event Handeler
+        #region Event Handler
 
-        public delegate void TabSelectionChangedHandeler(object sender, EventArgs e);
+        public delegate void TabSelectionChangedHandler(object sender, EventArgs e);
 
-        public delegate void ModulePartNumberSelectionChangeHandeler(object sender, EventArgs e);
+        public delegate void ModulePartNumberSelectionChangeHandler(object sender, EventArgs e);
 
-        public delegate void DualOutputModuleSelectOutputChangeHandeler(object sender, EventArgs e);
+        public delegate void DualOutputModuleSelectOutputChangeHandler(object sender, EventArgs e);
 
-        public delegate void ModuleCodeTextChangeHandeler(object sender, EventArgs e);
+        public delegate void ModuleCodeTextChangeHandler(object sender, EventArgs e);
 
-        public event TabSelectionChangedHandeler TabSelectionChanged;
+        public event TabSelectionChangedHandler TabSelectionChanged;
 
         protected virtual void OnTabSelectionChanged(object sender, EventArgs e) {
             TabSelectionChanged?.Invoke(sender, e);
         }
 
-        public event ModulePartNumberSelectionChangeHandeler ModulePartNumberSelectionChanged;
+        public event ModulePartNumberSelectionChangeHandler ModulePartNumberSelectionChanged;
 
         protected virtual void OnModulePartNumberSelectionChanged(object sender, EventArgs e) {
                 ModulePartNumberSelectionChanged?.Invoke(sender, e);
         }
 
-        public event ModuleCodeTextChangeHandeler ModuleCodeTextChanged;
+        public event ModuleCodeTextChangeHandler ModuleCodeTextChanged;
 
         protected virtual void OnModuleCodeTextChanged(object sender, EventArgs e) {
             ModuleCodeTextChanged?.Invoke(sender, e);
         }
 
-        public event DualOutputModuleSelectOutputChangeHandeler DualOutputModuleSelectOutputChanged;
+        public event DualOutputModuleSelectOutputChangeHandler DualOutputModuleSelectOutputChanged;
 
         protected virtual void OnDualOutputModuleSelectOutputChanged(object sender, EventArgs e) {
             DualOutputModuleSelectOutputChanged?.Invoke(sender, e);
@@ -152,11 +152,11 @@ namespace RenreFen.Views {
 
         public bool IsModuleMemberOfGroup {
             get {
-                var isNoMemberOfDetection = false;
+                var isModuleMemberOfGroup = false;
                 if (this.moduleDetailsViewModel.ModuleConfigurableParameters != null) {
-                    isNoMemberOfDetection = this.moduleDetailsViewModel.ModuleConfigurableParameters.IsModuleMemberOfGroup;
+                    isModuleMemberOfGroup = this.moduleDetailsViewModel.ModuleConfigurableParameters.IsModuleMemberOfGroup;
                 }
-                return isNoMemberOfDetection;
+                return isModuleMemberOfGroup;
             }
             set {
                 if (this.moduleDetailsViewModel.ModuleConfigurableParameters != null) {
@@ -450,7 +450,7 @@ namespace RenreFen.Views {
 							if (moduleDetailsViewModel != null) {
 								// Only commands addressed to the active slot's output-1 address
 								// update the display. Commands for other modules are ignored.
-								if (module == this.valuesAsArray[moduleDetailsViewModel.ActiveCaseSlot]) {
+								if (module == this.moduleAddresses[moduleDetailsViewModel.ActiveCaseSlot]) {
 									moduleDetailsViewModel.ModuleBasicParameters.RefreshModuleParameters(command);
 									// Sub-indexes 0x70 to 0x78 inclusive also redraw the status
 									// register view. For example, 0x75 redraws it and 0x79 does
@@ -499,7 +499,7 @@ namespace RenreFen.Views {
                                                 var module = (ModuleAddress)commandIndex;
                                                 if (this.moduleDetailsViewModel != null) {
 
-                                                    if (module == this.valuesAsArray[this.moduleDetailsViewModel.ActiveCaseSlot]) {
+                                                    if (module == this.moduleAddresses[this.moduleDetailsViewModel.ActiveCaseSlot]) {
                                                         this.moduleDetailsViewModel.ModuleBasicParameters.RefreshModuleParameters(item);
                                                         if (commandSubIndex >= 0x70 && commandSubIndex <= 0x78) {
                                                             this.ModuleMonitoringParameters.RefreshStatusRegisterDisplay();
@@ -530,8 +530,8 @@ namespace RenreFen.Views {
                                                 if (this.moduleDetailsViewModel != null) {
 
                                                     // The output-2 address of a slot sits 16 entries
-                                                    // after its output-1 address in valuesAsArray.
-                                                    if (module == this.valuesAsArray[16 + this.moduleDetailsViewModel.ActiveCaseSlot]) {
+                                                    // after its output-1 address in moduleAddresses.
+                                                    if (module == this.moduleAddresses[16 + this.moduleDetailsViewModel.ActiveCaseSlot]) {
                                                         this.moduleDetailsViewModel.ModuleBasicParameters.RefreshModuleParameters(item);
                                                         if (commandSubIndex >= 0x70 && commandSubIndex <= 0x78) {
                                                             this.ModuleMonitoringParameters.RefreshStatusRegisterDisplay();
@@ -564,16 +564,16 @@ namespace RenreFen.Views {
 
         #region Private
 
-        private void SetDualOutputSelection(bool isDualOutputpresent, bool isSecondOutputActivated) {
+        private void SetDualOutputSelection(bool isDualOutputPresent, bool isSecondOutputActivated) {
             // Advance configuration is enabled only for a single-output module and turned off for
             // a dual-output one.
-            this.ModuleConfigurationParameters.SetAdvanceConfiguration(!isDualOutputpresent);
+            this.ModuleConfigurationParameters.SetAdvanceConfiguration(!isDualOutputPresent);
             // The panel is Hidden rather than Collapsed, so it keeps its layout space when not
             // shown.
-            this.DuaOutputPanel.Visibility = (isDualOutputpresent) ? Visibility.Visible : Visibility.Hidden;
-            if (isDualOutputpresent) {
+            this.DuaOutputPanel.Visibility = (isDualOutputPresent) ? Visibility.Visible : Visibility.Hidden;
+            if (isDualOutputPresent) {
                 this.chkDualOutput.IsChecked = isSecondOutputActivated;
-                this.ModuleConfigurationParameters.IsModuleDualOutput = isDualOutputpresent;
+                this.ModuleConfigurationParameters.IsModuleDualOutput = isDualOutputPresent;
             }
             else {
                 // For a single-output module the second output is always forced off in the toggle
@@ -754,7 +754,7 @@ namespace RenreFen.Views {
 
         #region Listeners
 
-        #region TabCOntrol
+        #region TabControl
 
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             // A selection made in a list or combo box inside a tab bubbles up here: only the tab
@@ -856,7 +856,7 @@ namespace RenreFen.Views {
 
         #endregion
 
-        #region beloved
+        #region Empty Handlers
         
         private void ModuleConfigurationParameters_Loaded(object sender, System.Windows.RoutedEventArgs e) {
 
@@ -886,7 +886,7 @@ namespace RenreFen.Views {
 
 		private ModuleDetailsViewModel moduleDetailsViewModel = new ModuleDetailsViewModel();
 
-		private ModuleAddress[] valuesAsArray;
+		private ModuleAddress[] moduleAddresses;
 
 		private bool m_IsModuleDualOutput = false;
 
