@@ -465,9 +465,9 @@ namespace RenreFen.Components
                 {
                     if (BasicParameters != null)
                     {
-                        // Clearing IsReadComplated before raising IsReadPolled keeps a stale
+                        // Clearing IsReadCompleted before raising IsReadPolled keeps a stale
                         // completed state from being seen for the new read.
-                        BasicParameters.IsReadComplated = false;
+                        BasicParameters.IsReadCompleted = false;
                         BasicParameters.IsReadPolled = true;
                         BasicParameters.ResetAddressChangeFlags();
                         BasicParameters.ResetBasicConfigurationFlags();
@@ -677,7 +677,7 @@ namespace RenreFen.Components
                 {
                     if (BasicParameters != null)
                     {
-                        BasicParameters.IsSaveCommnandPolled = true;
+                        BasicParameters.IsSaveCommandPolled = true;
                         BasicParameters.IsSaveCompleted = false;
                     }
                 }

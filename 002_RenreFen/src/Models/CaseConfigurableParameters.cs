@@ -69,9 +69,9 @@ namespace RenreFen.Models
         #region State Properties
 
         public bool IsReadPolled { get; set; }
-        public bool IsReadComplated { get; set; }
+        public bool IsReadCompleted { get; set; }
         public bool IsWritePolled { get; set; }
-        public bool IsSaveCommnandPolled { get; set; }
+        public bool IsSaveCommandPolled { get; set; }
         public bool IsSaveCompleted { get; set; }
         public bool IsAddressUpdateEnable { get; set; }
         public bool IsBaudRateUpdateEnable { get; set; }

@@ -1,3 +1,5 @@
+using CytaLio;
+
 namespace RenreFen.Models
 {
     /// <summary>
@@ -6,7 +8,7 @@ namespace RenreFen.Models
     /// </summary>
     public class CaseStaticParameters : IStaticParameters
     {
-        private ModuleGroup m_ActiveModuleSelection = new ModuleGroup(16, "Module");
+        private ModuleGroup m_ActiveModuleSelection = new ModuleGroup(Device.MaxModule, "Module");
 
         public ModuleGroup ActiveModuleSelection
         {

@@ -26,7 +26,7 @@ namespace RenreFen.Models
         /// Slots are numbered from 1. SetModuleEnable turns this into a zero-based index into the
         /// command services.
         /// </summary>
-        private int m_SlotNumner = 1;
+        private int m_SlotNumber = 1;
         private bool m_IsEnable = false;
         private bool m_IsModulePresent = true;
         private bool m_EnableModuleOperation = true;
@@ -76,10 +76,10 @@ namespace RenreFen.Models
 
         public int SlotNumber
         {
-            get => m_SlotNumner;
+            get => m_SlotNumber;
             set
             {
-                m_SlotNumner = value;
+                m_SlotNumber = value;
                 OnPropertyChanged();
             }
         }
@@ -222,24 +222,24 @@ namespace RenreFen.Models
                 {
                     if (MainCommandServices.ModuleCommandService.Count > 0)
                     {
-                        var commander = 0;
+                        var slotIndex = 0;
                         if (SlotNumber > 0)
-                            commander = SlotNumber - 1;
-                        var executer = MainCommandServices.ModuleCommandService[commander];
-                        var x = executer.MonitoringCommands.Cast<Command>()
+                            slotIndex = SlotNumber - 1;
+                        var moduleCommandService = MainCommandServices.ModuleCommandService[slotIndex];
+                        var enableCommands = moduleCommandService.MonitoringCommands.Cast<Command>()
                             .Where(cmd => GetModuleLSBRegister(cmd.Register) == 0x0084);
                         // First() throws an InvalidOperationException when no monitored command
                         // maps to 0x0084.
-                        var r = x.First();
-                        if (r != null)
+                        var enableCommand = enableCommands.First();
+                        if (enableCommand != null)
                         {
                             // Enable sends a 16-character bit string with a single bit set.
                             // Disable sends all zeros.
                             if (isEnable)
-                                r.ActualData = "0000000010000000";
+                                enableCommand.ActualData = "0000000010000000";
                             else
-                                r.ActualData = "0000000000000000";
-                            r.ExecuteWrite();
+                                enableCommand.ActualData = "0000000000000000";
+                            enableCommand.ExecuteWrite();
                         }
                     }
                 }
@@ -410,7 +410,7 @@ namespace RenreFen.Models
                 {
                     BorderThickness = new Thickness(1.0, 1.0, 1.0, 1.0);
                     var bc = new System.Windows.Media.BrushConverter();
-                    BorderBrushColor = (SolidColorBrush)Brushes.DarkOrange;
+                    BorderBrushColor = Brushes.DarkOrange;
                 }
                 else
                     BorderThickness = new Thickness(0, 0, 0, 0);
@@ -426,26 +426,26 @@ namespace RenreFen.Models
         /// Maps group numbers 1 to 8 to fixed brushes. Any other number, including 0 and negatives,
         /// gets a dark slate colour.
         /// </summary>
-        private SolidColorBrush GroupColorPallete(int groupNumber)
+        private SolidColorBrush GroupColorPalette(int groupNumber)
         {
             switch (groupNumber)
             {
                 case (1):
-                    return (SolidColorBrush)Brushes.DarkOrange;
+                    return Brushes.DarkOrange;
                 case (2):
-                    return (SolidColorBrush)Brushes.White;
+                    return Brushes.White;
                 case (3):
-                    return (SolidColorBrush)Brushes.DarkBlue;
+                    return Brushes.DarkBlue;
                 case (4):
-                    return (SolidColorBrush)Brushes.DarkGray;
+                    return Brushes.DarkGray;
                 case (5):
-                    return (SolidColorBrush)Brushes.DarkGreen;
+                    return Brushes.DarkGreen;
                 case (6):
-                    return (SolidColorBrush)Brushes.DarkRed;
+                    return Brushes.DarkRed;
                 case (7):
-                    return (SolidColorBrush)Brushes.DarkViolet;
+                    return Brushes.DarkViolet;
                 case (8):
-                    return (SolidColorBrush)Brushes.DarkGoldenrod;
+                    return Brushes.DarkGoldenrod;
                 default:
                     return new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 44, 44, 58));
             }

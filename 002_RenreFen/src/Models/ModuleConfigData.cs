@@ -353,11 +353,11 @@ namespace RenreFen.Models
                                             // Register low byte that is reported as required
                                             // whenever an auto update is pending on the slot, even
                                             // when its own flag is not selected.
-                                            int acLineAndBoardTemp = 139;
+                                            int profileRegister = 139;
                                         // Only the low byte of the register is compared, so any
                                         // register whose low byte equals 139 takes this path
                                         // whatever its high byte.
-                                        int thisRegi = (byte)(commandReference.Register & 0xFF);
+                                        int registerLowByte = (byte)(commandReference.Register & 0xFF);
                                         if (commandReference.Select)
                                         {
                                             reportString.Add(commandFlag.EventLogDetail + " REQUIRED.");
@@ -369,7 +369,7 @@ namespace RenreFen.Models
                                             // IsAutoUpdateRequired set, because the auto update
                                             // rewrites it even though the profile value did not
                                             // change.
-                                            if (acLineAndBoardTemp == thisRegi)
+                                            if (profileRegister == registerLowByte)
                                             {
                                                     if (moduleCommandService.IsAutoUpdateRequired)
                                                     {
@@ -692,7 +692,7 @@ namespace RenreFen.Models
         /// <summary>
         /// Initialized slot location base on the configuration data information.  Based in AssignSlotLocation value
         /// </summary>
-        public void InitializedSlotlocation()
+        public void InitializedSlotLocation()
         {
             try
             {
@@ -716,20 +716,20 @@ namespace RenreFen.Models
                 {                   
                     if (this._ModuleConfigurableParameters != null)
                     {
-                        string seachModel = this.Model;
+                        string searchModel = this.Model;
                         if (isSecondOutActive)
                         {
                             // On the second output, these dual-output models are looked up under
                             // another part number. The match is by case-insensitive prefix, while
                             // the list lookup below needs an exact match.
                             if(this.Model.ToUpper().StartsWith("83-021-1205M") || this.Model.ToUpper().StartsWith("83-021-2405M"))
-                                seachModel = "83-021-0505M";
+                                searchModel = "83-021-0505M";
                             else if (this.Model.ToUpper().StartsWith("83-021-2412M"))
-                                seachModel = "83-021-1212M";
+                                searchModel = "83-021-1212M";
                         }
 
                             var defaultSettings = moduleDefaultSettingsList.
-                                                Where(defaultSetting => defaultSetting.PartNumber == seachModel);
+                                                Where(defaultSetting => defaultSetting.PartNumber == searchModel);
 
                         // Only the first matching default entry is used.
                         if (defaultSettings != null && defaultSettings.Any())
@@ -757,7 +757,7 @@ namespace RenreFen.Models
                 if (BasicConfigurationChangeFlags != null)
                 {
                     // The slot comes from SlotNumber rather than AssignSlotLocation, so
-                    // InitializedSlotlocation or InitializedConfigFlags must run first. A
+                    // InitializedSlotLocation or InitializedConfigFlags must run first. A
                     // SlotNumber of 0 or less falls back to slot index 0.
                     int moduleSlotPosition = this._ModuleConfigurableParameters.SlotNumber > 0 ?
                                              this._ModuleConfigurableParameters.SlotNumber - 1 : 0;
@@ -1056,16 +1056,16 @@ namespace RenreFen.Models
             {
                 if (AdvanceConfigurationChangeFlags != null)
                 {
-                    var module = MainCommandServices.ModuleCommandService[this.AssignSlotLocation];
+                    var moduleCommandService = MainCommandServices.ModuleCommandService[this.AssignSlotLocation];
                     for (int i = 0; i < this.AdvanceConfigurationChangeFlags.Count; i++)
                     {
                         var configFlag = this.AdvanceConfigurationChangeFlags[i];
                         CommandSequence commandReference = configFlag.CommandReference;
                         if (commandReference != null)
                         {                       
-                            for (int j = 0; j < module.AdvanceConfigurableCommands.Count; j++)
+                            for (int j = 0; j < moduleCommandService.AdvanceConfigurableCommands.Count; j++)
                             {
-                                CommandSequence command = module.AdvanceConfigurableCommands[j];
+                                CommandSequence command = moduleCommandService.AdvanceConfigurableCommands[j];
                                 if (command != null)
                                 {
                                     if (commandReference.Register == command.Register)
@@ -1081,7 +1081,7 @@ namespace RenreFen.Models
                     // The profile-based advance list is rebuilt only when a selection step has
                     // flagged an auto update. It runs after all data has been copied, so the list
                     // sees the new values.
-                    if(module.IsAutoUpdateRequired)
+                    if(moduleCommandService.IsAutoUpdateRequired)
                     {
                         this._ModuleConfigurableParameters.SetAdvanceCommandListBaseOnActiveProfile();
                     }

@@ -85,7 +85,7 @@ namespace RenreFen.Models
         }
 
         private int m_VrefIrefPanelVisibility = (int)Visibility.Visible;
-        private int m_OutputFaultMultiplierPanelVisivility = (int)Visibility.Hidden;
+        private int m_OutputFaultMultiplierPanelVisibility = (int)Visibility.Hidden;
 
         public Visibility VrefIrefPanelVisibility
         {
@@ -99,10 +99,10 @@ namespace RenreFen.Models
 
         public Visibility OutputFaultMultiplierPanelVisivility
         {
-            get => (Visibility)m_OutputFaultMultiplierPanelVisivility;
+            get => (Visibility)m_OutputFaultMultiplierPanelVisibility;
             set
             {
-                m_OutputFaultMultiplierPanelVisivility = (int)value;
+                m_OutputFaultMultiplierPanelVisibility = (int)value;
                 OnPropertyChanged();
             }
         }

@@ -13,9 +13,9 @@ namespace RenreFen.Models
         /// <summary>
         /// Builds the bit collection at once, so ModuleBitmap is never null after construction.
         /// </summary>
-        public ModuleGroup(int bitmapLenght = 16, String bitName = "Module")
+        public ModuleGroup(int bitmapLength = 16, String bitName = "Module")
         {
-            InitializedBitmap(bitmapLenght, bitName);
+            InitializedBitmap(bitmapLength, bitName);
         }
 
         private ushort m_HexValue = 0;
@@ -60,11 +60,11 @@ namespace RenreFen.Models
         /// <summary>
         /// Initalize the collection of bits based on the inputted bitmap length
         /// </summary>
-        /// <param name="bitmapLenght">Number of bits to assign to the collection</param>
-        private void InitializedBitmap(int bitmapLenght, String baseBitName = "Module")
+        /// <param name="bitmapLength">Number of bits to assign to the collection</param>
+        private void InitializedBitmap(int bitmapLength, String baseBitName = "Module")
         {
             ModuleBitmap = new ObservableCollection<Bitmapped>();
-            for (int i = 0; i < bitmapLenght; i++)
+            for (int i = 0; i < bitmapLength; i++)
             {
                 // Bit names start at one, so index 0 becomes "Module1".
                 string name = baseBitName + (i + 1);
@@ -104,9 +104,7 @@ namespace RenreFen.Models
 
                         // Bit order follows the collection order, so element 0 ends up as the
                         // least significant bit.
-                        var moBits = BitmapRegisters.Select(bit => bit.State);
-
-                        bool[] BitArray = moBits.ToArray();
+                        bool[] BitArray = BitmapRegisters.Select(bit => bit.State).ToArray();
 
                         string[] conversionArray = new string[BitArray.Length];
 
@@ -134,7 +132,7 @@ namespace RenreFen.Models
 
                 // Low byte goes in the second element, so the array is big-endian: 0x0201 gives
                 // {0x02, 0x01}.
-                convertedValue[1] = (byte)(255 & (uint)uConvertedValue);
+                convertedValue[1] = (byte)(255 & uConvertedValue);
 
                 temp >>= 8;
 

@@ -13,17 +13,17 @@ namespace RenreFen.Models
         /// <summary>
         /// SlotNumber is one-based; RefreshParameters sets it to the slot index plus one.
         /// </summary>
-        private int m_SlotNumner = 1;
+        private int m_SlotNumber = 1;
 
         public int SlotNumber
         {
             get
             {
-                return m_SlotNumner;
+                return m_SlotNumber;
             }
             set
             {
-                m_SlotNumner = value;
+                m_SlotNumber = value;
                 OnPropertyChanged("SlotNumber");
             }
         }
@@ -500,17 +500,13 @@ namespace RenreFen.Models
 
         private string GetTotalOperationalTime(Command command)
         {
-            string total = command.ActualData;
-
-            return total;
+            return command.ActualData;
         }
 
 
         private string GetPresentOperationalTime(Command command)
         {
-            string total = command.ActualData;
-
-            return total;
+            return command.ActualData;
         }
 
 

@@ -1,3 +1,4 @@
+using CytaLio;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -284,7 +285,7 @@ namespace RenreFen.Models
             // The result always has 16 slots, the largest CoveredSlot in the case table. An input
             // longer than 16 entries throws IndexOutOfRangeException, and slots beyond the input
             // length stay null.
-            string[] returnStrings = new string[16];
+            string[] returnStrings = new string[Device.MaxSlot];
             if (baseModel != null)
             {
                 for (int i = 0; i < baseModel.Length; i++)
@@ -316,7 +317,7 @@ namespace RenreFen.Models
         {
             // Same fixed 16-slot layout as GetDetectModuleModels: more than 16 inputs throws, and
             // unused slots stay null.
-            string[] returnStrings = new string[16];
+            string[] returnStrings = new string[Device.MaxSlot];
             if (baseModel != null)
             {
                 for (int i = 0; i < baseModel.Length; i++)
@@ -356,14 +357,13 @@ namespace RenreFen.Models
             // because the replacement fallback is an empty string. The result can therefore be
             // shorter than the input: "83-011-0005M" followed by a non-ASCII character comes back
             // as just "83-011-0005M". The input must not be null.
-            string strReturnString = Encoding.ASCII.GetString(Encoding.Convert(
+            return Encoding.ASCII.GetString(Encoding.Convert(
                         Encoding.UTF8,
                         Encoding.GetEncoding(Encoding.ASCII.EncodingName,
                                              new EncoderReplacementFallback(string.Empty),
                                              new DecoderExceptionFallback()),
                                              Encoding.UTF8.GetBytes(strInputString))
                                              );
-            return strReturnString;
         }
 
         public static bool IsAscii(string strInputString)

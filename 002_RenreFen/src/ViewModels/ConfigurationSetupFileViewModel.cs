@@ -123,14 +123,14 @@ namespace RenreFen.ViewModels
                     continue;
 
                 ModuleConfigData moduleData = file.ModulesConfigurationData[i];
-                moduleData.InitializedSlotlocation();
+                moduleData.InitializedSlotLocation();
                 moduleData.InitializedSelectionBasicConfigFlagToActualConfigCommandParameters(false);
                 moduleData.InitializedModuleBasicCommandServiceValueFromConfigFlag(false);
 
                 if (IsSecondOutputPresent(i))
                 {
                     ModuleConfigData secondOutputData = file.ModulesConfigurationDataForSecondOutput[i];
-                    secondOutputData.InitializedSlotlocation();
+                    secondOutputData.InitializedSlotLocation();
                     secondOutputData.InitializedSelectionBasicConfigFlagToActualConfigCommandParameters(true);
                     secondOutputData.InitializedModuleBasicCommandServiceValueFromConfigFlag(true);
                 }

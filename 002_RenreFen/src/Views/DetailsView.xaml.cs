@@ -128,7 +128,7 @@ namespace RenreFen.Views
                 bool result = false;
                 if (this.DetailsViewModel.CaseConfigParameters != null)
                 {
-                    result = this.DetailsViewModel.CaseConfigParameters.IsSaveCommnandPolled;
+                    result = this.DetailsViewModel.CaseConfigParameters.IsSaveCommandPolled;
                 }
                 return result;
             }
@@ -136,7 +136,7 @@ namespace RenreFen.Views
             {
                 if (this.DetailsViewModel.CaseConfigParameters != null)
                 {
-                    this.DetailsViewModel.CaseConfigParameters.IsSaveCommnandPolled = value;
+                    this.DetailsViewModel.CaseConfigParameters.IsSaveCommandPolled = value;
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace RenreFen.Views
                 bool result = false;
                 if (this.DetailsViewModel.CaseConfigParameters != null)
                 {
-                    result = this.DetailsViewModel.CaseConfigParameters.IsReadComplated;
+                    result = this.DetailsViewModel.CaseConfigParameters.IsReadCompleted;
                 }
                 return result;
             }
@@ -217,7 +217,7 @@ namespace RenreFen.Views
             {
                 if (this.DetailsViewModel.CaseConfigParameters != null)
                 {
-                    this.DetailsViewModel.CaseConfigParameters.IsReadComplated = value;
+                    this.DetailsViewModel.CaseConfigParameters.IsReadCompleted = value;
                 }
             }
         }
