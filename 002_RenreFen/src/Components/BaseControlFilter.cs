@@ -39,7 +39,7 @@ namespace RenreFen.Components
         /// erasing it. For example, with "1.5" and the caret after ".", Backspace only moves the
         /// caret left of ".".
         /// </summary>
-        public static void HandleThousandSeparator(object sender, KeyEventArgs e)
+        public static void HandleDecimalSeparator(object sender, KeyEventArgs e)
         {
             var tb = sender as TextBox;
             if (e.Key == Key.Back)

@@ -15,7 +15,7 @@ namespace RenreFen.Components
         private const string SuccessIconPath = "/ImageIcon/CheckGreen_64x64.png";
         private const string FailIconPath = "/ImageIcon/failIcon_64x64.png";
 
-        private int _ActiveModuleIndex = 0;
+        private int _ActiveModuleGroupIndex = 0;
         private Services.AutoDetection.UIMode m_ActiveMode = Services.AutoDetection.UIMode.OnlineMode;
         private Models.CaseConfigurableParameters m_BasicParameters = new Models.CaseConfigurableParameters();
 
@@ -33,15 +33,15 @@ namespace RenreFen.Components
                 // group 1's module checkboxes and sets its caption. This happens during
                 // construction.
                 itemModuleGroups.SelectedIndex = 0;
-                SetOneShutDownModuleGroupDataBindings();
-                // This call finds SelectedIndex already equal to _ActiveModuleIndex, so it only
+                SetOneFaultShutdownDataBindings();
+                // This call finds SelectedIndex already equal to _ActiveModuleGroupIndex, so it only
                 // rebinds the module options and leaves the selection as it is.
-                SetModuleGroupDataBindings(_ActiveModuleIndex);
+                SetModuleGroupDataBindings(_ActiveModuleGroupIndex);
                 SetModuleGroupCommandDataBindings();
                 // Group-command rows start visible and the one-fault-shutdown panel starts hidden.
                 // Both panels sit in the same grid cell, so only one of them should show at a
                 // time.
-                SetGroupCommandVisisblity(true);
+                SetGroupCommandVisibility(true);
                 // Index 3 is the fourth ComboBoxItem in the XAML, 115200. Reordering those items
                 // changes the default baud rate.
                 cmbCaseBaudRateConfig.SelectedIndex = 3;
@@ -204,7 +204,7 @@ namespace RenreFen.Components
             }
         }
 
-        public void SetOneShutDownModuleGroupDataBindings()
+        public void SetOneFaultShutdownDataBindings()
         {
             try
             {
@@ -236,8 +236,8 @@ namespace RenreFen.Components
                 // the same index. The equality check stops that re-entry from assigning it again.
                 if (itemModuleGroups.SelectedIndex != activeModuleGroup)
                 {
-                    _ActiveModuleIndex = activeModuleGroup;
-                    itemModuleGroups.SelectedIndex = _ActiveModuleIndex;
+                    _ActiveModuleGroupIndex = activeModuleGroup;
+                    itemModuleGroups.SelectedIndex = _ActiveModuleGroupIndex;
                 }
 
                 // At least 8 groups are required, one per Group 1 to Group 8 row in the XAML. With
@@ -249,9 +249,9 @@ namespace RenreFen.Components
                 bool[] selectedModules = BasicParameters.SelectedModuleFromGroup;
                 // Only the first 16 modules are processed. Shorter collections skip the enable
                 // pass but are still bound below.
-                if (modules != null && selectedModules != null && modules.Count >= 16 && selectedModules.Length >= 16)
+                if (modules != null && selectedModules != null && modules.Count >= Device.MaxModule && selectedModules.Length >= Device.MaxModule)
                 {
-                    for (int index = 0; index < 16; index++)
+                    for (int index = 0; index < Device.MaxModule; index++)
                     {
                         // A module already checked in this group stays enabled so the user can
                         // uncheck it.
@@ -440,7 +440,7 @@ namespace RenreFen.Components
         /// The group-command panel and the one-fault-shutdown panel share a grid cell. This shows
         /// exactly one of them: true shows group commands, false shows fault shutdown.
         /// </summary>
-        private void SetGroupCommandVisisblity(bool enable)
+        private void SetGroupCommandVisibility(bool enable)
         {
             try
             {
@@ -709,10 +709,10 @@ namespace RenreFen.Components
         {
             try
             {
-                _ActiveModuleIndex = itemModuleGroups.SelectedIndex;
-                SetModuleGroupDataBindings(_ActiveModuleIndex);
+                _ActiveModuleGroupIndex = itemModuleGroups.SelectedIndex;
+                SetModuleGroupDataBindings(_ActiveModuleGroupIndex);
                 // The caption is 1-based, so index 0 shows "Group 1".
-                lblSelectModuleCaption.Content = "Group " + (_ActiveModuleIndex + 1).ToString() + " Module Selection";
+                lblSelectModuleCaption.Content = "Group " + (_ActiveModuleGroupIndex + 1).ToString() + " Module Selection";
             }
             catch (Exception ex)
             {
@@ -762,7 +762,7 @@ namespace RenreFen.Components
                 if (IsBackEndEventRunning)
                     return;
 
-                BasicParameters.UpdateModuleGroupConfigFlag(_ActiveModuleIndex);
+                BasicParameters.UpdateModuleGroupConfigFlag(_ActiveModuleGroupIndex);
                 // In simulation mode there is no device to read back from. The recalculated
                 // module-to-group assignment is pushed straight into the service instead.
                 if (m_ActiveMode == Services.AutoDetection.UIMode.SimulationMode)
@@ -850,7 +850,7 @@ namespace RenreFen.Components
         {
             try
             {
-                SetGroupCommandVisisblity(true);
+                SetGroupCommandVisibility(true);
             }
             catch (Exception ex)
             {
@@ -862,7 +862,7 @@ namespace RenreFen.Components
         {
             try
             {
-                SetGroupCommandVisisblity(false);
+                SetGroupCommandVisibility(false);
             }
             catch (Exception ex)
             {
@@ -1101,7 +1101,7 @@ namespace RenreFen.Components
 
         private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            baseControlFilter.HandleThousandSeparator(sender, e);
+            baseControlFilter.HandleDecimalSeparator(sender, e);
         }
 
         /// <summary>

@@ -289,13 +289,13 @@ namespace RenreFen.Components
             {                
                 // SelectedValue returns the whole CaseNPModel here because no SelectedValuePath is
                 // set.
-                CaseNPModel selectedModelID = ((CaseNPModel)cmbModelID.SelectedValue);
-                if (selectedModelID != null)
+                CaseNPModel selectedModel = ((CaseNPModel)cmbModelID.SelectedValue);
+                if (selectedModel != null)
                 {
                     // Synchronize part number
-                    BasicParameters.Model = selectedModelID.PartNumber;
+                    BasicParameters.Model = selectedModel.PartNumber;
                     // Synchronize product name
-                    BasicParameters.ModelID = selectedModelID.ProductName;
+                    BasicParameters.ModelID = selectedModel.ProductName;
                     // Raise the event
                     OnModelIDSelectionChanged(sender, e);
                 }

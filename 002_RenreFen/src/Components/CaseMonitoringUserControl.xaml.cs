@@ -53,34 +53,34 @@ namespace RenreFen.Components
         /// Fills a status tree from the status registers of a case or a module (a module has no
         /// fan status: statusFan is null).
         /// </summary>
-        internal static void RefreshStatusRegisterDisplay(ItemsControl trvMainHeader, IBasicParameters BasicParameters, ActiveStatusFault statusFan)
+        internal static void RefreshStatusRegisterDisplay(ItemsControl statusTree, IBasicParameters basicParameters, ActiveStatusFault statusFan)
         {
             // Rebuilds the tree from scratch on each call, so faults that have cleared disappear
             // and nothing is added twice.
             try
             {
-                if (BasicParameters != null)
+                if (basicParameters != null)
                 { 
                 // When the status word is missing, the tree is not cleared and keeps the previous
                 // result.
-                if (BasicParameters.StatusWord != null)
+                if (basicParameters.StatusWord != null)
                 {
                     // Clear the fault
-                    trvMainHeader.Items.Clear();
+                    statusTree.Items.Clear();
                     // if faults present
-                    if (BasicParameters.StatusWord.IsFaultPresent)
+                    if (basicParameters.StatusWord.IsFaultPresent)
                     {
                         // Populate status word
-                        UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusWord);
+                        UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusWord);
                         // Each register gets its own red branch, in this fixed order; null
                         // registers are skipped.
-                        if(BasicParameters.StatusInput!=null)  if (BasicParameters.StatusInput.IsFaultPresent)  UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusInput);
-                        if (BasicParameters.StatusVout != null) if (BasicParameters.StatusVout.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusVout);
-                        if (BasicParameters.StatusIout != null) if (BasicParameters.StatusIout.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusIout);
-                        if (BasicParameters.StatusMfrSpecific != null) if (BasicParameters.StatusMfrSpecific.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusMfrSpecific);
-                        if (BasicParameters.StatusTemperature != null) if (BasicParameters.StatusTemperature.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusTemperature);
-                        if (statusFan != null) if (statusFan.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, statusFan);
-                        if (BasicParameters.StatusCML != null) if (BasicParameters.StatusCML.IsFaultPresent) UpdateStatusRegisterTreeView(trvMainHeader, BasicParameters.StatusCML);
+                        if(basicParameters.StatusInput!=null)  if (basicParameters.StatusInput.IsFaultPresent)  UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusInput);
+                        if (basicParameters.StatusVout != null) if (basicParameters.StatusVout.IsFaultPresent) UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusVout);
+                        if (basicParameters.StatusIout != null) if (basicParameters.StatusIout.IsFaultPresent) UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusIout);
+                        if (basicParameters.StatusMfrSpecific != null) if (basicParameters.StatusMfrSpecific.IsFaultPresent) UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusMfrSpecific);
+                        if (basicParameters.StatusTemperature != null) if (basicParameters.StatusTemperature.IsFaultPresent) UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusTemperature);
+                        if (statusFan != null) if (statusFan.IsFaultPresent) UpdateStatusRegisterTreeView(statusTree, statusFan);
+                        if (basicParameters.StatusCML != null) if (basicParameters.StatusCML.IsFaultPresent) UpdateStatusRegisterTreeView(statusTree, basicParameters.StatusCML);
                     }
                     else
                     {
@@ -88,7 +88,7 @@ namespace RenreFen.Components
                         TreeViewItem item = new TreeViewItem();
                         item.Header = "GOOD";
                         item.Foreground = Brushes.White;
-                        trvMainHeader.Items.Add(item);
+                        statusTree.Items.Add(item);
                     }
 
                     }
@@ -105,7 +105,7 @@ namespace RenreFen.Components
         /// active fault text; an empty list leaves a childless node. The module monitoring tree
         /// uses it too.
         /// </summary>
-        internal static void UpdateStatusRegisterTreeView(ItemsControl trvMainHeader, ActiveStatusFault activeStatusFault)
+        internal static void UpdateStatusRegisterTreeView(ItemsControl statusTree, ActiveStatusFault activeStatusFault)
         {
             try
             {
@@ -116,7 +116,7 @@ namespace RenreFen.Components
                 // Expand by default
                 treeviewstatusword.IsExpanded = true;
                 // Add to the treeview
-                trvMainHeader.Items.Add(treeviewstatusword);
+                statusTree.Items.Add(treeviewstatusword);
                 // Itterate int the list of errors
                 foreach (string item in activeStatusFault.ActiveFaults)
                 {

@@ -57,13 +57,12 @@ namespace RenreFen.Components
                     int percentComplete = 0;                   
                     // Each read adds an equal share of 100. With 3 commands the share is 33.33, so
                     // the reports are 33, 66 and 100 after the int cast.
-                    double dvalue = 100.0 / iCount;
+                    double progressStep = 100.0 / iCount;
                     foreach (Command cmd in Commands)
                     {
-                        Command cmd1 = cmd;
                         // The device address is stamped on every command before it is read, so a
                         // changed DeviceAddress applies on the next pass.
-                        cmd1.Address = DeviceAddress;
+                        cmd.Address = DeviceAddress;
 
                         // Abort is checked only before a read starts, so a read already under way
                         // completes. The remaining commands are skipped and no progress is
@@ -75,7 +74,7 @@ namespace RenreFen.Components
                         }
                         iProgress = iProgress + 1;
                         cmd.ExecuteRead();
-                        percentComplete = (int)(dvalue * iProgress);
+                        percentComplete = (int)(progressStep * iProgress);
                         // Any exception, including one from ReportProgress, ends the loop and is
                         // recorded in isError and ErrorMessage instead of being thrown.
                         worker.ReportProgress(percentComplete, cmd);

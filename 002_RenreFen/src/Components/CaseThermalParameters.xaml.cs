@@ -26,8 +26,8 @@ namespace RenreFen.Components
         {
             InitializeComponent();
             txtMaxTemperature.Text = _Value.ToString();
-            InNornalRangeColor = Brushes.White;
-            InWarmingRangeColor = Brushes.Orange;
+            InNormalRangeColor = Brushes.White;
+            InWarningRangeColor = Brushes.Orange;
             InAlertRangeColor = Brushes.Red;
         }
 
@@ -56,10 +56,10 @@ namespace RenreFen.Components
 
 
         public string Unit { get; set; }
-        public int MaximumWarmingLimit { get; set; }
+        public int MaximumWarningLimit { get; set; }
         public int MinimumWarningLimit { get; set; }
-        public Brush InNornalRangeColor { get; set; }
-        public Brush InWarmingRangeColor { get; set; }
+        public Brush InNormalRangeColor { get; set; }
+        public Brush InWarningRangeColor { get; set; }
         public Brush InAlertRangeColor { get; set; }
 
         #endregion
@@ -67,7 +67,7 @@ namespace RenreFen.Components
         #region Member Methods
         /// <summary>
         /// Value &lt;= MinimumWarningLimit is normal. A value strictly between the two limits is a
-        /// warning. A value at or above MaximumWarmingLimit is an alert. With limits 60 and 80: 60
+        /// warning. A value at or above MaximumWarningLimit is an alert. With limits 60 and 80: 60
         /// is white, 70 is orange, 80 is red. If the maximum is not at least 2 above the minimum,
         /// the warning colour never appears.
         /// </summary>
@@ -75,16 +75,16 @@ namespace RenreFen.Components
         {
             if (_Value <= MinimumWarningLimit)
             {
-                txtMaxTemperature.Foreground = InNornalRangeColor;
+                txtMaxTemperature.Foreground = InNormalRangeColor;
             }
-            else if (_Value > MinimumWarningLimit && _Value < MaximumWarmingLimit)
+            else if (_Value > MinimumWarningLimit && _Value < MaximumWarningLimit)
             {
-                txtMaxTemperature.Foreground = InWarmingRangeColor;
+                txtMaxTemperature.Foreground = InWarningRangeColor;
             }
             else
                 txtMaxTemperature.Foreground = InAlertRangeColor;
 
-            Console.WriteLine($"Temp Max: {MaximumWarmingLimit} || Temp Min: {MinimumWarningLimit}");
+            Console.WriteLine($"Temp Max: {MaximumWarningLimit} || Temp Min: {MinimumWarningLimit}");
         }
 
         #endregion
@@ -117,11 +117,10 @@ namespace RenreFen.Components
                     int iCount = Commands.Count();
                     int iProgress = 0;
                     int percentComplete = 0;                   
-                    double dvalue = 100.0 / iCount;
+                    double progressStep = 100.0 / iCount;
                     foreach (Command cmd in Commands)
                     {
-                        Command cmd1 = cmd;
-                        cmd1.Address = DeviceAddress;
+                        cmd.Address = DeviceAddress;
 
                         // Abort skips the reads that remain. Temperatures already stored stay in
                         // the array.
@@ -132,7 +131,7 @@ namespace RenreFen.Components
                         }
                         iProgress = iProgress + 1;
                         cmd.ExecuteRead();
-                        percentComplete = (int)(dvalue * iProgress);
+                        percentComplete = (int)(progressStep * iProgress);
                         worker.ReportProgress(percentComplete, cmd);
                         System.Threading.Thread.Sleep(PollingDelay);
                     }
@@ -232,11 +231,11 @@ namespace RenreFen.Components
             // The array always has seven entries, so the result is always one of them.
             int _maxvalue = int.MinValue;
 
-            foreach (int vle in tempArray)
+            foreach (int temperature in tempArray)
             {
-                if (vle > _maxvalue)
+                if (temperature > _maxvalue)
                 {
-                    _maxvalue = vle;
+                    _maxvalue = temperature;
                 }
             }
 

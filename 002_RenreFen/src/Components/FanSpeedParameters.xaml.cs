@@ -48,7 +48,7 @@ namespace RenreFen.Components
         }
 
         public int MaximumWarningLimit { get; set; }
-        public int MininumWarningLimit { get; set; }
+        public int MinimumWarningLimit { get; set; }
 
         #endregion
 
@@ -81,11 +81,10 @@ namespace RenreFen.Components
                     int percentComplete = 0;                   
                     // With the two fan registers the share is 50, so progress reports 50 and then
                     // 100.
-                    double dvalue = 100.0 / iCount;
+                    double progressStep = 100.0 / iCount;
                     foreach (Command cmd in Commands)
                     {
-                        Command cmd1 = cmd;
-                        cmd1.Address = DeviceAddress;
+                        cmd.Address = DeviceAddress;
 
                         // Abort is checked before each read, so a read already in progress still
                         // completes and gets reported.
@@ -96,7 +95,7 @@ namespace RenreFen.Components
                         }
                         iProgress = iProgress + 1;
                         cmd.ExecuteRead();
-                        percentComplete = (int)(dvalue * iProgress);
+                        percentComplete = (int)(progressStep * iProgress);
                         worker.ReportProgress(percentComplete, cmd);
                         System.Threading.Thread.Sleep(PollingDelay);
                     }

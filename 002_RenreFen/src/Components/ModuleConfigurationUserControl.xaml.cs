@@ -80,11 +80,11 @@ namespace RenreFen.Components
                         {
                             // Each command is deep-copied, so editing a change flag never alters
                             // the shared command held by the module command service.
-                            CommandSequence AccessObject = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(commandSequence);
-                            Console.WriteLine("Get Command from Module Command Service to Basic Config Flags: " + AccessObject.RegisterHex);
+                            CommandSequence commandCopy = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(commandSequence);
+                            Console.WriteLine("Get Command from Module Command Service to Basic Config Flags: " + commandCopy.RegisterHex);
                             BasicConfigurationChangeFlag ChangeFlag = new BasicConfigurationChangeFlag()
                             {
-                                CommandReference = AccessObject,
+                                CommandReference = commandCopy,
                             };
                             m_BasicParameters.BasicConfigurationChangeFlags.Add(ChangeFlag);
                         }
@@ -96,23 +96,23 @@ namespace RenreFen.Components
                         BasicConfigurationChangeFlag ResetAdvCommandFlag = new BasicConfigurationChangeFlag();
                         foreach (var advanceCommandSequence in tempModuleCommandService.AdvanceConfigurableCommands)
                         {
-                            CommandSequence AccessObject = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(advanceCommandSequence);
-                            Console.WriteLine("Get Command from Module Command Service to Advanced Config Flags: " + AccessObject.RegisterHex);
+                            CommandSequence commandCopy = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(advanceCommandSequence);
+                            Console.WriteLine("Get Command from Module Command Service to Advanced Config Flags: " + commandCopy.RegisterHex);
                             // Only the low byte of the register is compared, so the same base
                             // address is matched whatever the high byte holds. For example, 0x018B
                             // and 0x028B both give 0x8B, which is 139.
-                            byte BaseADD = (byte)(AccessObject.Register & 0x00FF);
+                            byte BaseADD = (byte)(commandCopy.Register & 0x00FF);
                             // The command at base address 139 is held back from the loop and
                             // appended once after it, so it always sits last in the advance list.
                             // When no such command exists, a flag with no command reference is
                             // appended instead.
                             if(BaseADD == 139)
-                                ResetAdvCommandFlag = new BasicConfigurationChangeFlag() { CommandReference = AccessObject };
+                                ResetAdvCommandFlag = new BasicConfigurationChangeFlag() { CommandReference = commandCopy };
                             else
                             {
                                 BasicConfigurationChangeFlag ChangeFlag = new BasicConfigurationChangeFlag()
                                 {
-                                    CommandReference = AccessObject,
+                                    CommandReference = commandCopy,
                                 };
                                 m_BasicParameters.AdvanceConfigurationChangeFlags.Add(ChangeFlag);
                             }
@@ -1149,8 +1149,8 @@ namespace RenreFen.Components
         {
             try
             {
-                // Handles the thousand-separator key before the text box receives it.
-                baseControlFilter.HandleThousandSeparator(sender, e);
+                // Handles the decimal-separator key before the text box receives it.
+                baseControlFilter.HandleDecimalSeparator(sender, e);
             }
             catch (Exception ex) { throw ex; }
         }

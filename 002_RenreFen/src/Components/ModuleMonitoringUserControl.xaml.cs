@@ -82,10 +82,10 @@ namespace RenreFen.Components
                             {
                                 // Deep copy, so editing a change flag never alters the command
                                 // held by the module command service.
-                                CommandSequence AccessObject = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(commandSequence);
+                                CommandSequence commandCopy = XMLSerializer.CreateObjectDeepCopy<CommandSequence>(commandSequence);
                                 BasicConfigurationChangeFlag ChangeFlag = new BasicConfigurationChangeFlag()
                                 {
-                                    CommandReference = AccessObject,
+                                    CommandReference = commandCopy,
                                 };
                                 m_BasicOutputTrimConfigParameters.BasicConfigurationChangeFlags.Add(ChangeFlag);
                             }

@@ -606,7 +606,7 @@ namespace RenreFen.Views
 
                         // The bindings are set after the refresh and after the array is shared, so
                         // the controls bind to the arrays that were just initialised.
-                        this.CaseConfigurationParameters.SetOneShutDownModuleGroupDataBindings();
+                        this.CaseConfigurationParameters.SetOneFaultShutdownDataBindings();
                         this.CaseConfigurationParameters.SetModuleGroupDataBindings();
 
                         // force refresh
@@ -946,7 +946,7 @@ namespace RenreFen.Views
                         this.DetailsViewModel.CaseConfigParameters.RefreshBasicConfigParameters(includeGroupCommand);
                         this.DetailsViewModel.CaseConfigParameters.RefreshAdvanceConfigParameters();
 
-                        this.CaseConfigurationParameters.SetOneShutDownModuleGroupDataBindings();
+                        this.CaseConfigurationParameters.SetOneFaultShutdownDataBindings();
 
                         this.CaseConfigurationParameters.SetModuleGroupDataBindings();
 
