@@ -386,7 +386,7 @@ namespace RenreFen
                                 mainCommandServices.SetModule2ndOutputIsPolled(isPolled, autodetect.IsDualOutputPresent, autodetect.ActiveDualOutputModule);
                             }
                             mainCommandServices.SetModuleBlackboxServices(autodetect.ActiveModules, autodetect.ActiveDualOutputModule);
-                            BlackBoxViewUserControl.InitilizedBlackBoxParameters();
+                            BlackBoxViewUserControl.InitializedBlackBoxParameters();
                             DataLoggingViewUserControl.SetCommandList(autodetect.ActiveModules, autodetect.ActiveDualOutputModule);
 
                             CaseDetailViewUserControl.CaseConfigurationParameters.IsDualOutputPresent = autodetect.IsDualOutputPresent;
@@ -1358,7 +1358,7 @@ namespace RenreFen
                     mainCommandServices.SetModuleServices(192, dummyArray);
                     mainCommandServices.SetModuleServicesForOutput2(192, dummyArray, true, autodetect.ActiveDualOutputModule);
                     mainCommandServices.SetModuleBlackboxServices(dummyArray, null);
-                    BlackBoxViewUserControl.InitilizedBlackBoxParameters();
+                    BlackBoxViewUserControl.InitializedBlackBoxParameters();
                 }
             }
             catch (Exception ex)
@@ -2248,7 +2248,7 @@ namespace RenreFen
                 worker.ReportProgress(100);
                 System.Threading.Thread.Sleep(100);
                 // Save Command
-                ConfigurationSetupFileUserControl.AddDDataStringToConfigurationSummaryDetails(MainCommandServices.CaseCommandService.ExecuteSaveCommand());
+                ConfigurationSetupFileUserControl.AddDataStringToConfigurationSummaryDetails(MainCommandServices.CaseCommandService.ExecuteSaveCommand());
 
                 // Update final Status.
                 string endConfigTime = DateTime.Now.TimeOfDay.ToString();

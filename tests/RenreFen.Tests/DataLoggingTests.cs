@@ -29,7 +29,7 @@ namespace RenreFen.Tests
 
             DataLoggingViewModel page = new DataLoggingViewModel();
             page.CommandSequenceList = new List<CommandSequence>();
-            page.IntializedCommandList(Modules, DualOutput);
+            page.InitializedCommandList(Modules, DualOutput);
             return (main, page);
         }
 
@@ -61,7 +61,7 @@ namespace RenreFen.Tests
                 if (service.IsSingleExecutionComplete)
                 {
                     rows.Add(service.DataLogString);
-                    page.AppendDataDataToFile(string.Join(",", service.DataLogString));
+                    page.AppendDataToFile(string.Join(",", service.DataLogString));
                     if (service.IsSingleExecutionCommand || viewIsAbort)
                         service.IsPolled = false;
                     service.IsSingleExecutionComplete = false;
@@ -179,7 +179,7 @@ namespace RenreFen.Tests
             Assert.Equal("7", loaded[1].ActualData);
 
             // A case without the module: the module entry is dropped and named.
-            page.IntializedCommandList(0);
+            page.InitializedCommandList(0);
             Assert.False(page.LoadSequenceListFromFile());
             Assert.Equal(new ushort[] { 0xB4, 0x136 }, page.CommandSequenceList.Select(c => c.Register));
             Assert.Contains("0x13B0", page.StatusMessage);
@@ -208,7 +208,7 @@ namespace RenreFen.Tests
         {
             DataLoggingViewModel page = new DataLoggingViewModel() { LogFileName = "" };
 
-            Assert.False(page.AppendDataDataToFile("a,b"));
+            Assert.False(page.AppendDataToFile("a,b"));
             Assert.StartsWith("Error: LogFileName is Empty", page.StatusMessage);
         }
     }

@@ -17,7 +17,7 @@ namespace RenreFen.ViewModels
         private bool m_IsAppOnline = false;
         private DeviceConfiguration.ModuleState[] m_ActiveModuleStates;
         private string m_CaseModel = "";
-        private ModuleBasicParameters[] m_SlotParameters = new ModuleBasicParameters[16];
+        private ModuleBasicParameters[] m_SlotParameters = new ModuleBasicParameters[Device.MaxSlot];
 
         public DashboardViewModel()
         {
@@ -86,7 +86,7 @@ namespace RenreFen.ViewModels
         /// the others: case status 0x70-0x78 and readings 0xB4-0xC1; module status 0x70-0x78,
         /// enable 0x84, readings 0xB0-0xB2 and temperatures 0xB7-0xBA.
         /// </summary>
-        public void InitilizedCommandForDashboardOnly()
+        public void InitializedCommandForDashboardOnly()
         {
             if (MainCommandServices.CaseCommandService.MonitoringCommands != null)
             {
@@ -104,7 +104,7 @@ namespace RenreFen.ViewModels
         /// <summary>
         /// Selects the case control command 0x84 (power and enable bits).
         /// </summary>
-        public void InitilizedControlCommandForDashboardOnly()
+        public void InitializedControlCommandForDashboardOnly()
         {
             if (MainCommandServices.CaseCommandService.ControlCommands != null)
             {
@@ -155,7 +155,7 @@ namespace RenreFen.ViewModels
             {
                 var moduleAddresses = (DeviceConfiguration.ModuleAddress[])Enum.GetValues(typeof(DeviceConfiguration.ModuleAddress));
                 int index = Array.IndexOf(moduleAddresses, (DeviceConfiguration.ModuleAddress)GetModuleMSBRegister(command.Register));
-                if (index >= 0 && index < 16)
+                if (index >= 0 && index < Device.MaxModule)
                 {
                     m_SlotParameters[index].RefreshModuleParameters(command);
                 }
@@ -180,13 +180,13 @@ namespace RenreFen.ViewModels
 
         public void RefreshModuleBasicParameters(bool isUpdateSelectedCommandOnly)
         {
-            RefreshTiles(MainCommandServices.ModuleCommandService, 0, 16, isUpdateSelectedCommandOnly, false);
+            RefreshTiles(MainCommandServices.ModuleCommandService, 0, Device.MaxModule, isUpdateSelectedCommandOnly, false);
         }
 
         /// <summary>
         /// Output 2 of slots 1-8 into tiles 9-16, on the NP05 and NP08 cases only.
         /// </summary>
-        public void RefreshModuleBasicParametersForNP05AndNP05(bool isUpdateSelectedCommandOnly)
+        public void RefreshModuleBasicParametersForNP05AndNP08(bool isUpdateSelectedCommandOnly)
         {
             if (IsOutput2OnUpperTiles())
                 RefreshTiles(MainCommandServices.ModuleCommandServiceOutput2, 8, 8, isUpdateSelectedCommandOnly, false);
@@ -197,7 +197,7 @@ namespace RenreFen.ViewModels
         /// </summary>
         public void RefreshModuleOperation(bool isDualOutputPresent)
         {
-            RefreshTiles(MainCommandServices.ModuleCommandService, 0, 16, false, true);
+            RefreshTiles(MainCommandServices.ModuleCommandService, 0, Device.MaxModule, false, true);
             if (isDualOutputPresent && IsOutput2OnUpperTiles())
                 RefreshTiles(MainCommandServices.ModuleCommandServiceOutput2, 8, 8, false, true);
         }

@@ -56,7 +56,7 @@ namespace RenreFen.ViewModels
         private int m_Visible = (int)Visibility.Hidden;
         private List<string> m_ModbusCommandList = new List<string>();
         private bool m_IsSearchActive = false;
-        private string m_SeachCommandString = "";
+        private string m_SearchCommandString = "";
         private bool m_EnableDataLogToFile = false;
         private string m_LogFileName = "DataLog.csv";
         private string m_SequenceFileName = "Untitiled_RegisterSequenceList.mseq";
@@ -286,14 +286,14 @@ namespace RenreFen.ViewModels
         {
             get
             {
-                return m_SeachCommandString;
+                return m_SearchCommandString;
             }
             set
             {
                 //Update Module Command List
-                m_SeachCommandString = value;
+                m_SearchCommandString = value;
                 // The filter runs on each keystroke against the full list held in commandList.
-                UpdateModuleCommandListBaseOnSeachString(m_SeachCommandString);
+                UpdateModbusCommandListBasedOnSearchString(m_SearchCommandString);
 
                 OnPropertyChanged("SeachCommandString");
 
@@ -373,7 +373,7 @@ namespace RenreFen.ViewModels
                 if (DataLogHeader.Count > 0)
                 {
                     // LogFileName is resolved against the current working directory, and
-                    // AppendDataDataToFile uses the same relative name, so the delete and the
+                    // AppendDataToFile uses the same relative name, so the delete and the
                     // write both hit the same file.
                     string fileFullPath = Path.GetFullPath(LogFileName);
                     string HeaderToAppend = string.Join(",", DataLogHeader);
@@ -381,7 +381,7 @@ namespace RenreFen.ViewModels
                         File.Delete(fileFullPath); //Clear Existing Log File
 
                     //Append Data to File
-                    retVal = AppendDataDataToFile(HeaderToAppend);
+                    retVal = AppendDataToFile(HeaderToAppend);
                 }
             }
             else
@@ -440,7 +440,7 @@ namespace RenreFen.ViewModels
         /// Rebuilds the reference command set and the display strings, formatted as "RegisterHex :
         /// Name". If no commands are found, the previous display list is kept.
         /// </summary>
-        public void IntializedCommandList(int caseCoveredSlot)
+        public void InitializedCommandList(int caseCoveredSlot)
         {
             try
             {
@@ -469,7 +469,7 @@ namespace RenreFen.ViewModels
         /// Overload that builds the command set from the detected module flags instead of a slot
         /// number.
         /// </summary>
-        public void IntializedCommandList(bool[] detectedModule, bool[] detectedDualOutputModule)
+        public void InitializedCommandList(bool[] detectedModule, bool[] detectedDualOutputModule)
         {
             try
             {
@@ -496,15 +496,15 @@ namespace RenreFen.ViewModels
         /// Matching is a substring test that ignores case, over the "RegisterHex : Name" strings.
         /// An empty string or a single space restores the full list and ends search mode.
         /// </summary>
-        private void UpdateModuleCommandListBaseOnSeachString(string seachString)
+        private void UpdateModbusCommandListBasedOnSearchString(string searchString)
         {
             try
             {
-                if (seachString != "" && seachString != " ")
+                if (searchString != "" && searchString != " ")
                 {
                     // Where never returns null, so a search with no matches gives an empty list
                     // rather than taking the Clear branch.
-                    var newList = commandList.Where(cmd => cmd.ToUpper().Contains(seachString.ToUpper())).ToList();
+                    var newList = commandList.Where(cmd => cmd.ToUpper().Contains(searchString.ToUpper())).ToList();
                     if (newList != null)
                     {
                         ModbusCommandList = newList;
@@ -956,7 +956,7 @@ namespace RenreFen.ViewModels
         /// Writes one line to the log file, creating the file if needed. Errors are caught and
         /// reported through StatusMessage and a false return, never thrown.
         /// </summary>
-        public bool AppendDataDataToFile(string dataToAppend)
+        public bool AppendDataToFile(string dataToAppend)
         {
             bool retVal = true;
             try

@@ -132,17 +132,15 @@ namespace RenreFen.ViewModels
         /// </summary>
         private string CleanString(string baseStringData)
         {
-            string to_ret = baseStringData.Replace("\0", string.Empty).Trim();
+            string trimmed = baseStringData.Replace("\0", string.Empty).Trim();
             // The replacement fallback is an empty string, so non-ASCII characters are removed
             // rather than turned into '?'.
-            string utf8String = Encoding.ASCII.GetString(
+            return Encoding.ASCII.GetString(
                                  Encoding.Convert(Encoding.UTF8,
                                                   Encoding.GetEncoding(Encoding.ASCII.EncodingName,
                                                                           new EncoderReplacementFallback(string.Empty),
                                                                           new DecoderExceptionFallback()
-                                                                         ), Encoding.UTF8.GetBytes(to_ret)));
-
-            return utf8String;
+                                                                         ), Encoding.UTF8.GetBytes(trimmed)));
         }
         #endregion
 

@@ -34,7 +34,7 @@ namespace RenreFen.ViewModels
         /// <summary>
         /// One flag per module slot, 16 slots in all.
         /// </summary>
-        private bool[] _activeModules = new bool[16];
+        private bool[] _activeModules = new bool[Device.MaxModule];
 
         #endregion
 

@@ -55,7 +55,7 @@ namespace RenreFen.Views
         /// Passes through to the view model so the hosting window can reset the black-box
         /// parameters.
         /// </summary>
-        public void InitilizedBlackBoxParameters()
+        public void InitializedBlackBoxParameters()
         {
             try
             {

@@ -288,9 +288,9 @@ namespace RenreFen.Views
 
         public bool ExecuteCaseVerification()
         {
-            // This local hides the IsSuccessful property, so the verification result is only
-            // returned and the property used by the summary report is not changed.
-            bool IsSuccessful = true;
+            // The verification result is only returned: the IsSuccessful property used by the
+            // summary report is not changed.
+            bool isSuccessful = true;
             if (ConfigSetupFileViewModel != null)
             {
                 if (ConfigSetupFileViewModel.GeneratedConfigurationDataFile != null)
@@ -300,14 +300,14 @@ namespace RenreFen.Views
                         // Verification runs first so that IsUpdateSuccessful reflects this run
                         // before it is read.
                         ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.ExecuteConfigVerification();
-                        IsSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.IsUpdateSuccessful;
+                        isSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.IsUpdateSuccessful;
                     }
-                    else { IsSuccessful = false; }
+                    else { isSuccessful = false; }
                 }
-                else { IsSuccessful = false; }
+                else { isSuccessful = false; }
             }
-            else { IsSuccessful = false; }
-            return IsSuccessful;
+            else { isSuccessful = false; }
+            return isSuccessful;
         }
 
         public void ExecuteModuleUpdateConfigurationFile(
@@ -365,7 +365,7 @@ namespace RenreFen.Views
         /// </summary>
         public bool ExecuteModuleVerification(int  slotModuleLocation)
         {
-            bool IsSuccessful = true;
+            bool isSuccessful = true;
             if (ConfigSetupFileViewModel != null)
             {
                 if (ConfigSetupFileViewModel.GeneratedConfigurationDataFile != null)
@@ -379,33 +379,33 @@ namespace RenreFen.Views
                         // with no detection data is verified as single output instead of indexing
                         // an empty list.
                         if (!(ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.DualOutputModuleDetected.Count > 0))
-                            ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.DualOutputModuleDetected.AddRange(new bool[16]);
+                            ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.DualOutputModuleDetected.AddRange(new bool[CytaLio.Device.MaxModule]);
 
                         bool IsDualOutput = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.CaseConfigurationData.DualOutputModuleDetected[slotModuleLocation];
                         if (IsDualOutput)
                         {
                             //Output 1
                             ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].ExecuteConfigVerification(false, true, false);
-                            IsSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].IsUpdateSuccessful;
+                            isSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].IsUpdateSuccessful;
                             if (ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput != null)
                             {
                                 //Output 2
                                 ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput[slotModuleLocation].ExecuteConfigVerification(false, true, true);
-                                IsSuccessful &= ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput[slotModuleLocation].IsUpdateSuccessful;
+                                isSuccessful &= ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationDataForSecondOutput[slotModuleLocation].IsUpdateSuccessful;
                             }
                         }
                         else
                         {
                             ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].ExecuteConfigVerification(ConfigSetupFileViewModel.GeneratedConfigurationDataFile.IsModuleAdvanceConfigEnable, false, false);
-                            IsSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].IsUpdateSuccessful;
+                            isSuccessful = ConfigSetupFileViewModel.GeneratedConfigurationDataFile.ModulesConfigurationData[slotModuleLocation].IsUpdateSuccessful;
                         }
                     }
-                    else { IsSuccessful = false; }
+                    else { isSuccessful = false; }
                 }
-                else { IsSuccessful = false; }
+                else { isSuccessful = false; }
             }
-            else { IsSuccessful = false; }
-            return IsSuccessful;
+            else { isSuccessful = false; }
+            return isSuccessful;
         }
 
         public void UpdateCaseAndModuleConfiguration() 
@@ -438,7 +438,7 @@ namespace RenreFen.Views
             }
         }
 
-        public void AddDDataStringToConfigurationSummaryDetails(string stringData)
+        public void AddDataStringToConfigurationSummaryDetails(string stringData)
         {
             try
             {
@@ -449,7 +449,7 @@ namespace RenreFen.Views
                 throw ex;
             }
         }
-        public void InitiaizedConfigDisplay() 
+        public void InitializedConfigDisplay() 
         {
             try
             {
@@ -680,7 +680,7 @@ namespace RenreFen.Views
                         {
                             ConfigSetupFileViewModel.InitializedCommandServiceDataForWriteToActualUnit();
 
-                            InitiaizedConfigDisplay();
+                            InitializedConfigDisplay();
                             UpdateConfigurationSummaryDetailDisplay();
                             ConfigSetupFileViewModel.ProgressUpdateString = "0%";
                             ShowProgressBar();

@@ -228,8 +228,8 @@ namespace RenreFen.Views
             {
                 if (dashboardViewModel != null)
                 {
-                    dashboardViewModel.InitilizedCommandForDashboardOnly();
-                    dashboardViewModel.InitilizedControlCommandForDashboardOnly();
+                    dashboardViewModel.InitializedCommandForDashboardOnly();
+                    dashboardViewModel.InitializedControlCommandForDashboardOnly();
                 }
             }
             catch (Exception ex)
@@ -284,7 +284,7 @@ namespace RenreFen.Views
                 // always after the first-output refresh.
                 if (isDualOutputPresent)
                 {
-                    dashboardViewModel.RefreshModuleBasicParametersForNP05AndNP05(isUpdateSelectedCommandOnly);
+                    dashboardViewModel.RefreshModuleBasicParametersForNP05AndNP08(isUpdateSelectedCommandOnly);
                 }
             }
             catch (Exception ex)
@@ -301,7 +301,7 @@ namespace RenreFen.Views
         {
             try
             {
-                dashboardViewModel.RefreshModuleBasicParametersForNP05AndNP05(isUpdateSelectedCommandOnly);
+                dashboardViewModel.RefreshModuleBasicParametersForNP05AndNP08(isUpdateSelectedCommandOnly);
             }
             catch (Exception ex)
             {

@@ -202,7 +202,7 @@ namespace RenreFen.Views
                         // If the file write fails, the abort flag is raised both here and on the
                         // sequence service, so polling stops instead of going on without a file
                         // record.
-                        if(dataLoggingViewModel.AppendDataDataToFile(dataString) == false)
+                        if(dataLoggingViewModel.AppendDataToFile(dataString) == false)
                             {
                             MainCommandServices.MainCommandSequenceService.IsAbort = IsAbort = true;
                             MessageBox.Show(dataLoggingViewModel.StatusMessage, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -269,7 +269,7 @@ namespace RenreFen.Views
         {
             if (dataLoggingViewModel != null)
             {
-                dataLoggingViewModel.IntializedCommandList(coveredSlot);
+                dataLoggingViewModel.InitializedCommandList(coveredSlot);
 
             }
         }
@@ -278,7 +278,7 @@ namespace RenreFen.Views
         {
             if (dataLoggingViewModel != null)
             {
-                dataLoggingViewModel.IntializedCommandList(detectedModule, detectedDualOutputModule);
+                dataLoggingViewModel.InitializedCommandList(detectedModule, detectedDualOutputModule);
 
             }
         }

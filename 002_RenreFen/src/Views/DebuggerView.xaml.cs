@@ -93,7 +93,7 @@ namespace RenreFen.Views
                                     {
                                         if (debuggerViewModel.LogFileName != "")
                                         {
-                                            this.AppendDataDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
+                                            this.AppendDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
                                             debuggerViewModel.SerialOutputTemporaryString = "";
                                         }
 
@@ -142,7 +142,7 @@ namespace RenreFen.Views
                                 {
                                     convertedstring = strMessage.Replace("|", ",");
                                     debuggerViewModel.SerialOutputTemporaryString += convertedstring + "\n";
-                                    this.AppendDataDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
+                                    this.AppendDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
                                     debuggerViewModel.SerialOutputTemporaryString = "";
                                 }
                             }
@@ -166,7 +166,7 @@ namespace RenreFen.Views
             }
         }
         
-        private void AppendDataDataToFile(string filename, string dataToAppend)
+        private void AppendDataToFile(string filename, string dataToAppend)
         {
             // Null names and names of one character or fewer are ignored.
             if (filename == null || !(filename.Length > 1)) 
@@ -202,20 +202,16 @@ namespace RenreFen.Views
         /// </summary>
         private ushort GetModuleAddress(int ModuleSelectedIndex, int modRegister)
         {
-            ushort returnAddress = 0;
             DeviceConfiguration.ModuleAddress[] moduleAddresses = Enum.GetValues(typeof(DeviceConfiguration.ModuleAddress)).Cast<DeviceConfiguration.ModuleAddress>().ToArray();
 
             byte m_RegLO = (byte)(modRegister & 0xFF);
-            byte m_RegHI = (byte)((modRegister >> 8) & 0xFF);
 
             // Only the low byte of the register survives: the selected module's enum value becomes
             // the high byte. For example, module value 0x12 and register 0x0345 give 0x1200 + 0x45
             // = 0x1245. The high byte of the register is dropped, and an index past the enum's
             // length throws.
             int ModuleAddress = (byte)moduleAddresses[ModuleSelectedIndex] * 256;
-            returnAddress = (ushort)(ModuleAddress + m_RegLO);
-
-            return returnAddress;
+            return (ushort)(ModuleAddress + m_RegLO);
         }
 
         private void InitializedCaseCommand(ObservableCollection<Command> caseCommands)
@@ -227,12 +223,12 @@ namespace RenreFen.Views
             this.cmbCaseTransaction.SelectedIndex = 0;
         }
 
-        private void InitializedModuleCommand(ObservableCollection<Command> modbusCommands )
+        private void InitializedModuleCommand(ObservableCollection<Command> moduleCommands )
         {
-            this.cmbModuleCommand.ItemsSource = modbusCommands;
+            this.cmbModuleCommand.ItemsSource = moduleCommands;
             this.cmbModuleCommand.DisplayMemberPath = "Name";
             this.cmbModuleCommand.SelectedIndex = 0;
-            this.txtModuleHexAddress.Text = modbusCommands[0].RegisterHex;
+            this.txtModuleHexAddress.Text = moduleCommands[0].RegisterHex;
             this.cmbModuleAddress.SelectedIndex = 0;
             this.cmbModuleTransaction.SelectedIndex = 0;
         }
@@ -270,25 +266,25 @@ namespace RenreFen.Views
             {
                 if (this.cmbCaseCommand.SelectedItem != null)
                 {
-                    Command s_MR_ReadChargerStatusCommand = this.cmbCaseCommand.SelectedItem as Command;
+                    Command selectedCommand = this.cmbCaseCommand.SelectedItem as Command;
                     // The case is always addressed through DeviceAddress, which defaults to 224.
-                    s_MR_ReadChargerStatusCommand.Address = this.DeviceAddress;
+                    selectedCommand.Address = this.DeviceAddress;
 
                     // SelectedItem is assumed non-null here; an empty transaction box throws and
                     // goes to the catch block.
                     if (this.cmbCaseTransaction.SelectedItem.ToString().ToUpper() == "READ")
                     {
-                        s_MR_ReadChargerStatusCommand.ExecuteRead();
-                        this.txtCaseActualValue.Text = s_MR_ReadChargerStatusCommand.ActualData;
+                        selectedCommand.ExecuteRead();
+                        this.txtCaseActualValue.Text = selectedCommand.ActualData;
 
-                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", s_MR_ReadChargerStatusCommand.RegisterHex, s_MR_ReadChargerStatusCommand.Name, s_MR_ReadChargerStatusCommand._SendString, s_MR_ReadChargerStatusCommand._ResponseString));
+                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", selectedCommand.RegisterHex, selectedCommand.Name, selectedCommand._SendString, selectedCommand._ResponseString));
                     }
                     else if (this.cmbCaseTransaction.SelectedItem.ToString().ToUpper() == "WRITE")
                     {
-                        s_MR_ReadChargerStatusCommand.ActualData = this.txtCaseActualValue.Text;
-                        s_MR_ReadChargerStatusCommand.ExecuteWrite();
+                        selectedCommand.ActualData = this.txtCaseActualValue.Text;
+                        selectedCommand.ExecuteWrite();
 
-                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", s_MR_ReadChargerStatusCommand.RegisterHex, s_MR_ReadChargerStatusCommand.Name, s_MR_ReadChargerStatusCommand._SendString, s_MR_ReadChargerStatusCommand._ResponseString));
+                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", selectedCommand.RegisterHex, selectedCommand.Name, selectedCommand._SendString, selectedCommand._ResponseString));
                     }
                 }
             }
@@ -312,32 +308,32 @@ namespace RenreFen.Views
             {
                 if (this.cmbModuleCommand.SelectedItem != null)
                 {
-                    Command s_MR_ReadChargerStatusCommand = this.cmbModuleCommand.SelectedItem as Command;
+                    Command selectedCommand = this.cmbModuleCommand.SelectedItem as Command;
                     
                     if (cmbModuleAddress.SelectedIndex >= 0)
                     {
-                        ushort fullAddress = GetModuleAddress(cmbModuleAddress.SelectedIndex, s_MR_ReadChargerStatusCommand.Register);
+                        ushort fullAddress = GetModuleAddress(cmbModuleAddress.SelectedIndex, selectedCommand.Register);
                         // The command object is shared with the list, so this overwrites its
                         // stored Register. A second send, or a later address change, starts from
                         // the already-combined value instead of the base register.
-                        s_MR_ReadChargerStatusCommand.Register = fullAddress;
+                        selectedCommand.Register = fullAddress;
                     }
                     
                     // The module path uses the same device address as the case; only the register
                     // carries the module.
-                    s_MR_ReadChargerStatusCommand.Address = this.DeviceAddress;
+                    selectedCommand.Address = this.DeviceAddress;
 
                     if (this.cmbModuleTransaction.SelectedItem.ToString().ToUpper() == "READ")
                     {
-                        s_MR_ReadChargerStatusCommand.ExecuteRead();
-                        this.txtModuleActualValue.Text = s_MR_ReadChargerStatusCommand.ActualData;
-                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", s_MR_ReadChargerStatusCommand.RegisterHex, s_MR_ReadChargerStatusCommand.Name, s_MR_ReadChargerStatusCommand._SendString, s_MR_ReadChargerStatusCommand._ResponseString));
+                        selectedCommand.ExecuteRead();
+                        this.txtModuleActualValue.Text = selectedCommand.ActualData;
+                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", selectedCommand.RegisterHex, selectedCommand.Name, selectedCommand._SendString, selectedCommand._ResponseString));
                     }
                     else if (this.cmbModuleTransaction.SelectedItem.ToString().ToUpper() == "WRITE")
                     {
-                        s_MR_ReadChargerStatusCommand.ActualData = this.txtModuleActualValue.Text;
-                        s_MR_ReadChargerStatusCommand.ExecuteWrite();
-                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", s_MR_ReadChargerStatusCommand.RegisterHex, s_MR_ReadChargerStatusCommand.Name, s_MR_ReadChargerStatusCommand._SendString, s_MR_ReadChargerStatusCommand._ResponseString));
+                        selectedCommand.ActualData = this.txtModuleActualValue.Text;
+                        selectedCommand.ExecuteWrite();
+                        this.UpdateSerialOutput(string.Format("[{0}] {1} --> {2} || {3}", selectedCommand.RegisterHex, selectedCommand.Name, selectedCommand._SendString, selectedCommand._ResponseString));
                     }
                 }
             }

@@ -40,7 +40,7 @@ namespace RenreFen.Views {
             deviceBackgroundWorker.WorkerSupportsCancellation = true;
             deviceBackgroundWorker.DoWork += new DoWorkEventHandler(deviceBackgroundWorker_DoWork);
             deviceBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(deviceBackgroundWorker_ProgressChanged);
-            deviceBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(deviceBackgroundWorkerr_RunWorkerCompleted);
+            deviceBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(deviceBackgroundWorker_RunWorkerCompleted);
         }
         #endregion
 
@@ -139,7 +139,7 @@ namespace RenreFen.Views {
                                 // With an empty assigned list the scan falls back to addresses
                                 // 0xE0 through 0xFF. A null list skips scanning and leaves
                                 // IsScanComplete unset.
-                                deviceSettingViewModel.ScannedDevices.ExecuteScanDevicesFromSerialDevice(new AddressRange { StartAddress = (byte)0xE0, EndAddress = (byte)0xFF }, worker, deviceSettingViewModel.ApplicationSettings.ComInterface, CommSettings, 50);
+                                deviceSettingViewModel.ScannedDevices.ExecuteScanDevicesFromSerialDevice(new AddressRange { StartAddress = 0xE0, EndAddress = 0xFF }, worker, deviceSettingViewModel.ApplicationSettings.ComInterface, CommSettings, 50);
                             }
                             // Set only after every range call has returned, so
                             // RefreshScanDeviceList hides the progress border on the first
@@ -347,7 +347,7 @@ namespace RenreFen.Views {
                 Dispatcher.Invoke(() => txtstatusDisplay.Text = "Error -> " + ex.Message);
             }
         }
-        void deviceBackgroundWorker_ProgressChanged(object send, ProgressChangedEventArgs e) {
+        void deviceBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
             try {
                 if (!IsAppOnline) {
                     RefreshScanDeviceList(e.ProgressPercentage);
@@ -357,7 +357,7 @@ namespace RenreFen.Views {
                 txtstatusDisplay.Text = "Error -> " + ex.Message;
             }
         }
-        void deviceBackgroundWorkerr_RunWorkerCompleted(object send, RunWorkerCompletedEventArgs e) {
+        void deviceBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             try {
                 if (!IsAppOnline) {
                     borderProgressBar.Visibility = Visibility.Hidden;
@@ -375,7 +375,7 @@ namespace RenreFen.Views {
         public void Dispose() {
             deviceBackgroundWorker.DoWork -= new DoWorkEventHandler(deviceBackgroundWorker_DoWork);
             deviceBackgroundWorker.ProgressChanged -= new ProgressChangedEventHandler(deviceBackgroundWorker_ProgressChanged);
-            deviceBackgroundWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(deviceBackgroundWorkerr_RunWorkerCompleted);
+            deviceBackgroundWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(deviceBackgroundWorker_RunWorkerCompleted);
         }
 
 

@@ -89,7 +89,7 @@ namespace RenreFen.Views
         /// Every status and completion change on screen is driven from here. If the model stops
         /// reporting, the buttons stay locked.
         /// </summary>
-        private void fwBackgroundWorker_ProgressChanged(object send, ProgressChangedEventArgs e)
+        private void fwBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace RenreFen.Views
         }
 
 
-        void fwBackgroundWorker_RunWorkerCompleted(object send, RunWorkerCompletedEventArgs e)
+        void fwBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace RenreFen.Views
                         // subscribers never see failures or aborts.
                         if (firmwareUpdateViewModel.IsSuccessful == true)
                         {
-                            OnFWUpdateOfflineCompleted(send, e);
+                            OnFWUpdateOfflineCompleted(sender, e);
 
                         }
                     }
@@ -312,8 +312,8 @@ namespace RenreFen.Views
                 // fails at GetExtension/ToLower.
                 if (firmwareUpdateViewModel.BinaryFile != "")
                 {
-                    string filename = Path.GetExtension(firmwareUpdateViewModel.BinaryFile).ToLower();
-                    if (filename == ".hex" || filename == ".bin")
+                    string fileExtension = Path.GetExtension(firmwareUpdateViewModel.BinaryFile).ToLower();
+                    if (fileExtension == ".hex" || fileExtension == ".bin")
                     {
 
                         int selectedMicrocontroller = cmbMicrocontroller.SelectedIndex;
@@ -445,7 +445,7 @@ namespace RenreFen.Views
                     // previous text stays.
                     if (firmwareUpdateViewModel.ModuleModels != null)
                     {
-                        if (firmwareUpdateViewModel.ModuleModels.Length >= 16)
+                        if (firmwareUpdateViewModel.ModuleModels.Length >= Device.MaxModule)
                         {
                             txtModuleModel.Text = firmwareUpdateViewModel.ModuleModels[(cmbMicrocontroller.SelectedIndex - 1)];
                         }
