@@ -3082,7 +3082,7 @@ namespace RenreFen
             {
                 Image image = sender as Image;
                 ContextMenu contextMenu = image.ContextMenu;
-                contextMenu.PlacementTarget = (UIElement)image;
+                contextMenu.PlacementTarget = image;
                 contextMenu.IsOpen = true;
             }
             catch (Exception ex)
@@ -3243,7 +3243,7 @@ namespace RenreFen
                 {
                     Image image = sender as Image;
                     ContextMenu contextMenu = image.ContextMenu;
-                    contextMenu.PlacementTarget = (UIElement)image;
+                    contextMenu.PlacementTarget = image;
                     contextMenu.IsOpen = true;
                     e.Handled = true;
                 }

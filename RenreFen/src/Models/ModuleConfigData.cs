@@ -835,17 +835,16 @@ namespace RenreFen.Models
                                         // EventLogDetail is replaced here, which drops any status
                                         // text added by an earlier verification.
                                         configFlag.EventLogDetail = msg;
-                                        bool value;
                                         if (commandReference.ActualData != command.ActualData)
                                         {
-                                            commandReference.Select = command.Select = value = true;
+                                            commandReference.Select = command.Select = true;
                                             // This always sets the flag to true. It is a sticky
                                             // flag that nothing here clears.
                                             tempModuleCommandService.IsAutoUpdateRequired = tempModuleCommandService.IsAutoUpdateRequired ? true : true;
                                         }
                                         else
                                         {
-                                            commandReference.Select = command.Select = value = false;
+                                            commandReference.Select = command.Select = false;
                                         }
                                     }
                                 }
@@ -983,15 +982,14 @@ namespace RenreFen.Models
                                                                   commandReference.ActualData);
                                         Console.WriteLine(msg);
                                         configFlag.EventLogDetail = msg;
-                                        bool value;
                                         if (commandReference.ActualData != command.ActualData)
                                         {
-                                            commandReference.Select = command.Select = value = true;
+                                            commandReference.Select = command.Select = true;
                                             tempModuleCommandService.IsAutoUpdateRequired = tempModuleCommandService.IsAutoUpdateRequired ? true : true;
                                         }
                                         else
                                         {
-                                            commandReference.Select = command.Select = value = false;
+                                            commandReference.Select = command.Select = false;
                                         }
                                     }
                                 }

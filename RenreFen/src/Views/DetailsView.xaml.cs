@@ -508,7 +508,7 @@ namespace RenreFen.Views
                             {
                                 if (basicFlag != null)
                                 {
-                                    CommandSequence command = basicFlag.CommandReference as CommandSequence;
+                                    CommandSequence command = basicFlag.CommandReference;
 
                                     if (command != null)
                                     {
